@@ -1,0 +1,89 @@
+using Utils;
+using Widgets.Core;
+
+namespace BraleNia;
+
+public class BookshelfModelController : IBookshelfModelController
+{
+    public BindableValue<int> BookCountValue => _bookCountValue;
+    private readonly BindableValue<int> _bookCountValue = new(0);
+
+    public BookshelfModelController(IBookshelfBackend model)
+    {
+        _backend = model;
+        InitAsync();
+    }
+
+    private readonly IBookshelfBackend _backend;
+
+    /// <summary>
+    /// async void so the constructor can start the first load and publish the count without
+    /// awaiting it.
+    /// </summary>
+    private async void InitAsync()
+    {
+        await GetAllAsync();
+    }
+
+    /// <summary>
+    /// Every caller that reloads the list also refreshes BookCountValue here.
+    /// </summary>
+    public async Task<IReadOnlyList<ISBN13>> GetAllAsync()
+    {
+        var book13 = await _backend.GetAllAsync();
+
+        _bookCountValue.Value = book13.Count;
+        return book13;
+    }
+
+    public async Task<bool> ContainsAsync(ISBN13 isbn13)
+    {
+        var allShelfBooks = await _backend.GetAllAsync();
+        return allShelfBooks.Contains(isbn13);
+    }
+
+    /// <summary>
+    /// Backend failures are passed to Catch and not rethrown, and the count is reloaded either way.
+    /// </summary>
+    public async Task AddAsync(ISBN13 isbn13)
+    {
+        try
+        {
+            await _backend.AddAsync(isbn13);
+        }
+        catch (Exception ex)
+        {
+            ex.Catch();
+        }
+
+        await GetAllAsync();
+
+    }
+
+    public async Task RemoveAsync(ISBN13 isbn13)
+    {
+        try
+        {
+            await _backend.RemoveAsync(isbn13);
+        }
+        catch (Exception ex)
+        {
+            ex.Catch();
+        }
+
+        await GetAllAsync();
+    }
+
+    public async Task RemoveAllAsync()
+    {
+        // Copied with ToList before looping, since each RemoveAsync changes the shelf.
+        var all = (await GetAllAsync()).ToList();
+
+        foreach (var item in all)
+        {
+            await RemoveAsync(item);
+        }
+
+        await GetAllAsync();
+    }
+}

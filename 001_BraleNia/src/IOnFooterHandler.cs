@@ -1,0 +1,18 @@
+using System.Numerics;
+using Utils;
+using Utils.Wrappers;
+using Widgets.Core;
+using Widgets.Ext;
+using Server;
+namespace BraleNia;
+
+/// <summary>
+/// One method per footer target: bookshelf, FAQ, contact and user.
+/// </summary>
+public interface IOnFooterHandler
+{
+	void Bookshelf();
+	void Faq();
+	void Contact();
+	void User();
+}

@@ -1,0 +1,31 @@
+using System.Linq;
+using Widgets.Core;
+
+namespace BraleNia
+{
+    /// <summary>
+    /// Web page for browser-based sign-in that also carries the bookshelf merge popup.
+    /// </summary>
+    public class LogInWebPage : DefaultWebPage
+    {
+        private UniversalPopupWidget _mergeBookshelfPopup;
+
+        public LogInWebPage(ImageRepository imageRepository, FontRepository fontRepository)
+            : base(imageRepository)
+        {
+            _mergeBookshelfPopup = LogInPage.BuildMergeBookshelfPopup(fontRepository, Interaction);
+            // The popup is only added when the base content is a container; otherwise it is never
+            // attached to the page.
+            if (Content is ContainerWidget widgets)
+            {
+                // Appended last so the popup draws above the web content.
+                widgets.Widgets = widgets.Widgets.Concat(new[] { _mergeBookshelfPopup }).ToList();
+            }
+        }
+
+        internal void ShowMergePopup()
+        {
+            _mergeBookshelfPopup.Visible = true;
+        }
+    }
+}

@@ -1,0 +1,186 @@
+using Widgets.Core;
+using Widgets.Ext;
+namespace BraleNia;
+/// <summary>
+/// Account page showing the signed-in email, an optional Pro entry, log out and delete account,
+/// with the two confirmation popups layered over the content.
+/// </summary>
+public class MyAccountPage : DefaultPage
+{
+    private readonly ImageRepository _imageRepository;
+    private readonly FontRepository _fontRepository;
+    private readonly TextWidget _email;
+    private readonly AWidget _braleNiaPro;
+    private readonly DestructivePopupWidget _popupClear;
+    private readonly UniversalPopupWidget _logoutPopup;
+    private System.Action _proAccountAction;
+    public string Email
+    {
+        set => _email.Text = value;
+    }
+    public System.Action ProAccount
+    {
+        set
+        {
+            _proAccountAction = value;
+            // The Pro row is shown only while an action is set, so assigning null hides it rather
+            // than leaving a row that does nothing.
+            _braleNiaPro.Visible = value != null;
+        }
+    }
+    /// <summary>
+    /// Chooses the logout path: true logs out at once, false asks first whether to keep the
+    /// bookshelf locally. It stays false until the controller's remote check finishes, so an early
+    /// tap shows the popup.
+    /// </summary>
+    public bool BookshelfIsEmpty { get; internal set; }
+    public MyAccountPage(ImageRepository imageRepository, FontRepository fontRepository) : base(null)
+    {
+        _imageRepository = imageRepository;
+        _fontRepository = fontRepository;
+        Header = new HeaderWidget(imageRepository);
+        // Footer events are sent through Interaction, so they reach whatever handlers the
+        // controller registers later with Interaction.Reset.
+        Footer = new FooterWidget(imageRepository, FooterAction.Codes.OpenLogin, null, Interaction);
+        ImageWidget image = new ImageWidget()
+        {
+            Image = imageRepository.GetImage("MyAccountAvatar.png")
+        };
+        image.Constraints.Width = 38f;
+        _email = new TextWidget()
+        {
+            Text = "-",
+            TextColor = ImageRepository.ColorBlue2,
+            Font = fontRepository.Shrink,
+            FontSize = 18f,
+            HorizontalTextAlignment = TextAlignment.Left
+        };
+        HorizontalGridWidget gridWidget = new HorizontalGridWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget)image, (AWidget)_email),
+            Spacing = 8f
+        };
+        gridWidget.Constraints.Height = 38f;
+        CheckboxWidget checkboxWidget1 = new CheckboxWidget();
+        checkboxWidget1.Text = "Current College Student";
+        checkboxWidget1.TextColor = ImageRepository.ColorBlue2;
+        checkboxWidget1.Constraints.Left = 0f;
+        checkboxWidget1.Constraints.Height = 24f;
+        CheckboxWidget checkboxWidget2 = new CheckboxWidget();
+        checkboxWidget2.Text = "Receive Newsletter";
+        checkboxWidget2.TextColor = ImageRepository.ColorBlue2;
+        checkboxWidget2.Constraints.Left = 0f;
+        checkboxWidget2.Constraints.Height = 24f;
+        // Neither this row nor the Buyback Vendors row is placed in the layout below, and both
+        // have empty actions.
+        CreateButton("Change Password", (System.Action)(() => { }));
+        BorderWidget borderWidget = new BorderWidget()
+        {
+            FillColor = ImageRepository.ColorBlue2
+        };
+        borderWidget.Constraints.Height = 1f;
+        CreateButton("Buyback Vendors", (System.Action)(() => { }));
+        // The lambda reads the field when tapped, so a later ProAccount assignment takes effect
+        // without rebuilding the button.
+        _braleNiaPro = CreateButton("BraleNia Pro", (System.Action)(() => _proAccountAction?.Invoke()));
+        TextWidget textWidget = new TextWidget();
+        ButtonWidget buttonWidget1 = new ButtonWidget()
+        {
+            StyleId = "Secondary1",
+            Text = "Log Out"
+        };
+        buttonWidget1.Constraints.Height = 42f;
+        buttonWidget1.Command.Add((System.Action)Logout);
+        ButtonWidget component = buttonWidget1;
+        ButtonWidget buttonWidget2 = new ButtonWidget()
+        {
+            Text = "Delete account",
+            TextColor = ImageRepository.ColorRed1,
+            Font = fontRepository.Normal
+        };
+        buttonWidget2.Constraints.Height = 24f;
+        // Runs only after _popupClear is assigned below, because the lambda reads the field when
+        // the button is tapped.
+        buttonWidget2.Command.Add((System.Action)(() => _popupClear.ShowPopup()));
+        _popupClear = new DestructivePopupWidget(fontRepository)
+        {
+            Message = "Do you really want to delete account?",
+            DestructiveAction = (System.Action)(() => Interaction.Dispatch<IOnDeleteUserRequested>((System.Action<IOnDeleteUserRequested>)(h => h.DeleteUser())))
+        };
+        // "Save" copies the bookshelf to the device before logging out, "Clear" logs out without
+        // copying, and Cancel only closes the popup.
+        _logoutPopup = new UniversalPopupBuilder(fontRepository).WithTitle("Bookshelf").WithMessage("Do you want to save your Bookshelf locally for logged-out use?").WithButton("Save Bookshelf Locally", (System.Action)(() => Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.SaveBookshelfAndLogOut())))).WithButton("Clear Local Bookshelf", (System.Action)(() => Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.LogOut())))).WithSecondaryButton("Cancel Log Out").Build();
+
+        VerticalGridWidget verticalGridWidget = new VerticalGridWidget()
+        {
+            Padding = (Thickness)16f,
+            Spacing = 16f,
+            Widgets = (WidgetCollection)new AWidget[5]
+            {
+                (AWidget)gridWidget,
+                (AWidget)borderWidget,
+                _braleNiaPro,
+                (AWidget) textWidget,
+                (AWidget) component
+            }
+        };
+        BorderWidget borderWidget1 = new BorderWidget()
+        {
+            FillColor = ImageRepository.ColorBG
+        };
+        // Later children draw on top, so the popups come after the grid to cover it when visible.
+        Content = new OverflowWidget()
+        {
+            Widgets = (WidgetCollection)(
+                (AWidget) borderWidget1,
+                (AWidget) verticalGridWidget,
+                (AWidget) _popupClear,
+                (AWidget) _logoutPopup)
+        };
+        CompleteInitialization();
+    }
+    /// <summary>
+    /// Skips the popup when there is nothing to save.
+    /// </summary>
+    private void Logout()
+    {
+        if (BookshelfIsEmpty)
+        {
+            Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.LogOut()));
+        }
+        else
+        {
+            _logoutPopup.Visible = true;
+        }
+    }
+    /// <summary>
+    /// Builds a tappable row: the invisible button fills the overlay under the label and arrow, so
+    /// a tap anywhere on the row runs the action.
+    /// </summary>
+    private AWidget CreateButton(string text, System.Action action)
+    {
+        ButtonWidget component = new ButtonWidget();
+        component.Command.Add(action);
+        TextWidget textWidget = new TextWidget()
+        {
+            Text = text,
+            TextColor = ImageRepository.ColorBlue2,
+            Font = _fontRepository.Shrink,
+            FontSize = 18f,
+            HorizontalTextAlignment = TextAlignment.Left
+        };
+        ImageWidget imageWidget1 = new ImageWidget()
+        {
+            Image = _imageRepository.GetImage("MyAccountArrowRight.png")
+        };
+        imageWidget1.Constraints.Size = (24f, 24f);
+        imageWidget1.Constraints.Right = 0f;
+        ImageWidget imageWidget2 = imageWidget1;
+        OverflowWidget overflowWidget = new OverflowWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget) component, (AWidget) textWidget, (AWidget) imageWidget2)
+        };
+        overflowWidget.Constraints.Height = 32f;
+        return overflowWidget;
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Reactive.Disposables;
+using Widgets;
+using Services;
+using Services.Widgets;
+
+
+namespace BraleNia
+{
+	public static class PageExtensions
+	{
+		/// <summary>
+		/// Sets IsLoading now and clears it when the returned handle is disposed, so wrap work in a
+		/// using block to reset it even on exceptions.
+		/// </summary>
+		public static IDisposable LoadingUsing(this IHomePage a)
+		{
+			var p = a;
+					
+			p.IsLoading = true;
+
+			return Disposable.Create
+			(
+				() => p.IsLoading = false
+			);
+		}
+	}
+}

@@ -1,0 +1,150 @@
+using Widgets.Core;
+using Widgets.Ext;
+namespace BraleNia;
+/// <summary>
+/// Reset password page with two overlaid states: the form, and a confirmation that replaces it once
+/// the email is sent.
+/// </summary>
+public class ResetPasswordPage : DefaultPage
+{
+    private readonly VerticalStackWidget _content2;
+    private readonly ExtendedTextInputWidget _email;
+    private readonly VerticalStackWidget _content1;
+    public string Email
+    {
+        set => _email.Text = value;
+    }
+    public string EmailError
+    {
+        set => _email.Error = value;
+    }
+    /// <summary>
+    /// Exactly one of the two panels is visible: true shows the confirmation, false shows the form.
+    /// </summary>
+    public bool IsCompleted
+    {
+        set
+        {
+            _content2.Visible = value;
+            _content1.Visible = !value;
+        }
+    }
+
+    public ResetPasswordPage(ImageRepository imageRepository, FontRepository fontRepository) : base(fontRepository)
+    {
+        Header = new HeaderWidget(imageRepository);
+        Footer = new FooterWidget(imageRepository, FooterAction.Codes.None, null, Interaction);
+        BorderWidget borderWidget = new BorderWidget()
+        {
+            FillColor = ImageRepository.ColorBG
+        };
+        TextWidget textWidget1 = new TextWidget()
+        {
+            Text = "Reset Password",
+            StyleId = "BigMessage"
+        };
+        textWidget1.Constraints.Top = 16f;
+        textWidget1.Constraints.Height = 32f;
+        TextWidget content3 = textWidget1;
+        TextWidget textWidget2 = new TextWidget()
+        {
+            Text = "If you can't remember your password, enter the email address associated with your account and we'll send you a link to reset your password.",
+            TextColor = ImageRepository.ColorBlue2,
+            Multiline = true
+        };
+        textWidget2.Constraints.Top = 8f;
+        TextWidget textWidget = textWidget2;
+        // Wraps the long instruction text to the available width so it does not overflow the page.
+        textWidget.AutoWrap();
+        _email = new ExtendedTextInputWidget(imageRepository)
+        {
+            Label = "Email",
+            Hint = "Enter your email",
+            InputTypes = TextInputWidget.InputTypes.TypeEmail,
+            Constraints = {
+                Top = 32f
+            }
+        };
+        ButtonWidget buttonWidget = new ButtonWidget() {
+            StyleId = "Primary1",
+            Text="Reset"};
+        buttonWidget.Constraints.Height = 42f;
+        buttonWidget.Constraints.Top = 24f;
+        buttonWidget.Command.Add((System.Action) OnResetPressed);
+        ButtonWidget component = buttonWidget;
+        TextWithLinkWidget label = new TextWithLinkWidget(
+                "Already have an account?",
+                "Log In",
+                (System.Action) OnLogInPressed)
+        {
+            Constraints = {
+                Height = 24f,
+                Top = 24f
+            }
+        };
+        VerticalStackWidget verticalStackWidget1 = new VerticalStackWidget()
+        {
+            Padding = (Thickness)(16f, 0f)
+        };
+        verticalStackWidget1.Constraints.Top = 0.0f;
+        // The form stack holds the instructions, email field, Reset button and login link. The
+        // title stays outside it, so it remains visible in both states.
+        verticalStackWidget1.Widgets = (WidgetCollection)((AWidget) textWidget, (AWidget) _email, (AWidget) component, (AWidget) label);
+        _content1 = verticalStackWidget1;
+        ImageWidget imageWidget = new ImageWidget()
+        {
+            Image = imageRepository.GetImage("ResetPasswordEmailSent.png"),
+            ImageAlignment = ImageAlignment.Center
+        };
+        imageWidget.Constraints.Top = 120f;
+        imageWidget.Constraints.Height = 138f;
+        ImageWidget image = imageWidget;
+        TextWidget textWidget3 = new TextWidget()
+        {
+            Text = "We've sent you a password reset email.",
+            StyleId = "BigMessage",
+            FontSize = 20f
+        };
+        textWidget3.Constraints.Top = 4f;
+        textWidget3.Constraints.Height = 32f;
+        TextWidget child = textWidget3;
+        // Hidden at first, so the form shows until IsCompleted is set.
+        VerticalStackWidget verticalStackWidget2 = new VerticalStackWidget()
+        {
+            Visible = false
+        };
+        verticalStackWidget2.Constraints.Top = 0.0f;
+        verticalStackWidget2.Widgets = (WidgetCollection)((AWidget) image, (AWidget) child);
+        _content2 = verticalStackWidget2;
+        // Both panels share one overflow area, so showing one and hiding the other swaps them in
+        // place.
+        OverflowWidget overflowWidget = new OverflowWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget) _content2, (AWidget) _content1)
+        };
+        VerticalGridWidget verticalGridWidget = new VerticalGridWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget) content3, (AWidget) overflowWidget)
+        };
+        Content = new OverflowWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget) borderWidget, (AWidget) verticalGridWidget)
+        };
+        CompleteInitialization();
+    }
+
+    private void OnLogInPressed()
+    {
+        // Unfocusing first commits the edit and closes the keyboard before the request uses the
+        // text.
+        _email.Focused = false;
+        Interaction.Dispatch(((System.Action<IOnShowLogInPagePressedHandler>) (h => h.ShowLogIn())));
+    }
+
+    private void OnResetPressed()
+    {
+        _email.Focused = false;
+        // The text is read at tap time. Validation is left to the handler.
+        Interaction.Dispatch((System.Action<IOnResetPasswordRequested>) (h => h.ResetPassword(_email.Text)));
+    }
+}

@@ -1,0 +1,40 @@
+using System.Reactive.Linq;
+
+namespace Services
+{
+	/// <summary>
+	/// Fixed values with zero insets; Changed emits itself once.
+	/// </summary>
+	public class PlatformInfoStub : IPlatformInfo
+	{
+		public double SafeAreaInsetsLeft => 0;
+		public double SafeAreaInsetsRight => 0;
+		public double SafeAreaInsetsTop => 0;
+		public double SafeAreaInsetsBottom => 0;
+		public IObservable<IPlatformInfo> Changed => Observable.Return(this);
+
+		public bool CanOpenSystemSettingsApp()
+		{
+			return false;
+		}
+
+		public void OpenSystemSettingsApp()
+		{
+		}
+
+		public string GetAppVersion()
+		{
+			return "";
+		}
+
+		public string GetSystemName()
+		{
+			return "";
+		}
+
+		public string GetAppInfo()
+		{
+			return "";
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using Widgets.Core;
+using Widgets.Ext;
+namespace BraleNia;
+/// <summary>
+/// Sign-up form. The merge-bookshelf popup is shown by the controller through ShowMergePopup.
+/// </summary>
+public class SignUpPage : DefaultPage
+{
+    private readonly ExtendedTextInputWidget _email;
+    private readonly ExtendedTextInputWidget _password;
+    private readonly UniversalPopupWidget _mergeBookshelfPopup;
+    public string EmailError
+    {
+        set => _email.Error = value;
+    }
+    public string PasswordError
+    {
+        set => _password.Error = value;
+    }
+    public SignUpPage(ImageRepository imageRepository, FontRepository fontRepository) : base(null)
+    {
+        Header = new HeaderWidget(imageRepository);
+        Footer = new FooterWidget(imageRepository, FooterAction.Codes.OpenLogin, null, Interaction);
+        TextWidget textWidget1 = new TextWidget()
+        {
+            Text = "Sign Up",
+            StyleId = "BigMessage"
+        };
+        textWidget1.Constraints.Height = 32f;
+        TextWidget content1 = textWidget1;
+        _email = new ExtendedTextInputWidget(imageRepository)
+        {
+            Label = "Email",
+            Hint = "Enter your email",
+            InputTypes = TextInputWidget.InputTypes.TypeEmail,
+            Constraints = { Top = 32f }
+        };
+        _password = new ExtendedTextInputWidget(imageRepository)
+        {
+            Label = "Password",
+            Hint = "Enter your password",
+            InputTypes = TextInputWidget.InputTypes.TypePassword,
+            Constraints = { Top = 8f }
+        };
+        // This checkbox is not added to the stack below, so it never appears and its state is not
+        // sent with sign-up.
+        CheckboxWidget checkboxWidget1 = new CheckboxWidget();
+        checkboxWidget1.Text = "Become a Pro! Maximize your profit ...";
+        checkboxWidget1.TextColor = ImageRepository.ColorBlue2;
+        checkboxWidget1.Constraints.Left = 0f;
+        checkboxWidget1.Constraints.Top = 8f;
+        checkboxWidget1.Constraints.Height = 96f;
+        ButtonWidget buttonWidget1 = new ButtonWidget()
+        {
+            StyleId = "Primary1",
+            Text = "Sign Up"
+        };
+        buttonWidget1.Constraints.Height = 42f;
+        buttonWidget1.Constraints.Top = 24f;
+        buttonWidget1.Command.Add((System.Action)OnSignUpPressed);
+        ButtonWidget component = buttonWidget1;
+        TextWithLinkWidget child1 = new TextWithLinkWidget("Already have an account?", "Log In", (System.Action)(() => Interaction.Dispatch((System.Action<IOnShowLogInPagePressedHandler>)(h => h.ShowLogIn()))))
+        {
+            Constraints = {
+                Height = 32f,
+                Top = 24f
+            }
+        };
+        VerticalStackWidget verticalStackWidget = new VerticalStackWidget();
+        verticalStackWidget.Padding = (Thickness)(16f, 16f, 16f, 16f);
+        verticalStackWidget.Widgets = (WidgetCollection)new AWidget[5]
+        {
+            (AWidget) content1,
+            (AWidget) _email,
+            _password,
+            (AWidget) component,
+            (AWidget) child1
+        };
+        VerticalStackWidget child2 = verticalStackWidget;
+        BorderWidget borderWidget = new BorderWidget()
+        {
+            FillColor = ImageRepository.ColorBG
+        };
+        // Reuses the login page's merge popup, wired to this page's Interaction so its choices
+        // reach the sign-up controller.
+        _mergeBookshelfPopup = LogInPage.BuildMergeBookshelfPopup(fontRepository, this.Interaction);
+        // Scrollable so the form stays reachable when the keyboard or a small screen cuts off
+        // space.
+        ScrollWidget scrollWidget = new ScrollWidget()
+        {
+            Content = (AWidget)child2
+        };
+        // The popup is added last so it draws over the form.
+        Content = new OverflowWidget()
+        {
+            Widgets = (WidgetCollection)((AWidget) borderWidget, (AWidget) scrollWidget, (AWidget) _mergeBookshelfPopup)
+        };
+        CompleteInitialization();
+    }
+
+    private void OnSignUpPressed()
+    {
+        _email.Focused = false;
+        _password.Focused = false;
+        // Both fields are unfocused first so their text is committed. Validation is left to the
+        // handler.
+        Interaction.Dispatch((System.Action<IOnSignUpRequested>)(h => h.SignUp(_email.Text, _password.Text)));
+    }
+
+    internal void ShowMergePopup() => _mergeBookshelfPopup.Visible = true;
+}

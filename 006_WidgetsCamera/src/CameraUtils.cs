@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Widgets.Camera;
+
+/// <summary>
+/// Finds book numbers in scanner output, checking the 10-digit and 13-digit check-digit rules.
+/// </summary>
+public static class CameraUtils
+{
+    /// <summary>
+    /// A 13-digit candidate not starting with one of these is rejected before its checksum is
+    /// computed.
+    /// </summary>
+    private static readonly string[] IsIsbnPrefix13 = { "978", "979", "290" };
+
+    /// <summary>
+    /// Only exact lengths 10 and 13 are considered; anything else, including null, returns false.
+    /// </summary>
+    private static bool IsISBN(this string? ar)
+    {
+        if (ar == null)
+            return false;
+        if (ar.Length == 10) //ISBN 10
+            if (ar.ToCharArray()[..9].All(it => char.IsDigit(it)) == false)
+                return false;
+            else {
+                var q10 = 0;
+                var f10 = ar.ToUpper(); 
+                // Weights run 10 down to 1, and X counts as 10 in any position checked here.
+                // Example: 0306406152 sums to 132, and 132 % 11 == 0.
+                for (var g10 = 0; g10 < 10; g10++)
+                    if (f10[g10] == 'X')
+                        q10 += 10 * (10 - g10);
+                    else if (char.IsDigit(f10[g10]))
+                        q10 += (f10[g10] - '0') * (10 - g10);
+                    else
+                        return false;
+                return q10 % 11 == 0; //must be % 11
+            }
+        else if (ar.Length == 13 && IsIsbnPrefix13.Any(it => ar.StartsWith(it))) //ISBN 13
+            if (ar.ToCharArray().All(it => char.IsDigit(it)) == false)
+                return false;
+            else {
+                int[] s13 = ar.ToCharArray().Select(it => it - '0').ToArray();
+                // Odd positions are weighted 3 and even positions 1. Example: 9780306406157 sums
+                // to 93, and (10 - 3) % 10 == 7 matches the last digit.
+                var t13 = 3 * (s13[1] + s13[3] + s13[5] + s13[7] + s13[9] + s13[11]) + s13[0] + s13[2] + s13[4] + s13[6] + s13[8] + s13[10];
+                return s13[12] == (10 - t13 % 10) % 10; //must be % 10
+            }
+        return false;
+    }
+
+    public static string JoinStrings<T>(this IEnumerable<T> ar) => string.Join(string.Empty, ar.Select(it => it + string.Empty).ToArray());
+
+    private static bool TryExtractIsbn13(this string? ar, out string? @as)
+    {
+        // Null is treated as empty, so the loop does not run and the method returns false.
+        ar ??= "";
+        var at = string.Join("", ar.ToCharArray().Where(it => char.IsDigit(it)));
+        // Slides a 13-wide window over the digits only, so separators such as hyphens or spaces
+        // never split a number. The first valid window wins.
+        for (var i = 0; i <= at.Length - 13; i++)
+        {
+            var s13 = string.Join("", at.ToCharArray().Skip(i).Take(13));
+            if (IsISBN(s13))
+            {
+                @as = s13;
+                return true;
+            }
+        }
+        @as = null;
+        return false;
+    }
+
+    private static bool TryExtractIsbn10(this string? ar, out string? @as)
+    {
+        ar ??= "";
+        // X is kept here because it can be the check character of a 10-digit number.
+        var at = string.Join("", ar.ToCharArray().Where(it => char.IsDigit(it) || it == 'x' || it == 'X'));
+        for (var i = 0; i <= at.Length - 10; i++)
+        {
+            var s10 = string.Join("", at.ToCharArray().Skip(i).Take(10));
+            if (IsISBN(s10))
+            {
+                @as = s10;
+                return true;
+            }
+        }
+        @as = null;
+        return false;
+    }
+
+    /* Split by \n .. and each char by digit or X  */
+    public static IEnumerable<string> EnumerateChunks(IEnumerable<string> ar)
+    {
+        // One buffer is reused; it is cleared per line, so a chunk never spans two lines.
+        var chars = new List<char>();
+        foreach (var text in ar)
+        {
+            var lines = text.Split('\n');
+            foreach (var line in lines)
+            {
+                chars.Clear();
+                int breakCount = 0;
+                foreach (var ch in line)
+                {
+                    char ch2;
+                    switch (ch)
+                    {
+                        case 'O':
+                            ch2 = '0';
+                            break;
+                        case 'I':
+                        case 'l':
+                            ch2 = '1';
+                            break;
+                        case 'b':
+                            ch2 = '6';
+                            break;
+                        default:
+                            ch2 = ch;
+                            break;
+                    }
+                    if (char.IsDigit(ch2) || ch2 == 'x' || ch2 == 'X')
+                    {
+                        // Four or more non-digit characters in a row end the current chunk;
+                        // shorter gaps are dropped, so "978-0-306" stays one chunk.
+                        if (breakCount > 3 && chars.Count > 0)
+                        {
+                            yield return string.Join("", chars);
+                            chars.Clear();
+                        }
+                        chars.Add(ch2);
+                        breakCount = 0;
+                    }
+                    else
+                        breakCount++; //counting consecutive invalid characters    
+                }
+                if (chars.Count > 0)
+                    yield return string.Join("", chars);
+            }
+        }
+    }
+
+    public static IEnumerable<string> GetIsbnList(this FrameResult? ar)
+    {
+        var r = ar?.DetectorResult;
+        return r == null ? Enumerable.Empty<string>() : GetIsbnList(r.Barcodes.Select(it => it.Value), r.TextBlocks.Select(it => it.Text));
+    }
+
+    /// <summary>
+    /// Barcodes first, then 13-digit text matches, then 10-digit ones. Duplicates are not removed,
+    /// and texts is enumerated twice.
+    /// </summary>
+    public static IEnumerable<string> GetIsbnList(IEnumerable<string> barcodes, IEnumerable<string> texts)
+    {
+        foreach (var barcode in barcodes)
+            if (IsISBN(barcode))
+                yield return barcode;
+
+        foreach (var text in EnumerateChunks(texts))
+            if (TryExtractIsbn13(text, out var isbn13))
+                yield return isbn13!;
+
+        foreach (var text in EnumerateChunks(texts))
+            if (TryExtractIsbn10(text, out var isbn10))
+                if (isbn10 != "1111111111") /* false positive */
+                    yield return isbn10!;
+    }
+}

@@ -1,0 +1,65 @@
+using Widgets.Core;
+
+namespace Widgets.Ext;
+
+/// <summary>
+/// Re-runs a container's layout whenever the container is resized or the children change
+/// visibility, size or constraints. It coalesces requests that arrive while a layout is already
+/// running.
+/// </summary>
+class LayouterByChildren
+{
+    private readonly ContainerWidget _container;
+    private readonly Action _layoutFunc;
+    private bool _simultaneousLayoutRequested;
+    private bool _layoutInProgress;
+    private readonly Utils.CompositeDisposable _disposables = new();
+
+    public LayouterByChildren(ContainerWidget container, Action layoutFunc)
+    {
+        _container = container;
+        _layoutFunc = layoutFunc;
+        container.WidgetsValue.Changed += WidgetsChanged;
+        container.SizeValue.Changed += Layout;
+    }
+
+    private void WidgetsChanged()
+    {
+        // Drops the subscriptions to the previous children before subscribing to the current ones,
+        // so that removed widgets no longer trigger layout.
+        _disposables.Clear();
+        foreach (var widget in _container.Widgets)
+        {
+            widget.VisibleValue.Subscribe(Layout, _disposables);
+            widget.SizeValue.Subscribe(Layout, _disposables);
+            widget.Constraints.Subscribe(Layout, _disposables);
+        }
+        Layout();
+    }
+
+    public void Layout()
+    {
+        // Setting child sizes inside the layout raises size events that call back into this
+        // method. Those calls are recorded here instead of recursing.
+        if (_layoutInProgress)
+        {
+            _simultaneousLayoutRequested = true;
+            return;
+        }
+        _simultaneousLayoutRequested = false;
+        _layoutInProgress = true;
+        try
+        {
+            _layoutFunc();
+            // At most one extra pass runs. A request made during that second pass is lost.
+            if (_simultaneousLayoutRequested)
+            {
+                _layoutFunc();
+            }
+        }
+        finally
+        {
+            _layoutInProgress = false;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Widgets.Core;
+
+namespace Widgets.Ext;
+
+public class Theme : ITheme
+{
+    readonly Dictionary<(Type WidgetType, string? StyleId), AStyle> _styles = [];
+
+    public T Add<T>(T v) where T : AStyle
+    {
+        var key = (v.WidgetType, v.StyleId);
+        // Adding a style with the same type and id replaces the earlier one.
+        _styles[key] = v;
+        return v;
+    }
+
+    public void Apply(AWidget v, string? styleId)
+    {
+        // The lookup uses the exact runtime type, so a style registered for a base type does not
+        // apply to subclasses.
+        var key = (v.GetType(), styleId);
+        // Styles presence is up to the package user
+        if (_styles.TryGetValue(key, out var style)) style.Apply(v);
+    }
+}
