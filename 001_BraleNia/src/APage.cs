@@ -11,7 +11,6 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using BraleNia;
 using Services;
-using Services.Core;
 using Utils;
 using Widgets.Core;
 using Widgets.Ext;

@@ -28,7 +28,7 @@ class AlertNoLoginWidget : OverflowWidget
         {
             Text = "Log in ",
             TextColor = ImageRepository.ColorBlack_5D5C5C,
-            HorizontalTextAlignment = Widgets.Core.TextAlignment.Left,
+            HorizontalTextAlignment = global::Widgets.Core.TextAlignment.Left,
             Font = fonts.Roboto700,
             FontSize = 14,
         };
@@ -40,7 +40,7 @@ class AlertNoLoginWidget : OverflowWidget
         {
             Text = "to keep your booklist synced across ",
             TextColor = ImageRepository.ColorBlack_5D5C5C,
-            HorizontalTextAlignment = Widgets.Core.TextAlignment.Left,
+            HorizontalTextAlignment = global::Widgets.Core.TextAlignment.Left,
             Font = fonts.Roboto400,
             FontSize = 14,
         };
@@ -49,7 +49,7 @@ class AlertNoLoginWidget : OverflowWidget
         {
             Text = "devices. Watch this ",
             TextColor = ImageRepository.ColorBlack_5D5C5C,
-            HorizontalTextAlignment = Widgets.Core.TextAlignment.Left,
+            HorizontalTextAlignment = global::Widgets.Core.TextAlignment.Left,
             Font = fonts.Roboto400,
             FontSize = 14,
         };
@@ -58,7 +58,7 @@ class AlertNoLoginWidget : OverflowWidget
         {
             Text = "YouTube video ",
             TextColor = ImageRepository.ColorRed_ED5121,
-            HorizontalTextAlignment = Widgets.Core.TextAlignment.Left,
+            HorizontalTextAlignment = global::Widgets.Core.TextAlignment.Left,
             Font = fonts.Roboto700,
             FontSize = 14,
         };
@@ -68,7 +68,7 @@ class AlertNoLoginWidget : OverflowWidget
         {
             Text = "to learn more.",
             TextColor = ImageRepository.ColorBlack_5D5C5C,
-            HorizontalTextAlignment = Widgets.Core.TextAlignment.Left,
+            HorizontalTextAlignment = global::Widgets.Core.TextAlignment.Left,
             Font = fonts.Roboto400,
             FontSize = 14,
         };

@@ -1,5 +1,4 @@
 using System;
-using Icon;
 using Widgets.Camera;
 using Widgets.Core;
 using Widgets.Ext;

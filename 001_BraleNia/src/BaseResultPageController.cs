@@ -1,4 +1,4 @@
-using BraleNia.Utils;
+using Utils;
 using Services;
 
 namespace BraleNia;

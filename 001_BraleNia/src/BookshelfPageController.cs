@@ -48,9 +48,10 @@ class BookshelfPageController(
 		page.ShowNoLoginAlert = !_activeUserController.HasToken;
 		page.SortOrder = _settingsController.SortOrder;
 		page.Interaction.Reset(this, new OnFooterHandler(
-			onBraleniaClick: _state.CompleteWithOpenContact,
-			onFaqClick: _state.CompleteWithOpenFaq,
-			onUserClick: _state.CompleteWithOpenUser
+			bookshelf: null,
+			contact: _state.CompleteWithOpenContact,
+			faq: _state.CompleteWithOpenFaq,
+			user: _state.CompleteWithOpenUser
 		));
 
 		using (page.LoadingUsing("Updating your Bookshelf…"))

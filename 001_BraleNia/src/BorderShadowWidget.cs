@@ -101,10 +101,10 @@ namespace BraleNia
 					radius = maxHeight / 2;
 				}
 				return new ShapeUnit(
-					origin: (width - radius, y),
+					startPoint: (width - radius, y),
 					fillColor: color,
-					stroke: true,
-					strokeWidth: thickness,
+					isClosed: true,
+					strokeThickness: thickness,
 					strokeColor: extraParams,
 					segments: new AShapeSegment[]
 					{
@@ -118,10 +118,10 @@ namespace BraleNia
 					});
 			}
 			return new ShapeUnit(
-				origin: (x, y),
+				startPoint: (x, y),
 				fillColor: color,
-				stroke: true,
-				strokeWidth: thickness,
+				isClosed: true,
+				strokeThickness: thickness,
 				strokeColor: extraParams,
 				segments: new AShapeSegment[]
 				{

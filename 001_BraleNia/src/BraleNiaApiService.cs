@@ -1,4 +1,4 @@
-using BraleNia.Utils;
+using Utils;
 using Services;
 using System;
 using System.Collections.Generic;
@@ -14,8 +14,10 @@ namespace BraleNia;
 
 public class BraleNiaApiService
 {
-    public readonly string ApiHost = "api.bralenia.example";
-    public readonly string BaseApiLink = "https://api.bralenia.example/v4";
+    // BRALENIA_API_ORIGIN (e.g. http://127.0.0.1:5080) points the app at another server.
+    private static string ApiOrigin() => Environment.GetEnvironmentVariable("BRALENIA_API_ORIGIN") is { Length: > 0 } origin ? origin.TrimEnd('/') : "https://api.bralenia.example";
+    public readonly string ApiHost = new Uri(ApiOrigin()).Authority;
+    public readonly string BaseApiLink = ApiOrigin() + "/v4";
 
     private readonly ApiDataMapperProvider _dataMapperProvider;
     private readonly JsonParser _encoder = new();
@@ -35,7 +37,7 @@ public class BraleNiaApiService
     public BraleNiaApiService()
     {
         _dataMapperProvider = new();
-        _serverTimeProvider = new($"https://{ApiHost}", _httpClient);
+        _serverTimeProvider = new(ApiOrigin(), _httpClient);
         _mobileAuthProvider = new(_serverTimeProvider, "YOUR_MOBILE_AUTH_SECRET");
     }
 

@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BraleNia.Services;
-using BraleNia.Utils;
-using Logger = BraleNia.Services.Logger;
+using Services;
+using Utils;
+using Logger = Services.Logger;
 
 namespace BraleNia
 {

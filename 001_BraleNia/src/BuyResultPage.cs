@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using BraleNia.Tools;
 using Widgets.Core;
 using Widgets.Ext;
 

@@ -1,4 +1,3 @@
-using Icon;
 using Widgets.Browser;
 using Widgets.Camera;
 using Widgets.Core;

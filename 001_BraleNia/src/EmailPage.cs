@@ -1,4 +1,5 @@
 using Widgets.Core;
+using Widgets.Ext;
 using Services;
 
 namespace BraleNia;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Utils;
-using Utils.Data;
 
 namespace BraleNia;
 
@@ -21,7 +20,7 @@ static class ErrorUtils
 	/// </summary>
 	static (string Title, string Description) ExtractDefaultMessage(Exception c) => (c.GetType().Name, c.Message);
 
-	public static (string Title, string Description) ExtractMessage(Exception exception)
+	public static (string Title, string Description) ExtractMessage(this Exception exception)
 	{
 		// Cases match on runtime type; anything not listed falls to the default message.
 		return exception switch

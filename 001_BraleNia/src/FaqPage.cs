@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Widgets.Core;
+using Widgets.Ext;
 using Services;
 
 namespace BraleNia;

@@ -3,8 +3,6 @@ using System.Linq;
 using Widgets.Core;
 using Widgets.Ext;
 using Widgets.Camera;
-using BraleNia.Widgets;
-using Widgets.Browser;
 using Services;
 using Utils;
 

@@ -105,7 +105,7 @@ class HomePageController
                         _braleniaAnalytics.HomeToggleSell();
                         break;
                     case HomePageAction.Codes.RequestCamera:
-                        _cameraPermissionController.CheckCameraPermission();
+                        _cameraPermissionController.CheckCameraPermission(true);
                         break;
                 }
             }

@@ -1,10 +1,8 @@
 using System.Reactive;
 using System.Reactive.Subjects;
 using Utils;
-using Server.App;
 using Widgets.Core;
 using Widgets.Ext;
-using Page = Widgets.Core.Page;
 
 namespace BraleNia;
 

@@ -1,6 +1,5 @@
 using System.Reactive;
 using Widgets;
-using LorneTecLib;
 
 
 namespace BraleNia

@@ -5,9 +5,7 @@ using System.Reactive;
 using Utils;
 using Widgets.Core;
 using Widgets.Ext;
-using Server.DtoExternals.BscApi;
 using static BraleNia.WidgetUtils;
-using Server.FailedScanService;
 
 namespace BraleNia;
 

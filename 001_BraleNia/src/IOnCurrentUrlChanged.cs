@@ -2,10 +2,7 @@ using System.Reactive.Disposables;
 using Utils;
 using Widgets.Core;
 using Widgets.Ext;
-using Server.LookupBook;
 using static BraleNia.WidgetUtils;
-using Page = Widgets.Core.Page;
-using Server.DtoExternals.BscApi;
 
 namespace BraleNia;
 

@@ -1,9 +1,7 @@
 using System.Numerics;
 using Utils;
-using Utils.Wrappers;
 using Widgets.Core;
 using Widgets.Ext;
-using Server;
 namespace BraleNia;
 
 /// <summary>

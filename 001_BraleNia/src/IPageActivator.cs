@@ -1,8 +1,6 @@
 using Utils;
-using Server;
 using Widgets.Core;
 using Widgets.Ext;
-using Page = Widgets.Core.Page;
 using BraleNia;
 
 namespace BraleNia;

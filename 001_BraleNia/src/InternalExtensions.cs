@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
 using Utils;
-using Server.DTO;
-using Server;
-using Server.BarcodeWrapper;
 using Widgets.Core;
 using Widgets.Ext;
 using System.Net.Http;
-using Disposable = Widgets.Core.Disposable;
 
 namespace BraleNia
 {

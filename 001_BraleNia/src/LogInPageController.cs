@@ -1,4 +1,3 @@
-using BraleNia.Widgets.Ext;
 using Services;
 using System;
 using System.Threading.Tasks;

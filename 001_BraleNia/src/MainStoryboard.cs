@@ -1,5 +1,5 @@
-using BraleNia.Services;
-using BraleNia.Utils;
+using Services;
+using Utils;
 using Widgets.Core;
 
 namespace BraleNia;
@@ -84,7 +84,7 @@ public class MainStoryboard : MainStoryboardTemplate
         _braleniaAnalytics.AppOpen();
         // Each new value of the bookshelf count is reported, so the count is tracked again each
         // time it changes.
-        WidgetUtils.Subscribe<int>(_bookshelfModelController.BookCountValue, (count) => _braleniaAnalytics.TrackBooksCount(count));
+        global::Widgets.Core.WidgetUtils.Subscribe<int>(_bookshelfModelController.BookCountValue, (count) => _braleniaAnalytics.TrackBooksCount(count));
     }
 
     protected override void STOP(STOPState state) => Stop();

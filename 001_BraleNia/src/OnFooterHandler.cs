@@ -23,21 +23,21 @@ public class OnFooterHandler : IOnFooterHandler
 
 	public void Bookshelf()
 	{
-		_bookshelf();
+		_bookshelf?.Invoke();
 	}
 
 	public void Faq()
 	{
-		_faq();
+		_faq?.Invoke();
 	}
 
 	public void Contact()
 	{
-		_contact();
+		_contact?.Invoke();
 	}
 
 	public void User()
 	{
-		_user();
+		_user?.Invoke();
 	}
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reactive.Disposables;
 using Widgets;
 using Services;
-using Services.Widgets;
 
 
 namespace BraleNia

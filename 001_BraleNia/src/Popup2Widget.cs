@@ -15,17 +15,17 @@ namespace BraleNia
 			Visible = false;
 			var background1 = new Widgets.Ext.BorderWidget {
 				FillColor = ImageRepository.ColorBlue2.WithAlpha (0x99),
-				HorizontalAlignment = Widgets.Core.Alignment.Stretch,
-				VerticalAlignment = Widgets.Core.Alignment.Stretch,
+				HorizontalAlignment = global::Widgets.Core.Alignment.Stretch,
+				VerticalAlignment = global::Widgets.Core.Alignment.Stretch,
 			};
 
 		// Full-screen container whose empty left-click gesture takes clicks meant for the page
 		// behind the popup.
 		var r = new Widgets.Core.ContainerWidget {
-			HorizontalAlignment = Widgets.Core.Alignment.Stretch,
-			VerticalAlignment = Widgets.Core.Alignment.Stretch,
+			HorizontalAlignment = global::Widgets.Core.Alignment.Stretch,
+			VerticalAlignment = global::Widgets.Core.Alignment.Stretch,
 		};
-		r.Gestures.Add (Widgets.Core.LeftClickGesture.Empty);
+		r.Gestures.Add (global::Widgets.Core.LeftClickGesture.Empty);
 		var background = r;
 
 			_title = new Widgets.Core.TextWidget {
@@ -47,12 +47,12 @@ namespace BraleNia
 			// always match.
 			var line1 = new Widgets.Ext.BorderWidget {
 				Height = 1,
-				FillColor = Widgets.Core.RgbaColor.FromRgb (0x3C3C43).WithAlpha (0x5B),
+				FillColor = global::Widgets.Core.RgbaColor.FromRgb (0x3C3C43).WithAlpha (0x5B),
 			};
 
 			var line2 = new Widgets.Ext.BorderWidget {
 				Width = 1,
-				HorizontalAlignment = Widgets.Core.Alignment.Fixed,
+				HorizontalAlignment = global::Widgets.Core.Alignment.Fixed,
 				FillColor = line1.FillColor,
 			};
 
@@ -78,8 +78,8 @@ namespace BraleNia
 			// Fixed 273x142 panel: 16+24 title, 8+32+16 message, 1 line and 46 row add up to 143.
 			var stack = new Widgets.Ext.VerticalStackWidget {
 				Size = (273, 142),
-				HorizontalAlignment = Widgets.Core.Alignment.Center,
-				VerticalAlignment = Widgets.Core.Alignment.Center,
+				HorizontalAlignment = global::Widgets.Core.Alignment.Center,
+				VerticalAlignment = global::Widgets.Core.Alignment.Center,
 				Widgets = ((Widgets.Core.AWidget) _title, (Widgets.Core.AWidget) _message, (Widgets.Core.AWidget) line1, (Widgets.Core.AWidget) row),
 			};
 
@@ -89,8 +89,8 @@ namespace BraleNia
 				FillColor = (0xCC, 0xCC, 0xCC),
 				Radius = 14,
 				Size = stack.Size,
-				HorizontalAlignment = Widgets.Core.Alignment.Center,
-				VerticalAlignment = Widgets.Core.Alignment.Center,
+				HorizontalAlignment = global::Widgets.Core.Alignment.Center,
+				VerticalAlignment = global::Widgets.Core.Alignment.Center,
 			};
 
 			Widgets = ((Widgets.Core.AWidget) background1, (Widgets.Core.AWidget) background, (Widgets.Core.AWidget) background2, (Widgets.Core.AWidget) stack);

@@ -1,6 +1,5 @@
 using System;
 using Widgets.Core;
-using Widgets.Core.Extensions;
 using Widgets.Ext;
 
 namespace BraleNia

@@ -1,5 +1,4 @@
-using BraleNia.Pages;
-using BraleNia.Services;
+using Services;
 using System;
 
 namespace BraleNia;
@@ -53,14 +52,14 @@ class SignUpPageController :
         // The fourth footer slot is left unset, so that footer action completes nothing on this
         // page.
         var footerHandler = new OnFooterHandler(
-            complete1: state.CompleteWithOpenBookshelf,
-            complete2: state.CompleteWithOpenContact,
-            complete3: state.CompleteWithOpenFaq,
-            complete4: default);
+            bookshelf: state.CompleteWithOpenBookshelf,
+            contact: state.CompleteWithOpenContact,
+            faq: state.CompleteWithOpenFaq,
+            user: default);
         var mergeBookshelfAnswerHandler = new DefaultMergeBookshelfAnswerHandler(
             page: _page,
             bookshelfMergeController: _bookshelfMergeController,
-            complete: _state.CompleteWithOpenUser);
+            completeWithClose: _state.CompleteWithOpenUser);
         page.Interaction.Reset(this, footerHandler, mergeBookshelfAnswerHandler);
     }
 

@@ -61,7 +61,7 @@ public class TutorialPage : APage<TutorialPageAction>,
   public TutorialPage(
     ImageRepository imageRepository,
     FontRepository fontRepository)
-    : base((ATheme) null)
+    : base(fontRepository)
   {
     // Must be set before the BuildPage calls below, which read the font from it.
     _fontRepository = fontRepository;

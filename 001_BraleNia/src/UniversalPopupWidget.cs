@@ -220,7 +220,7 @@ namespace BraleNia
 
             // The stack's height comes from its content, so the background panel follows every
             // size change; without this it would keep its first size.
-            WidgetUtils.Subscribe(_alert.SizeValue, () =>
+            global::Widgets.Core.WidgetUtils.Subscribe(_alert.SizeValue, () =>
             {
                 _alertBg.Size = _alert.Size;
             });

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Services;
-using Widgets.Browser;
 
 namespace BraleNia
 {

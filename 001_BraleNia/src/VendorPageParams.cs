@@ -1,9 +1,4 @@
 using Utils;
-using Server.DTO;
-using Server;
-using Server.BarcodeWrapper;
-using Server.FailedScanService;
-using Server.LookupBook;
 
 namespace BraleNia
 {

@@ -3,16 +3,8 @@ using Widgets.Ext;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
-using Page = Widgets.Core.Page;
-using PointerMoveEventArgs = Widgets.Core.PointerMoveEventArgs;
-using PointerUpEventArgs = Widgets.Core.PointerUpEventArgs;
 using System.Linq;
-using Utils.Data;
-using Server.DTO;
-using Server.LookupBook;
 using Utils;
-using Utils.Wrappers;
-using Utils.Cache;
 
 namespace BraleNia;
 

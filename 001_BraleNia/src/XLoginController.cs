@@ -1,5 +1,4 @@
-using BraleNia.Pages;
-using BraleNia.Services;
+using Services;
 using System;
 
 namespace BraleNia;
@@ -49,7 +48,7 @@ public class XLoginController :
         var mergeBookshelfAnswerHandler = new DefaultMergeBookshelfAnswerHandler(
             page: _page,
             bookshelfMergeController: _bookshelfMergeController,
-            complete: state.CompleteWithClose);
+            completeWithClose: state.CompleteWithClose);
         page.Interaction.Reset(this, mergeBookshelfAnswerHandler);
 
         // The callback host drops "api." from the API host, e.g. "api.example.com" becomes

@@ -1,5 +1,4 @@
 using Utils;
-using Utils.Cache;
 using Widgets.Core;
 
 namespace BraleNia;
@@ -27,6 +26,13 @@ public interface IBookshelfBackend
 	Task<IReadOnlyList<ISBN13>> GetAllAsync();
 	Task AddAsync(ISBN13 isbn);
 	Task RemoveAsync(ISBN13 isbn);
+}
+
+/// <summary>
+/// The bookshelf kept on the device while no user is logged in.
+/// </summary>
+public interface ILocalBookshelfBackend : IBookshelfBackend
+{
 }
 
 /// <summary>

@@ -1,12 +1,8 @@
 using System.Reactive.Disposables;
 using System.Threading.Tasks;
 using Utils;
-using Server;
 using Widgets.Core;
 using Widgets.Ext;
-using Disposable = Widgets.Core.Disposable;
-using PointerUpEventArgs = Widgets.Core.PointerUpEventArgs;
-using PointerMoveEventArgs = Widgets.Core.PointerMoveEventArgs;
 
 namespace BraleNia;
 

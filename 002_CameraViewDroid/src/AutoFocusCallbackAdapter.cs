@@ -7,7 +7,7 @@ namespace CameraView.Droid
     /// <summary>
     /// Completes once with the lens's focus result, so a single autofocus request can be awaited.
     /// </summary>
-    internal class AutoFocusCallbackAdapter : Object, Camera.IAutoFocusCallback
+    internal class AutoFocusCallbackAdapter : Java.Lang.Object, Camera.IAutoFocusCallback
     {
         public Task<bool> Completed => this._tcs.Task;
 

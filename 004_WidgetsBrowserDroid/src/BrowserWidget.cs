@@ -22,7 +22,7 @@ namespace Widgets.Browser.Droid
    public class BrowserWidgetView : BrowserView.Droid.BrowserView, IWidgetView, IJavascriptController
    {
       private readonly ViewFactory _factory;
-      public View AndroidView => this;
+      public View NativeView => this;
       private readonly CompositeDisposable _disposables = new ();
 
       public AWidget? Widget { get => WidgetValue.Value; set => WidgetValue.Value = (BrowserWidget?)value; }

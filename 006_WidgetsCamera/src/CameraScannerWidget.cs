@@ -10,7 +10,8 @@ public enum CameraScannerWidgetMode
     None,
     BarcodeOnly,
     TextOnly,
-    BarcodeAndText
+    BarcodeAndText,
+    COMBO = BarcodeAndText
 }
 
 public class CameraScannerWidget: AWidget

@@ -106,6 +106,29 @@ public class AndroidAppLifecycleService : IAppLifecycleService
     private readonly Dictionary<int, Action<Android.App.Result, Android.Content.Intent>> _onActivityResultActions = new();
 
     /// <summary>
+    /// Keeps the action and returns the request code to start the activity with; OnActivityResult
+    /// calls the action when a result comes back with that code.
+    /// </summary>
+    public int RegisterActionForResult(Action<Android.App.Result, Android.Content.Intent> action)
+    {
+        var requestCode = _index++;
+        _onActivityResultActions[requestCode] = action;
+        return requestCode;
+    }
+
+    /// <summary>
+    /// Returns true if an action was registered for the request code.
+    /// </summary>
+    public bool OnActivityResult(Activity activity, int requestCode, Android.App.Result resultCode,
+        Android.Content.Intent data)
+    {
+        if (!_onActivityResultActions.TryGetValue(requestCode, out var action))
+            return false;
+        action(resultCode, data);
+        return true;
+    }
+
+    /// <summary>
     /// Returns true only if a KeyDownEvent handler set Handled.
     /// </summary>
     public bool OnKeyDown(Activity activity, Keycode keyCode, KeyEvent e)

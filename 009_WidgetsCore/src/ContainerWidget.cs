@@ -35,6 +35,14 @@ public class ContainerWidget : AWidget
 
     public readonly BindableCallback ShowContextMenu = new();
     public readonly BindableCallback ShowBottomContextMenu = new();
+
+    /// <summary>
+    /// Replaces the children with a new collection that ends with the child.
+    /// </summary>
+    public void AddChild(AWidget child)
+    {
+        Widgets = new WidgetCollection(Widgets.Append(child));
+    }
 }
 
 [Obsolete]

@@ -51,5 +51,5 @@ public class RootWidget
         Content.Height = height;
     }
     
-    private readonly List<AGesture> _gestures = new();
+    public List<AGesture> Gestures { get; } = new();
 }

@@ -45,6 +45,7 @@ public class TextInputWidget : AWidget
 
     public bool Focused
     {
+        get => FocusedValue.Value;
         set => FocusedValue.Value = value;
     }
 
@@ -92,6 +93,14 @@ public class TextInputWidget : AWidget
         Normal,
         Password,
         Numeric,
-        Email
+        Email,
+        Tel,
+        Number = Numeric,
+        Default = Normal,
+        TEXT = Normal,
+        PASSWORD = Password,
+        EMAIL = Email,
+        TypeEmail = Email,
+        TypePassword = Password
     }
 }

@@ -31,6 +31,7 @@ namespace Widgets.Droid
       { typeof(TextInputWidget), typeof(TextInputWidgetView) },
       { typeof(TextMultilineInputWidget), typeof(TextMultilineInputWidgetView) },
       { typeof(WebBrowserWidget), typeof(WebBrowserWidgetView) },
+      { typeof(Widgets.Camera.CameraScannerWidget), typeof(CameraScannerWidgetView) },
 
       // Fallback.
       { typeof(AWidget), typeof(MagentaWidgetView) },
@@ -46,6 +47,7 @@ namespace Widgets.Droid
       { typeof(TextInputWidgetView), (vf) => new TextInputWidgetView(vf) },
       { typeof(TextMultilineInputWidgetView), (vf) => new TextMultilineInputWidgetView(vf) },
       { typeof(WebBrowserWidgetView), (vf) => new WebBrowserWidgetView(vf) },
+      { typeof(CameraScannerWidgetView), (vf) => new CameraScannerWidgetView(vf) },
 
       // Fallback.
       { typeof(MagentaWidgetView), (vf) => new MagentaWidgetView(vf) },

@@ -59,9 +59,9 @@ public class DrawHelper
             // The path starts where the top edge meets the top-right arc and runs clockwise; the
             // closing top edge comes from the filled shape ending back at start.
             return new ShapeUnit(
-                start: (right - actualRadius, top),
+                startPoint: (right - actualRadius, top),
                 fillColor: fillColor,
-                filled: true,
+                isClosed: true,
                 strokeThickness: strokeThickness,
                 strokeColor: strokeColor,
                 segments: [
@@ -78,9 +78,9 @@ public class DrawHelper
         else
         {
             return new ShapeUnit(
-                start: (left, top),
+                startPoint: (left, top),
                 fillColor: fillColor,
-                filled: true,
+                isClosed: true,
                 strokeThickness: strokeThickness,
                 strokeColor: strokeColor,
                 segments: [

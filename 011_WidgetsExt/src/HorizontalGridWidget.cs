@@ -5,7 +5,7 @@ using Widgets.Core;
 
 namespace Widgets.Ext;
 
-public class HorizontalGridWidget : ContainerWidget
+public partial class HorizontalGridWidget : ContainerWidget
 {
     private readonly LayouterByChildren _layouter;
 

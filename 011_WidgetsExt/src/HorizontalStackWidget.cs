@@ -2,7 +2,7 @@ using Widgets.Core;
 
 namespace Widgets.Ext;
 
-public class HorizontalStackWidget : ContainerWidget
+public partial class HorizontalStackWidget : ContainerWidget
 {
     private readonly LayouterByChildren _layouter;
 

@@ -12,7 +12,11 @@ namespace Widgets.Ext
         InnerCenter,
         InnerBottom,
         OuterCenter,
-        OuterBottom
+        OuterBottom,
+        TopLeft,
+        Center = InnerCenter,
+        Bottom = InnerBottom,
+        Fill = Stretch
     }
 
     public class ImageWidget : CanvasWidget
@@ -102,6 +106,17 @@ namespace Widgets.Ext
                     scaledHeight = Image.PixelHeight * ratio;
                     x = width / 2 - scaledWidth / 2;
                     y = height - scaledHeight;
+                    break;
+                }
+                case ImageAlignment.TopLeft:
+                {
+                    // The whole picture fits inside the box, with its top-left corner at the
+                    // box's top-left corner.
+                    double ratio = Math.Min(width / Image.PixelWidth, height / Image.PixelHeight);
+                    scaledWidth = Image.PixelWidth * ratio;
+                    scaledHeight = Image.PixelHeight * ratio;
+                    x = 0;
+                    y = 0;
                     break;
                 }
                 // Any value outside the enum also lands here and stretches the image without

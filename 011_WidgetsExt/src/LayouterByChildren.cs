@@ -14,6 +14,22 @@ class LayouterByChildren
     private bool _simultaneousLayoutRequested;
     private bool _layoutInProgress;
     private readonly Utils.CompositeDisposable _disposables = new();
+    private int _deferCount;
+    private bool _layoutDeferred;
+
+    /// <summary>
+    /// Holds back layout until the result is disposed; a layout requested meanwhile runs once then.
+    /// </summary>
+    public IDisposable Defer()
+    {
+        _deferCount++;
+        return new DisposableAction(() =>
+        {
+            if (--_deferCount > 0 || !_layoutDeferred) return;
+            _layoutDeferred = false;
+            Layout();
+        });
+    }
 
     public LayouterByChildren(ContainerWidget container, Action layoutFunc)
     {
@@ -28,6 +44,8 @@ class LayouterByChildren
         // Drops the subscriptions to the previous children before subscribing to the current ones,
         // so that removed widgets no longer trigger layout.
         _disposables.Clear();
+        // Subscribing calls Layout at once; held back here, it runs once after the loop.
+        using (Defer())
         foreach (var widget in _container.Widgets)
         {
             widget.VisibleValue.Subscribe(Layout, _disposables);
@@ -39,6 +57,11 @@ class LayouterByChildren
 
     public void Layout()
     {
+        if (_deferCount > 0)
+        {
+            _layoutDeferred = true;
+            return;
+        }
         // Setting child sizes inside the layout raises size events that call back into this
         // method. Those calls are recorded here instead of recursing.
         if (_layoutInProgress)

@@ -1,5 +1,7 @@
 #pragma warning disable CS1591
 
+using System.Collections.Generic;
+
 namespace Services
 {
 	/// <summary>
@@ -7,6 +9,6 @@ namespace Services
 	/// </summary>
 	public interface IAnalyticsService
 	{
-		void Track (string eventName, params (string Key, string Value) [] args);
+		void LogEvent (string eventName, Dictionary<string, string>? parameters);
 	}
 }

@@ -16,6 +16,7 @@ namespace Services
 		string GetAppVersion ();
 		string GetSystemName ();
 		string GetAppInfo ();
-		IObservable<IPlatformInfo> Changed { get; }
+		double ScreenHeight { get; }
+		event Action Changed;
 	}
 }

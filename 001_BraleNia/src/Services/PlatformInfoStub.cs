@@ -3,7 +3,7 @@ using System.Reactive.Linq;
 namespace Services
 {
 	/// <summary>
-	/// Fixed values with zero insets; Changed emits itself once.
+	/// Fixed values with zero insets and screen height; Changed never fires.
 	/// </summary>
 	public class PlatformInfoStub : IPlatformInfo
 	{
@@ -11,7 +11,8 @@ namespace Services
 		public double SafeAreaInsetsRight => 0;
 		public double SafeAreaInsetsTop => 0;
 		public double SafeAreaInsetsBottom => 0;
-		public IObservable<IPlatformInfo> Changed => Observable.Return(this);
+		public double ScreenHeight => 0;
+		public event Action? Changed { add { } remove { } }
 
 		public bool CanOpenSystemSettingsApp()
 		{

@@ -4,20 +4,11 @@ using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using System.Reactive.Concurrency;
 using Utils;
-using Utils.Wrappers;
 using Widgets.Core;
 using Widgets.Ext;
-using Server.LookupBook;
-using Server.BarcodeWrapper;
-using Server;
 using Widgets.Camera;
-using Widgets.Browser;
-using Server.DtoExternals.ZylaApi;
-using Utils.Cache;
-using Server.UserService;
 using BraleNia;
 using System.Reactive.Disposables;
-using Disposable = Widgets.Core.Disposable;
 
 namespace Services;
 
