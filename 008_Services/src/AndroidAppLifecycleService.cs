@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Android.App;
 using Android.Content.PM;
 using Android.Views;
-using Services.Core;
 
 namespace Services;
 

@@ -1,5 +1,4 @@
 using Android.Content;
-using Services.Core;
 
 namespace Services;
 

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Android.Content;
 using Android.Net;
-using Services.Core;
 using Uri = Android.Net.Uri;
 
 namespace Services;

@@ -1,7 +1,6 @@
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
-using Services.Core;
 
 namespace Services;
 

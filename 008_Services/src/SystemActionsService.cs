@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Net;
-using Services.Core;
 using Uri = Android.Net.Uri;
 
 namespace Services;

@@ -1,7 +1,6 @@
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
-using Services.Core;
 using System;
 using Android.Content;
 

@@ -29,6 +29,7 @@ namespace Android.Content
 		public const string WindowService = "window";
 		public const string ClipboardService = "clipboard";
 		public const string InputMethodService = "input_method";
+		public const string PrintService = "print";
 
 		static readonly ClipboardManager s_clipboard = new ();
 		static readonly Android.Views.InputMethods.InputMethodManager s_inputMethods = new ();
@@ -70,6 +71,7 @@ namespace Android.Content
 			ClipboardService => s_clipboard,
 			InputMethodService => s_inputMethods,
 			WindowService => s_windowManager,
+			PrintService => new Android.Print.PrintManager (),
 			_ => null,
 		};
 

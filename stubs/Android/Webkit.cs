@@ -94,6 +94,8 @@ namespace Android.Webkit
 
 	public class WebView : ViewGroup
 	{
+		public Android.Print.PrintDocumentAdapter CreatePrintDocumentAdapter (string documentName) => new ();
+
 		static readonly HttpClient s_http = new (new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer () });
 
 		readonly List<string> _history = new ();

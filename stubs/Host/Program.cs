@@ -15,7 +15,8 @@ if (string.IsNullOrEmpty (Environment.GetEnvironmentVariable ("ANDROID_DATA_DIR"
 Application.PackageNameValue = "com.example.bralenia";
 Application.Context = new Application ();
 
-var ins = new Instrumentation (720, 1280);
+// A page takes no touches for 400 ms after it opens (APage.LockUI): idle means 500 ms quiet.
+var ins = new Instrumentation (720, 1280) { QuietMillis = 500 };
 var activity = ins.StartActivitySync<MainActivity> ();
 PrintScreen ();
 while (!activity.IsFinishing && Console.ReadLine () is { } line)
@@ -46,7 +47,8 @@ while (!activity.IsFinishing && Console.ReadLine () is { } line)
 		ins.RunFor (ms);
 	else if (line.Length > 0)
 		Console.WriteLine ("(commands: tap TEXT | tap X Y | type TEXT | back | wait MS | quit)");
-	PrintScreen ();
+	if (!activity.IsFinishing)
+		PrintScreen ();
 }
 if (activity.IsFinishing)
 {
