@@ -46,10 +46,6 @@ namespace BraleNia.Droid
 			}
 			_root = root;
 			_view = _viewFactory!.GetView (root);
-			// A RootWidgetView adds the content only when it changes after binding: set it again.
-			var content = root.Content;
-			root.Content = null;
-			root.Content = content;
 			_activity!.SetContentView (_view);
 		}
 

@@ -55,10 +55,10 @@ public class RootWidgetView : FrameLayout
         if (w > 0 && h > 0)
             widget.Size = (w / _factory.Density, h / _factory.Density);
 
-        // Content is added only when it changes later; content already present at binding time is
-        // not added here.
+        // Content present at binding time is added now, and again whenever it changes.
         widget.ContentValue.Changed += OnWidgetContentChanged;
         _disposables.Add(() => { widget.ContentValue.Changed -= OnWidgetContentChanged; });
+        OnWidgetContentChanged();
     }
 
     private void OnWidgetContentChanged()
