@@ -16,7 +16,8 @@ Application.PackageNameValue = "com.example.bralenia";
 Application.Context = new Application ();
 
 // A page takes no touches for 400 ms after it opens (APage.LockUI): idle means 500 ms quiet.
-var ins = new Instrumentation (720, 1280) { QuietMillis = 500 };
+// An animation (the Sell page's 6 s countdown) never lets the queue fall quiet: the screen is shown after 2 s.
+var ins = new Instrumentation (720, 1280) { QuietMillis = 500, TimeoutMillis = 2000 };
 var activity = ins.StartActivitySync<MainActivity> ();
 PrintScreen ();
 while (!activity.IsFinishing && Console.ReadLine () is { } line)
