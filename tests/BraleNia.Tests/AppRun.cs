@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.Text;
 using System.Text.RegularExpressions;
 
+// The app runs count on timing (the host waits for the main queue to fall quiet): one at a time.
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
 namespace BraleNia.Tests
 {
 	/// <summary>
