@@ -189,6 +189,7 @@ namespace Android.App
 
 		public void Cancel (string? tag, int id)
 		{
+			Console.WriteLine ($"[notification] cancel {tag} {id}");
 		}
 	}
 }

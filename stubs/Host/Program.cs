@@ -3,6 +3,7 @@
 // turns standard input into touches and keys, one command a line:
 //   tap TEXT | tap X Y | type TEXT | back | wait MS | quit
 // It ends when the activity finishes or the input ends.
+// `Host --barcode DIGITS FILE` only writes an EAN-13 barcode of DIGITS as a binary PGM image (for ANDROID_CAMERA_IMAGE).
 #pragma warning disable CS1591
 
 using System.Text.RegularExpressions;
@@ -10,6 +11,16 @@ using Android.App;
 using Android.Views;
 using BraleNia.Droid;
 
+if (args is ["--barcode", var digits, var file])
+{
+	var matrix = new ZXing.OneD.EAN13Writer ().encode (digits, ZXing.BarcodeFormat.EAN_13, 400, 200, new Dictionary<ZXing.EncodeHintType, object> { [ZXing.EncodeHintType.MARGIN] = 20 });
+	using var pgm = File.Create (file);
+	pgm.Write (System.Text.Encoding.ASCII.GetBytes ($"P5\n{matrix.Width} {matrix.Height}\n255\n"));
+	for (int y = 0; y < matrix.Height; y++)
+		for (int x = 0; x < matrix.Width; x++)
+			pgm.WriteByte (matrix[x, y] ? (byte) 0 : (byte) 255);
+	return 0;
+}
 if (string.IsNullOrEmpty (Environment.GetEnvironmentVariable ("ANDROID_DATA_DIR")))
 	Environment.SetEnvironmentVariable ("ANDROID_DATA_DIR", Path.Combine (Path.GetTempPath (), "bralenia-host-data"));
 Application.PackageNameValue = "com.example.bralenia";

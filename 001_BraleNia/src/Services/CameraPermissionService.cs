@@ -59,7 +59,7 @@ namespace Services
 
 		private void UpdateState()
 		{
-			if (OperatingSystem.IsAndroidVersionAtLeast(23))
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
 			{
 				var result = _activityProvider.Activity.CheckSelfPermission(PermissionKey);
 				if (result != Permission.Granted)
