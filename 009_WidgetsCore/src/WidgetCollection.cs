@@ -35,10 +35,18 @@ public class WidgetCollection : IReadOnlyList<AWidget>
 
 	public AWidget this [int index] => _items [index];
 
+	/// <summary>
+	/// Raised after Add puts a widget in, so that a container's layout can follow its initializer.
+	/// </summary>
+	internal event Action? Added;
+
 	public void Add (AWidget? widget)
 	{
 		if (widget != null)
+		{
 			_items.Add (widget);
+			Added?.Invoke ();
+		}
 	}
 
 	public IEnumerator<AWidget> GetEnumerator () => _items.GetEnumerator ();

@@ -37,13 +37,21 @@ class LayouterByChildren
         _layoutFunc = layoutFunc;
         container.WidgetsValue.Changed += WidgetsChanged;
         container.SizeValue.Changed += Layout;
+        // Children put in by a collection initializer (Widgets = { a, b }) do not replace the collection.
+        _collection = container.Widgets;
+        _collection.Added += WidgetsChanged;
     }
+
+    private WidgetCollection _collection;
 
     private void WidgetsChanged()
     {
         // Drops the subscriptions to the previous children before subscribing to the current ones,
         // so that removed widgets no longer trigger layout.
         _disposables.Clear();
+        _collection.Added -= WidgetsChanged;
+        _collection = _container.Widgets;
+        _collection.Added += WidgetsChanged;
         // Subscribing calls Layout at once; held back here, it runs once after the loop.
         using (Defer())
         foreach (var widget in _container.Widgets)
