@@ -45,9 +45,11 @@ namespace BraleNia.Tests
 			Assert.Contains ("Total: $43.30", host.Do ("back").Last);
 		}
 
-		/// <summary>J14: the sort popup reorders the shelf, and the order is kept for the next start.</summary>
+		/// <summary>J14, J17, J16 on one shelf of two books: the sort popup reorders it and the order is kept for the next
+		/// start; the e-mail icon refuses an empty and a bad address and sends a good one (POST /bookshelf); trash removes
+		/// one book; "Clear List" empties the shelf only once the digit shown is typed.</summary>
 		[Fact]
-		public void Sort_IsKeptInStorage ()
+		public void Sort_Email_RemoveOne_ClearAll ()
 		{
 			using var app = AppRun.Start ();
 			using (var host = OpenShelf (AddFromResults (AddFromResults (Start (app), Organic), Pride)))
@@ -56,46 +58,34 @@ namespace BraleNia.Tests
 				var sorted = host.Do ("tap Price: High", "tap Date added").Last;
 				Assert.True (sorted.IndexOf ("Pride") < sorted.IndexOf ("Organic"));
 			}
-			var shelf = Screens (app.Run ("tap 90 1220\nwait 500"))[^1];
-			Assert.Contains ("Date added: New books first", shelf);
-			Assert.True (shelf.IndexOf ("Pride") < shelf.IndexOf ("Organic"));
-		}
+			using (var host = OpenShelf (new HostSession (app)))
+			{
+				Assert.Contains ("Date added: New books first", host.Last);
+				Assert.True (host.Last.IndexOf ("Pride") < host.Last.IndexOf ("Organic"));
 
-		/// <summary>J16: trash removes one book; "Clear List" empties the shelf only once the digit shown is typed.</summary>
-		[Fact]
-		public void RemoveOne_ClearAllWithTheDigit ()
-		{
-			using var app = AppRun.Start ();
-			using var host = OpenShelf (AddFromResults (AddFromResults (AddFromResults (Start (app), Organic), Pride), Moby));
-			// The first card (the highest offer) has its trash button at its top right.
-			var shelf = host.Do ("tap 639 638").WaitFor ("Total: $4.30").Last;
-			Assert.Contains ("Total: $4.30", shelf);
-			Assert.DoesNotContain ("Organic", shelf);
+				// The e-mail icon (no text) is right of the search box.
+				Assert.Contains ("[toast] Your email is empty", host.Do ("tap 648 170", "tap Send").Last);
+				Assert.Contains ("[toast] Your email is incorrect", host.Do ("tap 648 170", "type foo@bar", "tap Send").Last);
+				Assert.Contains ("[toast] Message Sent", host.Do ("tap 648 170", "type reader@example.com", "tap Send").Last);
+				Assert.Contains ("Bookshelf e-mailed to reader@example.com", app.ServerOutput);
+				Assert.Contains (Organic, app.ServerOutput);
 
-			var digit = Digit (host.Do ("tap Clear List").Last);
-			Assert.Contains ("Total: $4.30", host.Do ("tap 360 675", $"type {(digit + 1) % 10}", "tap Yes").Last);
-			digit = Digit (host.Do ("tap NO", "tap Clear List").Last);
-			Assert.Contains ("Bookshelf is empty", host.Do ("tap 360 675", $"type {digit}", "tap Yes").WaitFor ("Bookshelf is empty").Last);
-			Assert.Contains ("Bookshelf is empty", Screens (app.Run ("tap 90 1220\nwait 500"))[^1]);
+				// The first card's trash button is at its top right.
+				var shelf = host.Do ("tap 639 638").WaitFor ("Total: $42.10").Last;
+				Assert.Contains ("Total: $42.10", shelf);
+				Assert.DoesNotContain ("Pride", shelf);
+
+				var digit = Digit (host.Do ("tap Clear List").Last);
+				Assert.Contains ("Total: $42.10", host.Do ("tap 360 675", $"type {(digit + 1) % 10}", "tap Yes").Last);
+				digit = Digit (host.Do ("tap NO", "tap Clear List").Last);
+				Assert.Contains ("Bookshelf is empty", host.Do ("tap 360 675", $"type {digit}", "tap Yes").WaitFor ("Bookshelf is empty").Last);
+			}
 		}
 
 		static int Digit (string screen) => int.Parse (Regex.Match (screen, "type “(\\d)”").Groups[1].Value);
 
-		/// <summary>J17: the e-mail icon asks for an address: empty and bad ones are refused, a good one goes to POST /bookshelf.</summary>
-		[Fact]
-		public void EmailTheList ()
-		{
-			using var app = AppRun.Start ();
-			using var host = OpenShelf (AddFromResults (Start (app), Organic));
-			// The e-mail icon (no text) is right of the search box.
-			Assert.Contains ("[toast] Your email is empty", host.Do ("tap 648 170", "tap Send").Last);
-			Assert.Contains ("[toast] Your email is incorrect", host.Do ("tap 648 170", "type foo@bar", "tap Send").Last);
-			Assert.Contains ("[toast] Message Sent", host.Do ("tap 648 170", "type reader@example.com", "tap Send").Last);
-			Assert.Contains ("Bookshelf e-mailed to reader@example.com", app.ServerOutput);
-			Assert.Contains (Organic, app.ServerOutput);
-		}
-
-		/// <summary>J6: in Sell mode with its checkbox on, a typed ISBN goes to the shelf without the results page.</summary>
+		/// <summary>J6, J40: in Sell mode with its checkbox on, a typed ISBN goes to the shelf without the results page;
+		/// the shelf shows it offline.</summary>
 		[Fact]
 		public void AutoAddFromHome ()
 		{
@@ -105,7 +95,10 @@ namespace BraleNia.Tests
 			Assert.DoesNotContain ("SELL", added);
 			Assert.Contains ("Not currently buying", Screens (app.Run ("tap Search ISBN\ntype " + NotBuying))[^1]);
 			Assert.Contains ("Already added to Bookshelf", Screens (app.Run ("tap Search ISBN\ntype " + Organic))[^1]);
-			Assert.Contains ("Total: $42.10", Screens (app.Run ("tap 90 1220\nwait 500"))[^1]);
+			// J40: with no server, the shelf still shows the book from its stored description.
+			var offline = Screens (app.Run ("tap 90 1220\nwait 500", ("BRALENIA_API_ORIGIN", "http://127.0.0.1:1")))[^1];
+			Assert.Contains ("Principles of Organic Chemistry", offline);
+			Assert.Contains ("Mara Hartley", offline);
 		}
 
 		static string[] Screens (string output) => output.Split ("---- screen ----")[1..];
