@@ -41,7 +41,7 @@ public class AmazonLoginController: IOnClosePage
     // The callback host is the API host with "api." removed, e.g. "api.example.com" becomes
     // "example.com"; the token placeholder is filled in by the server.
     var endUrl = "https://" + _apiService.ApiHost.Replace("api.", "") + "/callback?token=~token~";
-    var url = "https://" + _apiService.ApiHost + "/v4/connect/amazon?_return_to=" + Uri.EscapeDataString(endUrl);
+    var url = _apiService.BaseApiLink + "/connect/amazon?_return_to=" + Uri.EscapeDataString(endUrl);
     Console.WriteLine("==== Start URL ===> " + url);
     page.LoadUrl(url);
   }

@@ -30,7 +30,7 @@ public class DefaultWebPage: DefaultPage
     set => _browser.CanNavigateTo = value;
   }
   
-  public DefaultWebPage(ImageRepository a): base()
+  public DefaultWebPage(ImageRepository a, FontRepository? fontRepository = null): base(fontRepository)
   {
     Header = new HeaderWidget(a)
     {

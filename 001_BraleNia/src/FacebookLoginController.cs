@@ -28,13 +28,13 @@ namespace BraleNia
         {
             // The return_url is escaped as one query value, so its own "?token=~token~" stays
             // inside it rather than becoming a parameter of the outer URL.
-            _dependencies.ExternalAppService.OpenBrowser($"https://{_apiService.ApiHost}/v4/connect/facebook?return_url={Uri.EscapeDataString($"braleniaapp://bralenia.com/callback?token=~token~")}");
+            _dependencies.ExternalAppService.OpenBrowser($"{_apiService.BaseApiLink}/connect/facebook?return_url={Uri.EscapeDataString($"braleniaapp://bralenia.com/callback?token=~token~")}");
             // Must be set before the page can be closed, since Close dereferences it.
             _state = state;
 
             var page = _page = _pageActivator.ActivatePage<LogInWebPage>(new LogInWebPage(_pageActivator.ImageRepository, _pageActivator.FontRepository));
             page.Interaction.Reset(this);
-            page.LoadUrl($"https://{_apiService.ApiHost}/v4/connect/facebook");
+            page.LoadUrl($"{_apiService.BaseApiLink}/connect/facebook");
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace BraleNia
             var stack = new VerticalStackWidget()
             {
                 Padding = (16, 16, 16, 16),
-                Widgets = new AWidget[] { title, signUp, _email, _password, forgot, button },
+                Widgets = new AWidget[] { title, signUp, _email, _password, forgot, button, or, social },
             };
             var background = new BorderWidget
             {

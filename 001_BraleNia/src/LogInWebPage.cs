@@ -11,7 +11,7 @@ namespace BraleNia
         private UniversalPopupWidget _mergeBookshelfPopup;
 
         public LogInWebPage(ImageRepository imageRepository, FontRepository fontRepository)
-            : base(imageRepository)
+            : base(imageRepository, fontRepository)
         {
             _mergeBookshelfPopup = LogInPage.BuildMergeBookshelfPopup(fontRepository, Interaction);
             // The popup is only added when the base content is a container; otherwise it is never

@@ -115,13 +115,14 @@ public class MyAccountPage : DefaultPage
         {
             Padding = (Thickness)16f,
             Spacing = 16f,
-            Widgets = (WidgetCollection)new AWidget[5]
+            Widgets = (WidgetCollection)new AWidget[6]
             {
                 (AWidget)gridWidget,
                 (AWidget)borderWidget,
                 _braleNiaPro,
                 (AWidget) textWidget,
-                (AWidget) component
+                (AWidget) component,
+                (AWidget) buttonWidget2
             }
         };
         BorderWidget borderWidget1 = new BorderWidget()

@@ -17,7 +17,7 @@ public class SignUpPage : DefaultPage
     {
         set => _password.Error = value;
     }
-    public SignUpPage(ImageRepository imageRepository, FontRepository fontRepository) : base(null)
+    public SignUpPage(ImageRepository imageRepository, FontRepository fontRepository) : base(fontRepository)
     {
         Header = new HeaderWidget(imageRepository);
         Footer = new FooterWidget(imageRepository, FooterAction.Codes.OpenLogin, null, Interaction);

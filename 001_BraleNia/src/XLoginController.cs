@@ -54,7 +54,7 @@ public class XLoginController :
         // The callback host drops "api." from the API host, e.g. "api.example.com" becomes
         // "example.com"; "~token~" is the placeholder the server fills in.
         var uriCallback = "https://" + _apiService.ApiHost.Replace("api.", "") + "/callback?token=~token~";
-        var uriStart = "https://" + _apiService.ApiHost + "/v4/connect/twitter" +
+        var uriStart = _apiService.BaseApiLink + "/connect/twitter" +
             "?_return_to=" + Uri.EscapeDataString(uriCallback);
         Console.WriteLine("==== Start URL ===> " + uriStart);
         page.LoadUrl(uriStart);

@@ -1,7 +1,7 @@
 // Stand-in for Google Play services' Google Sign-In (Android.Gms.Auth.Api, Android.Gms.Common.Apis).
 // Here no account is asked for: the sign-in intent, started for a result, signs in the e-mail that
 // GOOGLE_SIGNIN_ACCOUNT names (Result.Ok) or is cancelled when it is unset (Result.Canceled). The ID
-// token (when one was requested) is "google-standin-id-token:<e-mail>"; silent sign-in never
+// token (when one was requested) is the e-mail itself, as the server stand-in takes it; silent sign-in never
 // finishes at once, so the code always goes through the sign-in intent.
 #pragma warning disable CS1591
 
@@ -121,7 +121,7 @@ namespace Android.Gms.Auth.Api
 				Email = email,
 				GivenName = name.Length > 0 ? char.ToUpperInvariant (name[0]) + name[1..] : name,
 				FamilyName = "",
-				IdToken = token ? "google-standin-id-token:" + email : null,
+				IdToken = token ? email : null,
 				ServerAuthCode = token ? "google-standin-auth-code:" + email : null,
 			};
 			return new GoogleSignInResult (new Status ("SUCCESS", null), account);
