@@ -42,7 +42,7 @@ namespace BraleNia.Tests
 		public void SellLookupWithoutOffers_CountsDownToHome ()
 		{
 			using var app = AppRun.Start ();
-			var output = app.Run (Tutorial + "tap Search ISBN\ntype 9791012345678\nwait 1000\nwait 8000");
+			var output = app.Run (Tutorial + "tap Search ISBN\ntype 9791012345678\nwait 1500\nwait 1500\nwait 1500\nwait 1500\nwait 1500\nwait 1500\nwait 1500");
 			var screens = output.Split ("---- screen ----");
 			Assert.Contains (screens, s => s.Contains ("Les Misérables") && s.Contains ("Not currently buying") && s.Contains ("seconds"));
 			var last = screens[^1];
