@@ -108,15 +108,7 @@ namespace BraleNia.Tests
 		/// <summary>Runs the host with the commands, waits for the pattern in its output, then sends the answer built from the match.</summary>
 		static string RunAnswering (AppRun app, string commands, string pattern, Func<Match, string> answer)
 		{
-			var dir = AppContext.BaseDirectory;
-			while (!File.Exists (Path.Combine (dir, "BraleNia.sln")))
-				dir = Path.GetDirectoryName (Path.TrimEndingDirectorySeparator (dir))!;
-			var configuration = Path.GetFileName (Path.GetDirectoryName (Path.TrimEndingDirectorySeparator (AppContext.BaseDirectory)));
-			var psi = new ProcessStartInfo ("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-			psi.ArgumentList.Add (Path.Combine (dir, "stubs", "Host", "bin", configuration!, "net10.0", "Host.dll"));
-			psi.Environment["BRALENIA_API_ORIGIN"] = app.Origin;
-			psi.Environment["ANDROID_DATA_DIR"] = app.DataDir;
-			using var host = Process.Start (psi)!;
+			using var host = Process.Start (app.Host ())!;
 			var output = new StringBuilder ();
 			host.OutputDataReceived += (_, e) => { lock (output) output.AppendLine (e.Data); };
 			host.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine (e.Data); };

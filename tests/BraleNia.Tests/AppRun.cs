@@ -75,13 +75,7 @@ namespace BraleNia.Tests
 		/// <summary>Runs the host with the commands (one a line) on its input; returns what it printed.</summary>
 		public string Run (string commands, params (string Name, string Value)[] env)
 		{
-			var psi = Dotnet (Path.Combine (Repo, "stubs", "Host", "bin", Configuration, "net10.0", "Host.dll"));
-			psi.RedirectStandardInput = true;
-			psi.Environment["BRALENIA_API_ORIGIN"] = Origin;
-			psi.Environment["ANDROID_DATA_DIR"] = DataDir;
-			foreach (var (name, value) in env)
-				psi.Environment[name] = value;
-			using var host = Process.Start (psi)!;
+			using var host = Process.Start (Host (env))!;
 			var output = new StringBuilder ();
 			DataReceivedEventHandler collect = (_, e) =>
 			{
@@ -103,6 +97,18 @@ namespace BraleNia.Tests
 			host.WaitForExit ();
 			lock (output)
 				return output.ToString ();
+		}
+
+		/// <summary>How to start the host over this run's server and data folder, its input redirected.</summary>
+		public ProcessStartInfo Host (params (string Name, string Value)[] env)
+		{
+			var psi = Dotnet (Path.Combine (Repo, "stubs", "Host", "bin", Configuration, "net10.0", "Host.dll"));
+			psi.RedirectStandardInput = true;
+			psi.Environment["BRALENIA_API_ORIGIN"] = Origin;
+			psi.Environment["ANDROID_DATA_DIR"] = DataDir;
+			foreach (var (name, value) in env)
+				psi.Environment[name] = value;
+			return psi;
 		}
 
 		public void Dispose ()

@@ -114,15 +114,7 @@ namespace BraleNia.Tests
 
 			public HostSession (AppRun app)
 			{
-				var dir = AppContext.BaseDirectory;
-				while (!File.Exists (Path.Combine (dir, "BraleNia.sln")))
-					dir = Path.GetDirectoryName (dir)!;
-				var config = Path.GetFileName (Path.GetDirectoryName (Path.TrimEndingDirectorySeparator (AppContext.BaseDirectory)));
-				var psi = new ProcessStartInfo ("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-				psi.ArgumentList.Add (Path.Combine (dir, "stubs", "Host", "bin", config!, "net10.0", "Host.dll"));
-				psi.Environment["BRALENIA_API_ORIGIN"] = app.Origin;
-				psi.Environment["ANDROID_DATA_DIR"] = app.DataDir;
-				_host = Process.Start (psi)!;
+				_host = Process.Start (app.Host ())!;
 				_host.ErrorDataReceived += (_, _) => { };
 				_host.BeginErrorReadLine ();
 				ReadScreen ();
