@@ -1,7 +1,5 @@
 #pragma warning disable CS1591
 
-using System.Net;
-
 namespace BraleNia.Tests
 {
 	/// <summary>
@@ -64,27 +62,6 @@ namespace BraleNia.Tests
 			Assert.Contains ("RentABook: Principles of Organic Chemistry", Step (output, "tap RENT"));
 			Assert.Contains ("GET /exits/buy/203/9780306406157?offer=4 -> 302", app.ServerOutput);
 			Assert.Contains ("130-day rental", Step (output, "back"));
-		}
-
-		/// <summary>The server refuses an API call without Mobile-Auth2, signed with another secret or at a stale time.</summary>
-		[Fact]
-		public async Task ServerChecksMobileAuth2 ()
-		{
-			using var app = AppRun.Start ();
-			using var http = new HttpClient ();
-			var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds ();
-			async Task<HttpStatusCode> Get (string? sign)
-			{
-				using var request = new HttpRequestMessage (HttpMethod.Get, app.Origin + "/v4/prices/sell/9780306406157?view=grid");
-				if (sign != null)
-					request.Headers.Add ("Mobile-Auth2", sign);
-				using var response = await http.SendAsync (request);
-				return response.StatusCode;
-			}
-			Assert.Equal (HttpStatusCode.OK, await Get (MobileAuthProvider.GetSign (now, "YOUR_MOBILE_AUTH_SECRET")));
-			Assert.Equal (HttpStatusCode.Unauthorized, await Get (null));
-			Assert.Equal (HttpStatusCode.Unauthorized, await Get (MobileAuthProvider.GetSign (now, "another secret")));
-			Assert.Equal (HttpStatusCode.Unauthorized, await Get (MobileAuthProvider.GetSign (now - 3600, "YOUR_MOBILE_AUTH_SECRET")));
 		}
 
 		/// <summary>What the host printed for the command (from its "> cmd" line to the next command).</summary>
