@@ -10,23 +10,19 @@ public static class TextAutoSizeExtensions
 	/// Keeps the widget sized to its text (Hug) whenever text, font or text size change, and tells
 	/// the parent's layout to use that size.
 	/// </summary>
-	public static TextWidget AutoHug (this TextWidget widget)
-	{
-		widget.Constraints.UseActualWidth = true;
-		widget.Constraints.UseActualHeight = true;
-		widget.TextValue.Subscribe (widget.Hug);
-		widget.FontValue.SubscribeToChanges (widget.Hug);
-		widget.TextSizeValue.SubscribeToChanges (widget.Hug);
-		return widget;
-	}
+	public static TextWidget AutoHug (this TextWidget widget) =>
+		AutoHug (widget, widget.TextValue, widget.FontValue, widget.TextSizeValue, widget.Hug);
 
-	public static ButtonWidget AutoHug (this ButtonWidget widget)
+	public static ButtonWidget AutoHug (this ButtonWidget widget) =>
+		AutoHug (widget, widget.TextValue, widget.FontValue, widget.TextSizeValue, widget.Hug);
+
+	static T AutoHug<T> (T widget, StyledBindableValue<string?> text, StyledBindableValue<IFont?> font, StyledBindableValue<float> textSize, Action hug) where T : AWidget
 	{
 		widget.Constraints.UseActualWidth = true;
 		widget.Constraints.UseActualHeight = true;
-		widget.TextValue.Subscribe (widget.Hug);
-		widget.FontValue.SubscribeToChanges (widget.Hug);
-		widget.TextSizeValue.SubscribeToChanges (widget.Hug);
+		text.Subscribe (hug);
+		font.SubscribeToChanges (hug);
+		textSize.SubscribeToChanges (hug);
 		return widget;
 	}
 
