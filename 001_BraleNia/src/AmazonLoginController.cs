@@ -48,7 +48,8 @@ public class AmazonLoginController: IOnClosePage
 
   private bool OnCanNavigateTo(string url)
   {
-    Console.WriteLine("==== URL ===> " + url);
+    // Logs only the part before '?', so the token in the query is not written to the console.
+    Console.WriteLine("==== URL ===> " + url?.Split('?')[0]);
     
     // Only an https URL on the callback authority with path "/callback" is treated as the end of
     // sign-in; every other URL loads normally.

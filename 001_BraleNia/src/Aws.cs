@@ -43,7 +43,8 @@ public class MobileAuthProvider
 
     /// <summary>
     /// One HMACSHA256 per distinct secret key, created on first use and kept for the process
-    /// lifetime.
+    /// lifetime. Requests are signed on thread-pool threads, so the dictionary and each instance
+    /// are used under a lock on the dictionary.
     /// </summary>
     private static readonly Dictionary<string, HMACSHA256> _hmac = [];
 
@@ -56,12 +57,16 @@ public class MobileAuthProvider
         // BitConverter uses the machine's byte order, so the signed bytes depend on platform
         // endianness.
         var bytes = BitConverter.GetBytes(unixTime);
-        if (!_hmac.TryGetValue(secretKey, out var hmac))
+        byte[] shaBytes;
+        lock (_hmac)
         {
-            hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secretKey));
-            _hmac[secretKey] = hmac;
+            if (!_hmac.TryGetValue(secretKey, out var hmac))
+            {
+                hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secretKey));
+                _hmac[secretKey] = hmac;
+            }
+            shaBytes = hmac.ComputeHash(bytes);
         }
-        var shaBytes = hmac.ComputeHash(bytes);
         var list = new List<byte>();
         list.AddRange(bytes);
         list.Add((byte)':');
@@ -110,8 +115,8 @@ public class ServerTimeProvider
         try
         {
             // Reuse the cached offset only while the last measured round trip was under 30
-            // seconds.
-            if (_diff != null && _error < ErrorLimit)
+            // seconds and the measurement is less than 90 seconds old.
+            if (_diff != null && _error < ErrorLimit && DateTimeOffset.UtcNow - _lastUpdate < ExpireTimeout)
             {
                 return DateTimeOffset.UtcNow + _diff.Value;
             }

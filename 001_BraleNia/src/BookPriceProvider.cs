@@ -309,7 +309,8 @@ public class BookPriceProvider
 
     private BookDto UpdateBookDesc(BookDto book)
     {
-        var isbn13 = book.ParsedISBN;
+        // An answer without a book has no description to keep.
+        var isbn13 = book?.ParsedISBN;
         if (isbn13 == null)
             return book;
 
@@ -356,8 +357,8 @@ public class BookPriceProvider
 
             // LoadItem may run concurrently for up to 20 items, so the counter is incremented
             // atomically. Progress reports (done, total).
-            Interlocked.Increment(ref counter);
-            progress?.Report((counter, total));
+            var done = Interlocked.Increment(ref counter);
+            progress?.Report((done, total));
 
             await Task.Yield();
         }

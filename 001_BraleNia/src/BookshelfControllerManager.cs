@@ -120,9 +120,9 @@ public class BookshelfControllerManager
                 if (!remoteItems.Contains(it))
                 {
                     await _remoteBookshelfBackend.AddAsync(it);
-                    // Reported only for items actually added, with a zero-based index.
-                    progress?.Report((i, localItems.Count()));
                 }
+                // Reports one-based progress for every item, added or already there.
+                progress?.Report((i + 1, localItems.Count()));
             }
 
             // Refresh the remote bookshelf, then clear the local bookshelf to simulate 'Move'

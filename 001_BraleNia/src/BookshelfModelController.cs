@@ -18,11 +18,18 @@ public class BookshelfModelController : IBookshelfModelController
 
     /// <summary>
     /// async void so the constructor can start the first load and publish the count without
-    /// awaiting it.
+    /// awaiting it; a backend failure is passed to Catch, as in AddAsync.
     /// </summary>
     private async void InitAsync()
     {
-        await GetAllAsync();
+        try
+        {
+            await GetAllAsync();
+        }
+        catch (Exception ex)
+        {
+            ex.Catch();
+        }
     }
 
     /// <summary>

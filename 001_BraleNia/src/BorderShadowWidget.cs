@@ -90,13 +90,13 @@ namespace BraleNia
 				// Shape coordinates are edges, not sizes, so the extent is right minus left.
 				var maxWidth = width - x;
 				var maxHeight = height - y;
-                if (radius > maxWidth)
+                if (radius > maxWidth / 2)
                 {
-					// An oversized radius is cut to half the side; a radius below width but above
-					// half of it is kept as is.
+					// A radius above half the side is cut to half of it, so the corner arcs never
+					// overlap.
 					radius = maxWidth / 2;
                 }
-				if (radius > maxHeight)
+				if (radius > maxHeight / 2)
 				{
 					radius = maxHeight / 2;
 				}
@@ -158,7 +158,8 @@ namespace BraleNia
 			}
 			for (var index = 0; index < blur; index++)
             {
-				pow[index] = pow[index] / sum;
+				// Blur 1 has a single layer of weight 0 (sum 0), which then takes the whole weight.
+				pow[index] = sum > 0 ? pow[index] / sum : 1;
 			}
 			_blur = pow;
 			return pow;

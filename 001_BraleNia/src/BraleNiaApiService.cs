@@ -330,9 +330,8 @@ public class BraleNiaApiService
 
     internal async Task DeleteUserAsync(string email, BraleniaApiToken token)
     {
-        // The e-mail is inserted into the path without escaping, so characters such as '/' or '?'
-        // change the URL that is requested.
-        await SendRequestAsync(HttpMethod.Delete, $"users/{email}", token, null);
+        // The e-mail is escaped as one path segment, so characters such as '/' or '?' stay in it.
+        await SendRequestAsync(HttpMethod.Delete, $"users/{Uri.EscapeDataString(email)}", token, null);
     }
 
     public async Task WatchlistAdd(ISBN13 isbn13, BraleniaApiToken token)

@@ -89,7 +89,8 @@ public class BraleniaAnalytics
     {
         if (string.IsNullOrEmpty(c)) return;
 
-        if (!Uri.TryCreate(c, UriKind.RelativeOrAbsolute, out Uri uri)) return;
+        // Only an absolute URL has a host to track.
+        if (!Uri.TryCreate(c, UriKind.Absolute, out Uri uri)) return;
 
         StringBuilder stringBuilder = new("ak_url");
         Appender(uri.Host);

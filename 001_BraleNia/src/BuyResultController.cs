@@ -111,9 +111,8 @@ namespace BraleNia
             if (string.IsNullOrEmpty(vendorUrl))
             {
                 // Fallback used when the offer has no clickUrl: the link is made from the vendor
-                // id, the ISBN-13 and the offer's URL. The offer URL is inserted as is, not
-                // encoded.
-                vendorUrl = $"https://api.pricelookup.example/exits/buy/{buyPrice.vendor.id}/{_isbn.Value}?url={buyPrice.url}";
+                // id, the ISBN-13 and the offer's URL, encoded as one query value.
+                vendorUrl = $"https://api.pricelookup.example/exits/buy/{buyPrice.vendor.id}/{_isbn.Value}?url={Uri.EscapeDataString(buyPrice.url ?? "")}";
             }
             _onOpenVendor(new VendorPageParams
             {

@@ -37,12 +37,18 @@ public class DefaultMergeBookshelfAnswerHandler : IOnMergeBookshelfAnswer
 	}
 
 	/// <summary>
-	/// Unlike Save, errors are not caught here. A failure skips the close and surfaces through the
-	/// async void method.
+	/// As in Save, errors show as an alert, and the dialog still closes.
 	/// </summary>
 	async void IOnMergeBookshelfAnswer.Delete()
 	{
-		await _bookshelfMergeController.OnDelete();
+		try
+		{
+			await _bookshelfMergeController.OnDelete();
+		}
+		catch (Exception rx)
+		{
+			_page.Alert = ErrorUtils.ExtractMessage(rx);
+		}
 		_completeWithClose();
 	}
 

@@ -90,16 +90,24 @@ namespace BraleNia
                     return;
                 }
 
-                // The email is passed for password logins, null for social logins.
-                if (await _bookshelfMergeController.OnLogin(email, logInUser.Token))
+                // The email is passed for password logins, null for social logins. A failing merge
+                // check is shown like a failed login.
+                try
                 {
-                    _state!.CompleteWithOpenUser();
+                    if (await _bookshelfMergeController.OnLogin(email, logInUser.Token))
+                    {
+                        _state!.CompleteWithOpenUser();
+                    }
+                    else
+                    {
+                        // A false result means a local bookshelf needs a decision, so the user stays
+                        // here until the popup is answered.
+                        page.ShowMergePopup();
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    // A false result means a local bookshelf needs a decision, so the user stays
-                    // here until the popup is answered.
-                    page.ShowMergePopup();
+                    ShowErrorsAsync(e);
                 }
             }
         }

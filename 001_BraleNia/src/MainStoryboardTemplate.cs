@@ -32,8 +32,8 @@ namespace BraleNia
     protected abstract void VendorPageFromBookshelf(VendorPageState state);
     protected abstract void XLogin(XLoginState state);
     /// <summary>
-    /// Atomically installs a new source in the field and cancels the one it replaces, so at most
-    /// one run is live. With tokens given, the new source is linked to them, so cancelling the
+    /// Atomically installs a new source in the field and cancels and disposes the one it replaces,
+    /// so at most one run is live. With tokens given, the new source is linked to them, so cancelling the
     /// caller's token also cancels the run. With none, only Stop or a later call can cancel it.
     /// </summary>
     private static CancellationTokenSource NewCts(ref CancellationTokenSource c, params CancellationToken[] d)
@@ -44,16 +44,18 @@ namespace BraleNia
       // source is in place.
       var b = Interlocked.Exchange(ref c, a);
       b?.Cancel();
+      b?.Dispose();
       return a;
     }
 
     /// <summary>
-    /// Clears the field first, then cancels. A second Stop finds null and does nothing.
+    /// Clears the field first, then cancels and disposes. A second Stop finds null and does nothing.
     /// </summary>
     private static void DeleteCts(ref CancellationTokenSource c)
     {
       var a = Interlocked.Exchange(ref c, null);
       a?.Cancel();
+      a?.Dispose();
     }
 
     /// <summary>

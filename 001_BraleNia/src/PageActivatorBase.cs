@@ -39,8 +39,8 @@ public class PageActivatorBase : IPageActivator
 	}
 	/// <summary>
 	/// Marks the old page inactive before the new one becomes active, so at most one page is active
-	/// at a time. The theme is set before the window is shown. The new page does not get safe-area
-	/// insets until the next platform change.
+	/// at a time. The theme is set before the window is shown. The new page gets the current
+	/// safe-area insets at once, and again on each platform change.
 	/// </summary>
 	public T ActivatePage<T>(T choose) where T : IPage
 	{
@@ -48,6 +48,7 @@ public class PageActivatorBase : IPageActivator
 		if (oldActivePage is not null) oldActivePage.IsActive = false;
 		choose.Root.Content.Theme = _theme;
 		_activePageValue.Value = choose;
+		UpdateSafeArea();
 		choose.IsActive = true;
 		_singleWindowHost.ShowWindow(choose.Root);
 		choose.HasActiveUser = _activeUserController.HasToken;

@@ -74,15 +74,17 @@ internal class RemoteBookshelfBackend : IBookshelfBackend {
     }
 
     public async Task<IReadOnlyList<ISBN13>> GetAllAsync() {
+        Task initializationTask;
         lock (_lock) {
             if (_initializationTask == null) {
                 _initializationTask = InitializeAsync();
             }
+            initializationTask = _initializationTask;
         }
 
         // Awaits whichever load is current, so the first call after an add or remove waits for a
         // full refetch.
-        await _initializationTask;
+        await initializationTask;
 
         lock (_list) {
             // Returns a copy so callers never see the list change under a later reload.
@@ -91,12 +93,12 @@ internal class RemoteBookshelfBackend : IBookshelfBackend {
     }
     
     public async Task AddAsync(ISBN13 isbn13) {
+        await _braleNiaApiService.WatchlistAdd(isbn13, _token);
+
         lock (_lock) {
-            // Enforce reload
+            // Enforce reload, once the server has the new entry
             _initializationTask = null;
         }
-        
-        await _braleNiaApiService.WatchlistAdd(isbn13, _token);
     }
 
     /// <summary>
@@ -112,18 +114,18 @@ internal class RemoteBookshelfBackend : IBookshelfBackend {
             }
             
             foreach (var x in res.List) {
-                // Compares the raw API string with the normalized value, so an entry stored in
-                // another ISBN form is not matched.
-                if (x.Isbn13 != isbn13.Value) {
+                // Parses the API string as the list does, so an entry stored in another ISBN form
+                // is matched too.
+                if (!ISBN13.TryParseAny(x.Isbn13, out var entryIsbn13) || entryIsbn13 != isbn13) {
                     continue;
                 }
                 
+                await _braleNiaApiService.WatchlistRemoveById(x.Id, _token);
+
                 lock (_lock) {
-                    // Enforce reload
+                    // Enforce reload, once the server has dropped the entry
                     _initializationTask = null;
                 }
-                
-                await _braleNiaApiService.WatchlistRemoveById(x.Id, _token);
                 // Only the first matching entry is removed; if none matches, nothing is sent and
                 // the cache is left as it is.
                 return;

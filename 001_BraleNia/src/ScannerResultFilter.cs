@@ -27,9 +27,9 @@ namespace BraleNia
 				_time = DateTime.Now.AddSeconds(1);
 			}
 			_list.Add(item);
-			// Once the window has expired every new distinct value is only collected, and the list
-			// keeps growing until a duplicate arrives.
-			if (_time < DateTime.Now)
+			// While the window is open every new distinct value is only collected; the first value
+			// after it closes picks the preferred one of the batch.
+			if (_time > DateTime.Now)
 			{
 				result = default;
 				return false;
@@ -53,7 +53,7 @@ namespace BraleNia
 				return true;
 			}
 
-			// Reached only inside the window; the list is not empty here, so this returns true.
+			// Reached only after the window; the list is not empty here, so this returns true.
 			result = _list.FirstOrDefault();
 			_list.Clear();
 			return result != null;

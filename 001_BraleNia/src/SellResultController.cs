@@ -236,9 +236,9 @@ internal class SellResultController : IOnSellResultPage, IOnClosePage, IOnNewSca
 		if (sell != null)
 		{
 			SetupPageByBook(_page, sell.book);
-			// Matches the rule used in SetBooksForSell: the page has offers only if some price is
-			// above zero.
-			result = sell.prices.Any((SellPriceDto it) => it.priceValue > 0f);
+			// Matches the rule used in SetBooksForSell: the page has offers only if some listed
+			// price (with a price text and no dash) is above zero.
+			result = sell.prices.Any((SellPriceDto it) => it.price != null && !it.price.Contains("-") && it.priceValue > 0f);
 		}
 		if (result)
 		{

@@ -111,12 +111,19 @@ class SignUpPageController :
         }
 
         // True means the active user was switched and no merge question is needed; false keeps the
-        // page open for the merge popup.
-        var isSwitchUser = await _bookshelfMergeController.OnLogin(email, token.Token);
-        if (isSwitchUser)
-            _state.CompleteWithOpenUser();
-        else
-            _page.ShowMergePopup();
+        // page open for the merge popup. A failing merge check is shown like the errors above.
+        try
+        {
+            var isSwitchUser = await _bookshelfMergeController.OnLogin(email, token.Token);
+            if (isSwitchUser)
+                _state.CompleteWithOpenUser();
+            else
+                _page.ShowMergePopup();
+        }
+        catch (Exception e)
+        {
+            ShowErrors(e);
+        }
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace BraleNia
 				}
 
 				// when active task count surpasses the specified limit wait until one of the threads completes
-				while (queue.Count > maxCount)
+				while (queue.Count >= maxCount)
 				{
 					// Awaits the oldest queued task, so a slow early item holds back new starts
 					// even if later ones finished.

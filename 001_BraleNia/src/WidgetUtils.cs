@@ -30,8 +30,9 @@ static class WidgetUtils
 			// The whole candidate line is remeasured for every word added.
 			var measureWithWord = string.Join(" ", lines.Last().Concat([newWord]));
 			// Strict comparison: a candidate exactly availableWidth wide starts a new line. E.g.
-			// if "a b" fits but "a b c" does not, the result is "a b\nc".
-			if (font.MeasureText(measureWithWord, fontSize).Width < availableWidth)
+			// if "a b" fits but "a b c" does not, the result is "a b\nc". A word too wide for any
+			// line goes on the current line while it is empty, so no blank line comes first.
+			if (lines.Last().Count == 0 || font.MeasureText(measureWithWord, fontSize).Width < availableWidth)
 			{
 				lines.Last().Add(newWord);
 			}

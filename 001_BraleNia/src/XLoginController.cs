@@ -64,9 +64,12 @@ public class XLoginController :
     {
         // Logs only the part before '?', so the token in the query is not written to the console.
         Console.WriteLine("==== URL ===> " + url?.Split('?')[0]);
-        // Returning false cancels the navigation once a token is found; any other URL, including
-        // unparsable ones, is allowed.
-        if (Uri.TryCreate(url, UriKind.Absolute, out var u))
+        // Returning false cancels the navigation once a token is found on the https callback
+        // authority; any other URL, including unparsable ones, is allowed.
+        if (Uri.TryCreate(url, UriKind.Absolute, out var u)
+            && Uri.TryCreate("https://" + _apiService.ApiHost.Replace("api.", "") + "/callback", UriKind.Absolute, out var callbackUri)
+            && u.Scheme == Uri.UriSchemeHttps
+            && string.Equals(u.Authority, callbackUri.Authority, StringComparison.OrdinalIgnoreCase))
             if (u.AbsolutePath == "/callback")
                 foreach (var queryString in u.Query?.Split('?', '&') ?? [])
                 {

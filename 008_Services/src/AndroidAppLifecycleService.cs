@@ -32,11 +32,12 @@ public class AndroidAppLifecycleService : IAppLifecycleService
         {
             var activity = _activity;
             if (activity is not null)
-                tcs.SetResult(activity);
+                tcs.TrySetResult(activity);
         }
         // Subscribes before awaiting, so an OnCreate that runs in the meantime still completes the
-        // task.
+        // task; the check after subscribing covers one that ran between the first check and it.
         ActivityChanged += ActivityChangedAction;
+        ActivityChangedAction();
         var res = await tcs.Task;
         ActivityChanged -= ActivityChangedAction;
         return res;

@@ -29,9 +29,10 @@ public class PlatformInfo : IPlatformInfo
         StartUpdateSizes();
     }
 
-    private double ScreenWidth
+    public double ScreenWidth
     {
-        set => _screenWidth = value;
+        get => _screenWidth;
+        private set => _screenWidth = value;
     }
 
     public double ScreenHeight { get; private set; }

@@ -33,11 +33,12 @@ public class ImageFactory : IImageFactory
     }
 
     /// <summary>
-    /// returns a context whose configuration has the font scale set to 1
+    /// returns a context whose configuration has the font scale set to 1; the original context's
+    /// configuration is copied, not changed
     /// </summary>
     /// <param name="context">the original context</param>
     public static Context ReconfigureContext(Context context) {
-        Android.Content.Res.Configuration configuration = context.Resources.Configuration;
+        Android.Content.Res.Configuration configuration = new Android.Content.Res.Configuration(context.Resources.Configuration);
         configuration.FontScale = 1f;
         return context.CreateConfigurationContext(configuration);
     }

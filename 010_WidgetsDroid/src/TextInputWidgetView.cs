@@ -73,9 +73,9 @@ internal class TextInputWidgetView : EditText, IWidgetView
     object sender, 
     Android.Views.View.KeyEventArgs e)
   {
-    // Enter fires EditAccepted and then clears focus through the binding, which also hides the
-    // keyboard in WriteFocused.
-    if (e.KeyCode == Android.Views.Keycode.Enter)
+    // Enter fires EditAccepted once, on its key down, and then clears focus through the binding,
+    // which also hides the keyboard in WriteFocused.
+    if (e.KeyCode == Android.Views.Keycode.Enter && e.Event?.Action == Android.Views.KeyEventActions.Down)
     {
       var w = WidgetValue.Value;
       if (w != null)

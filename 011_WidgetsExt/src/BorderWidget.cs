@@ -52,10 +52,10 @@ public class BorderWidget : CanvasWidget
             var widthRadius = right - left; // intentionally
             var heightRadius = bottom - top;
             var radius = Radius;
-            // A radius larger than an extent is replaced by half of that extent; e.g. radius 50 on
-            // a 40-wide box becomes 20.
-            if (radius > widthRadius) radius = widthRadius / 2;
-            if (radius > heightRadius) radius = heightRadius / 2;
+            // A radius larger than half an extent is replaced by half of that extent; e.g. radius 30
+            // on a 40-wide box becomes 20, so the corner arcs never overlap.
+            if (radius > widthRadius / 2) radius = widthRadius / 2;
+            if (radius > heightRadius / 2) radius = heightRadius / 2;
             // The path starts at the top edge just left of the top-right corner and goes
             // clockwise, alternating corner arcs and edges.
             return new ShapeUnit((right - radius, top), fillColor, true, strokeThickness, strokeColor, [

@@ -38,6 +38,7 @@ public partial class HorizontalGridWidget : ContainerWidget
         _layouter = new(this, LayoutInternal);
         PaddingValue.Subscribe(_layouter.Layout);
         SpacingValue.Subscribe(_layouter.Layout);
+        CollapseInvisibleValue.Subscribe(_layouter.Layout);
     }
 
     public void Layout()
@@ -82,10 +83,6 @@ public partial class HorizontalGridWidget : ContainerWidget
 
     internal delegate bool TryGetValue2Delegate(LayoutConstraints p0, out float p1);
 
-    /// <summary>
-    /// Returns (height, width) even though the tuple is named (width, height); callers get the
-    /// values swapped relative to the names.
-    /// </summary>
     internal static (float width, float height) CalculateSize(
         OverflowWidget.TryGetValueDelegate tryGetWidth,
         OverflowWidget.TryGetValueDelegate tryGetWidthProportional,
@@ -105,7 +102,7 @@ public partial class HorizontalGridWidget : ContainerWidget
         }
 
         tryGetHeight(out var height);
-        return (height, width);
+        return (width, height);
     }
 
     /// <summary>

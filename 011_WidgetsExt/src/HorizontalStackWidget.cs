@@ -28,6 +28,7 @@ public partial class HorizontalStackWidget : ContainerWidget
         _layouter = new(this, LayoutInternal);
         PaddingValue.Subscribe(_layouter.Layout);
         SpacingValue.Subscribe(_layouter.Layout);
+        CollapseInvisibleValue.Subscribe(_layouter.Layout);
         // The stack sizes its own width from its children.
         Constraints.UseActualWidth = true;
     }
@@ -77,7 +78,6 @@ public partial class HorizontalStackWidget : ContainerWidget
         }
 
         tryGetHeight(out var height);
-        // Same (height, width) order as the grid helper.
-        return (height, width);
+        return (width, height);
     }
 }

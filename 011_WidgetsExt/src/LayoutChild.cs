@@ -34,7 +34,7 @@ public partial class VerticalStackWidget
 		child.Constraints.TryGetBottom (out var bottom);
 		var innerWidth = Width - Padding.Horizontal;
 		var (x, width) = OverflowWidget.CalculateHorizontalSize (innerWidth, child);
-		var (_, height) = HorizontalStackWidget.CalculateSize (OverflowWidget.GetterForHeight (child), OverflowWidget.GetterForWidth (child), child.Height);
+		var (height, _) = HorizontalStackWidget.CalculateSize (OverflowWidget.GetterForHeight (child), OverflowWidget.GetterForWidth (child), child.Height);
 		child.Size = (width, height);
 		// The child may have resized itself (a stack hugging its content), so its start is taken again.
 		(x, _) = OverflowWidget.CalculateHorizontalSize (innerWidth, child);
@@ -54,7 +54,7 @@ public partial class HorizontalStackWidget
 		child.Constraints.TryGetLeft (out var left);
 		child.Constraints.TryGetRight (out var right);
 		var innerHeight = Height - Padding.Vertical;
-		var (_, width) = CalculateSize (OverflowWidget.GetterForWidth (child), OverflowWidget.GetterForHeight (child), child.Width);
+		var (width, _) = CalculateSize (OverflowWidget.GetterForWidth (child), OverflowWidget.GetterForHeight (child), child.Width);
 		var (y, height) = OverflowWidget.CalculateVerticalSize (innerHeight, child);
 		child.Size = (width, height);
 		(y, _) = OverflowWidget.CalculateVerticalSize (innerHeight, child);
@@ -75,7 +75,7 @@ public partial class VerticalGridWidget
 		child.Constraints.TryGetBottom (out var bottom);
 		var innerWidth = Width - Padding.Horizontal;
 		var (x, width) = OverflowWidget.CalculateHorizontalSize (innerWidth, child);
-		var (_, height) = HorizontalGridWidget.CalculateSize (OverflowWidget.GetterForHeight (child), child.Constraints.TryGetHeightProportional, pixelsPerPercent, OverflowWidget.GetterForWidth (child));
+		var (height, _) = HorizontalGridWidget.CalculateSize (OverflowWidget.GetterForHeight (child), child.Constraints.TryGetHeightProportional, pixelsPerPercent, OverflowWidget.GetterForWidth (child));
 		child.Size = (width, height);
 		(x, _) = OverflowWidget.CalculateHorizontalSize (innerWidth, child);
 		child.Position = (Padding.Left + x, y + top);
@@ -99,7 +99,7 @@ public partial class HorizontalGridWidget
 		child.Constraints.TryGetLeft (out var left);
 		child.Constraints.TryGetRight (out var right);
 		var innerHeight = Height - Padding.Vertical;
-		var (_, width) = CalculateSize (OverflowWidget.GetterForWidth (child), child.Constraints.TryGetWidthProportional, pixelsPerPercent, OverflowWidget.GetterForHeight (child));
+		var (width, _) = CalculateSize (OverflowWidget.GetterForWidth (child), child.Constraints.TryGetWidthProportional, pixelsPerPercent, OverflowWidget.GetterForHeight (child));
 		var (y, height) = OverflowWidget.CalculateVerticalSize (innerHeight, child);
 		child.Size = (width, height);
 		(y, _) = OverflowWidget.CalculateVerticalSize (innerHeight, child);

@@ -31,6 +31,7 @@ public partial class VerticalStackWidget : ContainerWidget
         _layouter = new LayouterByChildren(this, LayoutInternal);
         PaddingValue.Subscribe(_layouter.Layout);
         SpacingValue.Subscribe(_layouter.Layout);
+        CollapseInvisibleValue.Subscribe(_layouter.Layout);
         // A parent reads this stack's measured height, because the stack sizes itself to its
         // content.
         Constraints.UseActualHeight = true;

@@ -95,12 +95,16 @@ namespace BraleNia.Tests
 			Assert.Contains ("Google Sign In", deleted[^1]);
 			Assert.Contains ("Cancelled", deleted[^1]);
 
-			var social = Screens (app.Run (UserTab + "\n" + GoogleButton + "\nwait 500\ntap Log Out\n" + AmazonButton + "\nwait 1000",
-				("GOOGLE_SIGNIN_ACCOUNT", "gina@gmail.example")));
+			var socialOutput = app.Run (UserTab + "\n" + GoogleButton + "\nwait 500\ntap Log Out\n" + AmazonButton + "\nwait 1000",
+				("GOOGLE_SIGNIN_ACCOUNT", "gina@gmail.example"));
+			var social = Screens (socialOutput);
 			Assert.Contains ("Log Out", social[2]);
 			Assert.Contains ("Signed in with google: gina@gmail.example", app.ServerOutput);
 			Assert.Contains ("Log Out", social[^1]);
 			Assert.Contains ("Signed in with amazon", app.ServerOutput);
+			// The callback address is logged without its token.
+			Assert.Contains ("/callback", socialOutput);
+			Assert.DoesNotContain ("callback?token=", socialOutput);
 		}
 
 		static string[] Screens (string output) => output.Split ("---- screen ----")[1..];

@@ -96,3 +96,29 @@ public class ApiDataMapperProviderTests
 			error.Violations.Select (it => (it.PropertyPath, it.Message)));
 	}
 }
+
+public class ScanAndSignTests
+{
+	/// <summary>A non-ISBN value and then an ISBN within the second: the ISBN is taken once the window closes.</summary>
+	[Fact]
+	public void ScannerPrefersAnIsbnSeenWithinItsWindow ()
+	{
+		var filter = new ScannerResultFilter ();
+		Assert.False (filter.OnNext ("SALE 50", out _));
+		Assert.False (filter.OnNext ("9780306406157", out _));
+		Thread.Sleep (1100);
+		Assert.True (filter.OnNext ("SALE 60", out var result));
+		Assert.Equal ("9780306406157", result);
+	}
+
+	/// <summary>Requests signed at the same time on several threads get the same signatures as one at a time.</summary>
+	[Fact]
+	public void SignaturesMadeAtOnceMatchThoseMadeOneByOne ()
+	{
+		var times = Enumerable.Range (1_700_000_000, 2000).Select (it => (long) it).ToArray ();
+		var oneByOne = times.Select (it => MobileAuthProvider.GetSign (it, "secret")).ToArray ();
+		var atOnce = new string[times.Length];
+		Parallel.For (0, times.Length, new ParallelOptions { MaxDegreeOfParallelism = 8 }, i => atOnce [i] = MobileAuthProvider.GetSign (times [i], "secret"));
+		Assert.Equal (oneByOne, atOnce);
+	}
+}

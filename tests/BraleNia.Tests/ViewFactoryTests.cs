@@ -2,6 +2,7 @@
 
 using System.Linq;
 using Android.App;
+using Android.Views;
 using Widgets.Core;
 using Widgets.Droid;
 using Widgets.Ext;
@@ -36,5 +37,46 @@ public class ViewFactoryTests
 		ins.Tap (sell.CenterX, sell.CenterY);
 		ins.WaitForIdleSync ();
 		Assert.Equal (1, clicks);
+	}
+
+	/// <summary>
+	/// One press of Enter (key down and key up) in a focused field accepts the edit once.
+	/// </summary>
+	[Fact]
+	public void EnterInAFieldAcceptsTheEditOnce ()
+	{
+		var ins = new Instrumentation ();
+		var activity = ins.StartActivitySync<Activity> ();
+		var accepted = 0;
+		var input = new TextInputWidget { Constraints = { Left = 20, Top = 100, Width = 200, Height = 30 } };
+		input.EditAccepted.Add (() => accepted++);
+		activity.SetContentView (new ViewFactory (activity).GetView (new RootWidget { Content = new OverflowWidget { Widgets = (input, new BorderWidget ()) } }));
+		input.Focused = true;
+		ins.WaitForIdleSync ();
+
+		var field = activity.CurrentFocus!;
+		field.DispatchKeyEvent (new KeyEvent (KeyEventActions.Down, Keycode.Enter));
+		field.DispatchKeyEvent (new KeyEvent (KeyEventActions.Up, Keycode.Enter));
+		Assert.Equal (1, accepted);
+	}
+
+	/// <summary>
+	/// The image factory's fonts use a context at font scale 1, and the app's own context keeps the user's scale.
+	/// </summary>
+	[Fact]
+	public void ImageFactoryLeavesTheUsersFontScale ()
+	{
+		var activity = new Instrumentation ().StartActivitySync<Activity> ();
+		activity.Resources.Configuration.FontScale = 1.3f;
+		try
+		{
+			var factory = new ImageFactory (activity);
+			Assert.Equal (1f, factory.ConfiguredContext.Resources.Configuration.FontScale);
+			Assert.Equal (1.3f, activity.Resources.Configuration.FontScale);
+		}
+		finally
+		{
+			activity.Resources.Configuration.FontScale = 1f;
+		}
 	}
 }

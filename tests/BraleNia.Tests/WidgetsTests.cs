@@ -26,6 +26,11 @@ public class WidgetsTests
 		first.Visible = false;
 		Assert.Equal (4, second.Y);
 		Assert.Equal (40, stack.Height);
+
+		// Turning the collapse off gives the hidden child its place back at once.
+		stack.CollapseInvisible = false;
+		Assert.Equal (34, second.Y);
+		Assert.Equal (70, stack.Height);
 	}
 
 	[Fact]
@@ -81,6 +86,33 @@ public class WidgetsTests
 		Assert.Equal (new Vector2 (28, 0), text.Position);
 		Assert.Equal (new Vector2 (50, 40), text.Size);
 		Assert.Equal (78, stack.Width);
+	}
+
+	[Fact]
+	public void RoundedShapesKeepTheirCornersWithinHalfTheSide ()
+	{
+		// A border radius above half the side (but not above the side) is cut to half of it.
+		var border = (ShapeUnit) new BorderWidget { Radius = 30 }.OnVisual (40, 60).Single ();
+		Assert.Equal ((20d, 0d), border.StartPoint);
+		Assert.All (border.Segments.OfType<Arc> (), arc => Assert.Equal (20, arc.Radius));
+
+		// A one-layer shadow is drawn in the full shadow colour.
+		var shadow = (ShapeUnit) new BraleNia.BorderShadowWidget { Blur = 1, ShadowColor = (10, 20, 30) }.OnVisual (40, 40).Single ();
+		Assert.Equal (new RgbaColor (10, 20, 30, 255), shadow.FillColor);
+	}
+
+	class HalfEmFont : IFont
+	{
+		public (float Width, float Height) MeasureText (string? text, float textSize)
+			=> ((text ?? "").Split ('\n').Max (line => line.Length) * textSize / 2, textSize);
+	}
+
+	[Fact]
+	public void WrappedTextStartsWithAWordTooWideForTheLine ()
+	{
+		var wrapLine = typeof (BraleNia.BookshelfModelController).Assembly.GetType ("BraleNia.WidgetUtils")!.GetMethod ("WrapLine")!;
+		var (lines, _) = ((string, Vector2)) wrapLine.Invoke (null, [new HalfEmFont (), 10f, "Supercalifragilistic is long", 50f])!;
+		Assert.Equal ("Supercalifragilistic\nis long", lines);
 	}
 
 	[Fact]
