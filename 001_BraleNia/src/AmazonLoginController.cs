@@ -78,19 +78,26 @@ public class AmazonLoginController: IOnClosePage
   }
 
   /// <summary>
-  /// Async void: the navigation callback cannot await, so exceptions here are not observed by the
-  /// caller.
+  /// Async void: the navigation callback cannot await, so a failing merge check shows as an alert
+  /// here.
   /// </summary>
   private async void ApplyLogin(string token)
   {
-    var completed = await _bookshelfMergeController.OnLogin(null, token);
-    if (completed)
+    try
     {
-      _state.CompleteWithClose();
+      var completed = await _bookshelfMergeController.OnLogin(null, token);
+      if (completed)
+      {
+        _state.CompleteWithClose();
+      }
+      else
+      {
+        _page.ShowMergePopup();
+      }
     }
-    else
+    catch (Exception e)
     {
-      _page.ShowMergePopup();
+      _page.Alert = ErrorUtils.ExtractMessage(e);
     }
   }
 

@@ -85,16 +85,23 @@ public class XLoginController :
     }
 
     /// <summary>
-    /// async void, fired from the navigation callback so navigation is not blocked; no email is
-    /// known for social login, hence null.
+    /// async void, fired from the navigation callback so navigation is not blocked, so a failing
+    /// merge check shows as an alert here; no email is known for social login, hence null.
     /// </summary>
     private async void ApplyLogin(string token)
     {
-        var isSwitchUser = await _bookshelfMergeController.OnLogin(null, token);
-        if (isSwitchUser)
-            _state.CompleteWithClose();
-        else
-            _page.ShowMergePopup();
+        try
+        {
+            var isSwitchUser = await _bookshelfMergeController.OnLogin(null, token);
+            if (isSwitchUser)
+                _state.CompleteWithClose();
+            else
+                _page.ShowMergePopup();
+        }
+        catch (Exception e)
+        {
+            _page.Alert = ErrorUtils.ExtractMessage(e);
+        }
     }
 
     void IOnClosePage.Close()
