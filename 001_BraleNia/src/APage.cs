@@ -118,9 +118,9 @@ public abstract class APage<T> : IPage2<T>
         return action;
     }
     
-    protected void RaiseAction2( T  c )
+    protected void RaiseAction2( T  action )
     {
-        _actions2.OnNext( c );
+        _actions2.OnNext( action );
     }
     
     private LoadingWidget _loading;
@@ -138,7 +138,7 @@ public abstract class APage<T> : IPage2<T>
             
         // Completes when the alert widget reports it is hidden; the subscription is disposed in
         // finally whether the wait ends normally or by exception.
-        var p0 = _alert.Widget.VisibleValue.Subscribe( vis => { if ( !vis ) tcs.TrySetResult(); } );
+        var subscription = _alert.Widget.VisibleValue.Subscribe( vis => { if ( !vis ) tcs.TrySetResult(); } );
 
         try
         {
@@ -146,7 +146,7 @@ public abstract class APage<T> : IPage2<T>
         }
         finally
         {
-            p0.Dispose();
+            subscription.Dispose();
         }
     }
 
@@ -158,11 +158,11 @@ public abstract class APage<T> : IPage2<T>
     
     public string? BookshelfBubbleText { set { if (Footer != null) Footer.BubbleText = value; } }
 
-    public IDisposable LoadingUsing( string? text, int c, int d )
+    public IDisposable LoadingUsing( string? text, int done, int total )
     {
         _loading.Text    = text;
         _loading.Visible = true;
-        _loading.Progress.Report( (c,d) );
+        _loading.Progress.Report( (done,total) );
         
         return new DisposableAction( () => _loading.Visible = false );
     }
