@@ -19,17 +19,17 @@ public class AmazonLoginController: IOnClosePage
   private MainStoryboardTemplate.AmazonLoginState _state = null!;
   private LogInWebPage _page = null!;
 
-  internal AmazonLoginController(IPageActivator c, BraleNiaAppDependencies d, BraleNiaApiService f, BookshelfControllerManager g, ActiveUserController h)
+  internal AmazonLoginController(IPageActivator pageActivator, BraleNiaAppDependencies dependencies, BraleNiaApiService apiService, BookshelfControllerManager bookshelfControllerManager, ActiveUserController activeUserController)
   {
-    _pageActivator = c;
-    _dependencies = d;
-    _apiService = f;
-    _bookshelfMergeController = new BookshelfMergeController(g, h);
+    _pageActivator = pageActivator;
+    _dependencies = dependencies;
+    _apiService = apiService;
+    _bookshelfMergeController = new BookshelfMergeController(bookshelfControllerManager, activeUserController);
   }
 
-  internal void Run(MainStoryboardTemplate.AmazonLoginState c)
+  internal void Run(MainStoryboardTemplate.AmazonLoginState state)
   {
-    _state = c;
+    _state = state;
 
     var page = _page = _pageActivator.ActivatePage<LogInWebPage>(new LogInWebPage(_pageActivator.ImageRepository, _pageActivator.FontRepository));
     page.CanNavigateTo = OnCanNavigateTo;
