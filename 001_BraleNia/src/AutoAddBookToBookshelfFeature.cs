@@ -42,16 +42,16 @@ internal class AutoAddBookToBookshelfFeature(
       return false;
     if (!_page.IsSell)
       return false;
-    if (_history.TryGetValue(isbn, out var valueTuple))
+    if (_history.TryGetValue(isbn, out var lastScan))
     {
-      DateTimeOffset item1 = valueTuple.Item1;
-      string item2 = valueTuple.Item2;
+      DateTimeOffset lastTime = lastScan.Item1;
+      string lastResult = lastScan.Item2;
       // A scan of the same ISBN within 4 seconds of its last result is dropped silently, since the
       // camera keeps reporting the same barcode.
-      if (item1.AddSeconds(4.0) > DateTimeOffset.UtcNow)
+      if (lastTime.AddSeconds(4.0) > DateTimeOffset.UtcNow)
         return true;
       // Past 4 seconds a book with no offers gets the message again without a new price request.
-      if (item2 == "skip")
+      if (lastResult == "skip")
       {
         _page.ShowMessage("Not currently buying", false);
         return true;
@@ -64,11 +64,11 @@ internal class AutoAddBookToBookshelfFeature(
     }
     using (_page.LoadingUsing())
     {
-      SellDto r;
+      SellDto sellPrices;
       try
       {
-        r = await _bookPriceProvider.GetCachedSellPricesAsync(isbn);
-        if (r == null)
+        sellPrices = await _bookPriceProvider.GetCachedSellPricesAsync(isbn);
+        if (sellPrices == null)
           throw new WebException();
       }
       catch (Exception)
@@ -78,7 +78,7 @@ internal class AutoAddBookToBookshelfFeature(
       }
       // A book counts as bought only if some offer is above zero; all-zero or empty price lists go
       // to the skip branch.
-      if ((r.prices.Any(it => it.priceValue > 0.0f)))
+      if ((sellPrices.prices.Any(it => it.priceValue > 0.0f)))
       {
         _braleniaAnalytics.OffersAddBookshelf();
         await _bookshelfModelController.AddAsync(isbn);
