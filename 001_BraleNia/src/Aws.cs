@@ -70,15 +70,14 @@ public class MobileAuthProvider
         var list = new List<byte>();
         list.AddRange(bytes);
         list.Add((byte)':');
-        var hms64chars = shaBytes.Take(5);
-        foreach (var hms64char in hms64chars)
+        var hashPrefix = shaBytes.Take(5);
+        foreach (var hashByte in hashPrefix)
         {
-            var hex = hms64char.ToString("x2");
+            var hex = hashByte.ToString("x2");
             list.Add((byte)hex[0]);
             list.Add((byte)hex[1]);
         }
-        var text = Convert.ToBase64String(list.ToArray()).TrimEnd('=');
-        return text;
+        return Convert.ToBase64String(list.ToArray()).TrimEnd('=');
     }
 }
 
