@@ -6,25 +6,25 @@ namespace BraleNia
 {
 	static class BookDtoUtils
 	{
-		public static bsBook PrepareBook(SellDto a)
+		public static bsBook PrepareBook(SellDto sellDto)
 		{
-			return PrepareBook(a.book, a.prices);
+			return PrepareBook(sellDto.book, sellDto.prices);
 		}
 
 		/// <summary>
 		/// Best price is the offer with the highest priceValue; with no offers, or no authors, the
 		/// field falls back to "N/A".
 		/// </summary>
-		public static bsBook PrepareBook(BookDto a, IReadOnlyCollection<SellPriceDto> b)
+		public static bsBook PrepareBook(BookDto book, IReadOnlyCollection<SellPriceDto> prices)
 		{
 			return new()
 			{
-				imageUrl = a.image,
-				title = a.title,
-				author = a.author.FirstOrDefault() ?? "N/A",
-				isbn10 = a.isbn10,
-				isbn13 = a.isbn13,
-				price = b.OrderByDescending(it => it.priceValue).FirstOrDefault()?.price ?? "N/A",
+				imageUrl = book.image,
+				title = book.title,
+				author = book.author.FirstOrDefault() ?? "N/A",
+				isbn10 = book.isbn10,
+				isbn13 = book.isbn13,
+				price = prices.OrderByDescending(it => it.priceValue).FirstOrDefault()?.price ?? "N/A",
 			};
 		}
 	}
