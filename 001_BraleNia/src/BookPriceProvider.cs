@@ -192,15 +192,12 @@ public class BookPriceProvider
             && sellInfo.Expired > DateTimeOffset.UtcNow
             && sellInfo.Dto.fetched == sellInfo.Dto.expected)
         {
-            var dtoAny = sellInfo.Dto;
-            return dtoAny;
+            return sellInfo.Dto;
         }
 
-        var dto = await LoadingStrategy(
+        return await LoadingStrategy(
             () => this.TouchSellPricesAsync(isbn13),
             completeFunc: (it) => it.fetched == it.expected);
-
-        return dto;
     }
 
     public async Task<BuyDto> GetBuyPricesAsync(Utils.ISBN13 isbn13)
@@ -209,11 +206,10 @@ public class BookPriceProvider
             && buyPriceInfo.Expired > DateTimeOffset.UtcNow
             && buyPriceInfo.Dto.fetched == buyPriceInfo.Dto.expected)
         {
-            var dto = buyPriceInfo.Dto;
-            return dto;
+            return buyPriceInfo.Dto;
         }
 
-        var result = await LoadingStrategy(async () =>
+        return await LoadingStrategy(async () =>
         {
             var response = await this._braleNiaApiService.GetBuyPricesAsync(isbn13);
             this.UpdateBuyDto(isbn13, response);
@@ -221,8 +217,6 @@ public class BookPriceProvider
 
             return response;
         }, completeFunc: (dto) => dto.fetched == dto.expected);
-
-        return result;
     }
 
     /// <summary>
@@ -292,14 +286,12 @@ public class BookPriceProvider
     {
         // Entries expire 5 minutes after the fetch. For example, a fetch at 12:00 stays valid
         // until 12:05.
-        BookSellPriceInfo bookSellPriceInfo = new BookSellPriceInfo(DateTimeOffset.UtcNow.Add(TimeLimit), dto);
-        this._sellCache[isbn13] = bookSellPriceInfo;
+        this._sellCache[isbn13] = new BookSellPriceInfo(DateTimeOffset.UtcNow.Add(TimeLimit), dto);
     }
 
     private void UpdateBuyDto(Utils.ISBN13 isbn13, BuyDto dto)
     {
-        BookBuyPriceInfo bookBuyPriceInfo = new BookBuyPriceInfo(DateTimeOffset.UtcNow.Add(TimeLimit), dto);
-        this._buyCache[isbn13] = bookBuyPriceInfo;
+        this._buyCache[isbn13] = new BookBuyPriceInfo(DateTimeOffset.UtcNow.Add(TimeLimit), dto);
     }
 
     private void UpdateBestOffer(BookDto book, string vendor, float price)
