@@ -231,12 +231,12 @@ public class BookPriceProvider
         TDto dto = default;
 
         int errorsLimit = 3;
-        int n = errorsLimit;
+        int attemptsLeft = errorsLimit;
 
         // An incomplete answer costs one attempt and waits 500 ms before the next call.
-        while (n > 0)
+        while (attemptsLeft > 0)
         {
-            n--;
+            attemptsLeft--;
             try
             {
                 dto = await loadFunc();
@@ -260,13 +260,13 @@ public class BookPriceProvider
                     if (errorsLimit > 0)
                     {
                         // do not decrement loop counter
-                        n++;
+                        attemptsLeft++;
                         errorsLimit--;
                     }
 
                     // The 2 s pause is skipped when no attempt is left, so the caller gets the
                     // result without waiting.
-                    if (n > 0)
+                    if (attemptsLeft > 0)
                     {
                         await Task.Delay(2000);
                     }
