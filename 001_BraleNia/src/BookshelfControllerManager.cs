@@ -57,8 +57,8 @@ public class BookshelfControllerManager
     /// </summary>
     private void UpdateCurrentBookshelf()
     {
-        var recipt = _activeUserController.Token.Value;
-        if (recipt == null)
+        var token = _activeUserController.Token.Value;
+        if (token == null)
         {
             // The wrapper is switched before the remote fields are cleared, so callers never reach
             // a dropped controller.
@@ -70,9 +70,9 @@ public class BookshelfControllerManager
             return;
         }
 
-        if (_remoteBookshelfModel == null || _remoteBookshelfBackend == null || _remoteBookshelfBackend.Token != recipt)
+        if (_remoteBookshelfModel == null || _remoteBookshelfBackend == null || _remoteBookshelfBackend.Token != token)
         {
-            _remoteBookshelfBackend = new RemoteBookshelfBackend(_braleNiaApiService, recipt);
+            _remoteBookshelfBackend = new RemoteBookshelfBackend(_braleNiaApiService, token);
             _remoteBookshelfModel = new BookshelfModelController(_remoteBookshelfBackend);
         }
 
