@@ -18,12 +18,12 @@ namespace BraleNia
 		/// Only the fields relevant to a Code are set; the rest stay null or
 		/// FooterAction.Codes.None.
 		/// </summary>
-		private BookshelfPageAction(Codes a, string b = null, string c = null, FooterAction.Codes d = FooterAction.Codes.None)
+		private BookshelfPageAction(Codes code, string isbn13 = null, string email = null, FooterAction.Codes footerCode = FooterAction.Codes.None)
 		{
-			Code = a;
-			ISBN13 = b;
-			Email = c;
-			FooterCode = d;
+			Code = code;
+			ISBN13 = isbn13;
+			Email = email;
+			FooterCode = footerCode;
 		}
 
 		public static BookshelfPageAction Close()
@@ -33,26 +33,22 @@ namespace BraleNia
 
 		public static BookshelfPageAction HardwareBack()
 		{
-			var a = new BookshelfPageAction(Codes.HardwareBack);
-			return a;
+			return new BookshelfPageAction(Codes.HardwareBack);
 		}
 
-		public static BookshelfPageAction Footer(FooterAction.Codes a)
+		public static BookshelfPageAction Footer(FooterAction.Codes footerCode)
 		{
-			var b = new BookshelfPageAction(Codes.Footer, null, null, a);	
-			return b;
+			return new BookshelfPageAction(Codes.Footer, null, null, footerCode);	
 		}
 
 		public static BookshelfPageAction SellBook(string isbn13)
 		{
-			var a = new BookshelfPageAction(Codes.SellBook, isbn13);
-			return a;
+			return new BookshelfPageAction(Codes.SellBook, isbn13);
 		}
 
 		public static BookshelfPageAction RemoveBook(string isbn13)
 		{
-			var a = new BookshelfPageAction(Codes.RemoveBook, isbn13);
-			return a;
+			return new BookshelfPageAction(Codes.RemoveBook, isbn13);
 		}
 
 		public static BookshelfPageAction OpenEmailList()
@@ -60,9 +56,9 @@ namespace BraleNia
 			return new(Codes.OpenEmailList);
 		}
 
-		public static BookshelfPageAction EmailList(string a)
+		public static BookshelfPageAction EmailList(string email)
 		{
-			return new(Codes.EmailList, null, a);
+			return new(Codes.EmailList, null, email);
 		}
 
 		public static BookshelfPageAction ClearList()
@@ -73,9 +69,9 @@ namespace BraleNia
 		/// <summary>
 		/// The text is stored in ISBN13, since there is no separate text field.
 		/// </summary>
-		public static BookshelfPageAction CopyText(string a)
+		public static BookshelfPageAction CopyText(string text)
 		{
-			return new(Codes.CopyText, a);
+			return new(Codes.CopyText, text);
 		}
 
 		public enum Codes
