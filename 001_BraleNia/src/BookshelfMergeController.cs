@@ -11,10 +11,10 @@ internal class BookshelfMergeController
   private string? _savedEmail;
   private string? _savedToken;
 
-  public BookshelfMergeController(BookshelfControllerManager c, ActiveUserController d)
+  public BookshelfMergeController(BookshelfControllerManager bookshelfControllerManager, ActiveUserController activeUserController)
   {
-    _bookshelfControllerManager = c;
-    _activeUserController = d;
+    _bookshelfControllerManager = bookshelfControllerManager;
+    _activeUserController = activeUserController;
   }
 
   //! False -> Will merge/delete
