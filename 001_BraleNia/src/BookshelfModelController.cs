@@ -8,9 +8,9 @@ public class BookshelfModelController : IBookshelfModelController
     public BindableValue<int> BookCountValue => _bookCountValue;
     private readonly BindableValue<int> _bookCountValue = new(0);
 
-    public BookshelfModelController(IBookshelfBackend model)
+    public BookshelfModelController(IBookshelfBackend backend)
     {
-        _backend = model;
+        _backend = backend;
         InitAsync();
     }
 
@@ -37,10 +37,10 @@ public class BookshelfModelController : IBookshelfModelController
     /// </summary>
     public async Task<IReadOnlyList<ISBN13>> GetAllAsync()
     {
-        var book13 = await _backend.GetAllAsync();
+        var isbns = await _backend.GetAllAsync();
 
-        _bookCountValue.Value = book13.Count;
-        return book13;
+        _bookCountValue.Value = isbns.Count;
+        return isbns;
     }
 
     public async Task<bool> ContainsAsync(ISBN13 isbn13)
