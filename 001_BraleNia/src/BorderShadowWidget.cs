@@ -84,7 +84,7 @@ namespace BraleNia
 		private ShapeUnit BuildShape(double x, double y, double width, double height, RgbaColor color, double radius)
 		{
 			var thickness = 0;
-			var extraParams = (RgbaColor)((byte)0, (byte)0, (byte)0);
+			var strokeColor = (RgbaColor)((byte)0, (byte)0, (byte)0);
 			if (radius > 0)
 			{
 				// Shape coordinates are edges, not sizes, so the extent is right minus left.
@@ -105,7 +105,7 @@ namespace BraleNia
 					fillColor: color,
 					isClosed: true,
 					strokeThickness: thickness,
-					strokeColor: extraParams,
+					strokeColor: strokeColor,
 					segments: new AShapeSegment[]
 					{
 						new Arc(width, y + radius, radius),
@@ -122,7 +122,7 @@ namespace BraleNia
 				fillColor: color,
 				isClosed: true,
 				strokeThickness: thickness,
-				strokeColor: extraParams,
+				strokeColor: strokeColor,
 				segments: new AShapeSegment[]
 				{
 					new Polyline(new []
@@ -148,21 +148,21 @@ namespace BraleNia
             {
 				return _blur;
 			}
-			var pow = new double[blur];
+			var weights = new double[blur];
 			var sum = 0d;
 			for (var index = 0; index < blur; index++)
             {
-				var xx = index * index;
-				sum += xx;
-				pow[index] = xx;
+				var square = index * index;
+				sum += square;
+				weights[index] = square;
 			}
 			for (var index = 0; index < blur; index++)
             {
 				// Blur 1 has a single layer of weight 0 (sum 0), which then takes the whole weight.
-				pow[index] = sum > 0 ? pow[index] / sum : 1;
+				weights[index] = sum > 0 ? weights[index] / sum : 1;
 			}
-			_blur = pow;
-			return pow;
+			_blur = weights;
+			return weights;
 		}
 	}
 }
