@@ -178,8 +178,7 @@ public class BraleNiaApiService
         BraleniaApiToken? token, Dictionary<string, object> payload)
     {
         var json = _encoder.Encode(payload);
-        var result = await SendRequestAsync<TData>(method, endpoint, mapper, token, json);
-        return result;
+        return await SendRequestAsync<TData>(method, endpoint, mapper, token, json);
     }
 
     public async Task EmailBookshelf(string email, IEnumerable<string> isbns)
@@ -215,8 +214,7 @@ public class BraleNiaApiService
     private async Task<(string, HttpStatusCode)> PostAsync(string endpoint, Dictionary<string, object> payload, BraleniaApiToken? token = null)
     {
         var json = _encoder.Encode(payload);
-        var response = await SendRequestAsync(HttpMethod.Post, endpoint, token, json);
-        return response;
+        return await SendRequestAsync(HttpMethod.Post, endpoint, token, json);
     }
 
     public async Task<SellDto> GetSellPricesAsync(ISBN13 isbn13, bool allVendors)
@@ -225,26 +223,22 @@ public class BraleNiaApiService
         // is sent.
         var allVendorsQuery = allVendors ? "&vendors=all" : "";
 
-        var dto = await GetAsync<SellDto>(
+        return await GetAsync<SellDto>(
             $"/prices/sell/{isbn13.Value}?view=grid{allVendorsQuery}",
             _dataMapperProvider.GetMapper(),
             null
         );
-
-        return dto;
     }
 
     public async Task<BuyDto> GetBuyPricesAsync(ISBN13 isbn13)
     {
         // Passes an absolute URL, which CompleteUrl leaves unchanged; the result is the same as
         // "/prices/buy/...".
-        var dto = await GetAsync<BuyDto>(
+        return await GetAsync<BuyDto>(
             $"{BaseApiLink}/prices/buy/{isbn13.Value}?vendors=all",
             _dataMapperProvider.GetMapper(),
             null
         );
-
-        return dto;
     }
 
     public async Task<UserApiDto> SignUpAsync(string email, string password)
@@ -255,8 +249,7 @@ public class BraleNiaApiService
             ["password"] = password,
         };
 
-        var result = await PostAsync<UserApiDto>("/users", _dataMapperProvider.GetLoginDataMapper(), payload);
-        return result;
+        return await PostAsync<UserApiDto>("/users", _dataMapperProvider.GetLoginDataMapper(), payload);
     }
 
     /// <summary>
@@ -265,14 +258,12 @@ public class BraleNiaApiService
     /// </summary>
     private async Task<TData> GetAsync<TData>(string endpoint, IDataMapper mapper, BraleniaApiToken? token)
     {
-        var result = await SendRequestAsync<TData>(HttpMethod.Get, endpoint, mapper, token);
-        return result;
+        return await SendRequestAsync<TData>(HttpMethod.Get, endpoint, mapper, token);
     }
 
     private async Task<TData> PostAsync<TData>(string endpoint, IDataMapper mapper, Dictionary<string, object> payload)
     {
-        var result = await SendRequestAsync<TData>(HttpMethod.Post, endpoint, mapper, null, payload);
-        return result;
+        return await SendRequestAsync<TData>(HttpMethod.Post, endpoint, mapper, null, payload);
     }
 
     public async Task<TokenApiDto> LogInAsync(string email, string password)
@@ -283,8 +274,7 @@ public class BraleNiaApiService
             ["password"] = password,
         };
 
-        var result = await PostAsync<TokenApiDto>("auth", _dataMapperProvider.GetLoginDataMapper(), payload);
-        return result;
+        return await PostAsync<TokenApiDto>("auth", _dataMapperProvider.GetLoginDataMapper(), payload);
     }
 
     public async Task<TokenApiDto> LogInWithGoogleAsync(string token)
@@ -294,8 +284,7 @@ public class BraleNiaApiService
             ["token"] = token,
         };
 
-        var result = await PostAsync<TokenApiDto>("oauth/mobile/google", _dataMapperProvider.GetLoginDataMapper(), payload);
-        return result;
+        return await PostAsync<TokenApiDto>("oauth/mobile/google", _dataMapperProvider.GetLoginDataMapper(), payload);
     }
 
     public async Task<TokenApiDto> LogInWithAppleAsync(string userId, string token, string familyName, string givenName)
@@ -308,8 +297,7 @@ public class BraleNiaApiService
             ["givenName"] = givenName,
         };
 
-        var result = await PostAsync<TokenApiDto>("oauth/mobile/apple", _dataMapperProvider.GetLoginDataMapper(), payload);
-        return result;
+        return await PostAsync<TokenApiDto>("oauth/mobile/apple", _dataMapperProvider.GetLoginDataMapper(), payload);
     }
 
     public async Task ResetPasswordAsync(string email)
@@ -324,8 +312,7 @@ public class BraleNiaApiService
 
     public async Task<UserApiDto> GetUserAsync(BraleniaApiToken token)
     {
-        var result = await GetAsync<UserApiDto>("auth", _dataMapperProvider.GetLoginDataMapper(), token);
-        return result;
+        return await GetAsync<UserApiDto>("auth", _dataMapperProvider.GetLoginDataMapper(), token);
     }
 
     internal async Task DeleteUserAsync(string email, BraleniaApiToken token)
@@ -346,8 +333,7 @@ public class BraleNiaApiService
     {
         // Pages are requested one at a time, sell view only, sorted by date added; the page
         // numbering base is the server's.
-        var result = await GetAsync<WatchlistListApiDto>($"watches?type=sell&sellSort=dateAdded&page={page}", _dataMapperProvider.GetLoginDataMapper(), token);
-        return result;
+        return await GetAsync<WatchlistListApiDto>($"watches?type=sell&sellSort=dateAdded&page={page}", _dataMapperProvider.GetLoginDataMapper(), token);
     }
 
     public async Task WatchlistRemoveById(string id, BraleniaApiToken token)
