@@ -9,9 +9,9 @@ public class BraleniaAnalytics
     private readonly List<int> _fibonacci = [0, 1, 2];
     private int _maxTrackedCount = -1;
 
-    public BraleniaAnalytics(IAnalyticsService c) => _analyticsService = c;
+    public BraleniaAnalytics(IAnalyticsService analyticsService) => _analyticsService = analyticsService;
 
-    public void Track(string c) => _analyticsService.Track(c);
+    public void Track(string eventName) => _analyticsService.Track(eventName);
     public void AppOpen() => _analyticsService.Track("app_open");
 
     internal void HomeToggleSell() => _analyticsService.Track("sell_tab_main_screen");
@@ -55,42 +55,42 @@ public class BraleniaAnalytics
     internal void ProAccountOpen() => _analyticsService.Track("pro_account_burger_link_click");
 
     /// <summary>
-    /// Sends one milestone event per Fibonacci number reached, each at most once. c=4 first tracks
-    /// 0,1,2,3. A later c=6 tracks only 5, and counts at or below the highest seen send nothing.
+    /// Sends one milestone event per Fibonacci number reached, each at most once. count=4 first tracks
+    /// 0,1,2,3. A later count=6 tracks only 5, and counts at or below the highest seen send nothing.
     /// </summary>
-    public void TrackBooksCount(int c)
+    public void TrackBooksCount(int count)
     {
-        if (_maxTrackedCount >= c) return;
+        if (_maxTrackedCount >= count) return;
 
         lock (_fibonacci)
         {
             // Checked again under the lock because another caller may have raised the maximum
             // while this one waited.
-            if (_maxTrackedCount >= c) return;
+            if (_maxTrackedCount >= count) return;
 
-            while (_fibonacci[^1] <= c) _fibonacci.Add(_fibonacci[^1] + _fibonacci[^2]);
+            while (_fibonacci[^1] <= count) _fibonacci.Add(_fibonacci[^1] + _fibonacci[^2]);
 
-            for (int i = 0; i < _fibonacci.Count && _fibonacci[i] <= c; ++i)
+            for (int i = 0; i < _fibonacci.Count && _fibonacci[i] <= count; ++i)
             {
-                int e = _fibonacci[i];
-                if (e <= _maxTrackedCount) continue;
+                int milestone = _fibonacci[i];
+                if (milestone <= _maxTrackedCount) continue;
 
-                _maxTrackedCount = e;
-                _analyticsService.Track($"ak_book_count_{e}");
+                _maxTrackedCount = milestone;
+                _analyticsService.Track($"ak_book_count_{milestone}");
             }
 
-            // Records c itself rather than the last milestone, so lower or equal counts return
+            // Records count itself rather than the last milestone, so lower or equal counts return
             // early.
-            _maxTrackedCount = c;
+            _maxTrackedCount = count;
         }
     }
 
-    internal void TrackUrl(string c)
+    internal void TrackUrl(string url)
     {
-        if (string.IsNullOrEmpty(c)) return;
+        if (string.IsNullOrEmpty(url)) return;
 
         // Only an absolute URL has a host to track.
-        if (!Uri.TryCreate(c, UriKind.Absolute, out Uri uri)) return;
+        if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) return;
 
         StringBuilder stringBuilder = new("ak_url");
         Appender(uri.Host);
@@ -99,18 +99,18 @@ public class BraleniaAnalytics
         // Only query keys are kept and their values are dropped. Sorting makes the event the same
         // whatever the parameter order, and an empty query gives one empty key, which Appender
         // skips.
-        foreach (string k in (uri.Query ?? "").TrimStart('?').Split('&').Select(it => it.Split('=')[0])
-                     .Order()) Appender(k);
+        foreach (string key in (uri.Query ?? "").TrimStart('?').Split('&').Select(it => it.Split('=')[0])
+                     .Order()) Appender(key);
 
         _analyticsService.Track($"{stringBuilder}");
         return;
 
         void Appender(string s)
         {
-            string c1 = Sanitize(s);
-            if (string.IsNullOrEmpty(c1)) return;
+            string part = Sanitize(s);
+            if (string.IsNullOrEmpty(part)) return;
             stringBuilder.Append('_');
-            stringBuilder.Append(c1);
+            stringBuilder.Append(part);
         }
     }
     
@@ -118,21 +118,21 @@ public class BraleniaAnalytics
     /// Keeps letters and digits and turns each run of other characters into a single '_', dropping
     /// leading and trailing runs, so "/b//c/" becomes "b_c".
     /// </summary>
-    private static string Sanitize(string c)
+    private static string Sanitize(string text)
     {
         StringBuilder stringBuilder = new();
         bool acceptUnderscore = false;
         
-        foreach (char c1 in c)
+        foreach (char ch in text)
         {
-            if (char.IsLetterOrDigit(c1))
+            if (char.IsLetterOrDigit(ch))
             {
                 if (acceptUnderscore)
                 {
                     acceptUnderscore = false;
                     stringBuilder.Append('_');
                 }
-                stringBuilder.Append(c1);
+                stringBuilder.Append(ch);
                 continue;
             }
             
