@@ -43,8 +43,8 @@ public class BuyResultPage : DefaultPage
 
     private string? _url;
 
-    private string? atn;
-    private string? ato;
+    private string? _amazonSaleRank;
+    private string? _amazonLowPrice;
     
     private readonly List<AWidget> _buyList = [];
     private readonly List<AWidget> _rentList = [];
@@ -149,9 +149,9 @@ public class BuyResultPage : DefaultPage
     /// Segment 0 means buy and any other index means rent. The page waits for the handler to call
     /// ShowBuyResults or ShowRentResults instead of switching itself.
     /// </summary>
-    void OnSegmentChanged(int n)
+    void OnSegmentChanged(int index)
     {
-        if (n == 0)
+        if (index == 0)
             Interaction.Dispatch<IOnBuyResultPage>(h => h.SwitchBuy());
         else
             Interaction.Dispatch<IOnBuyResultPage>(h => h.SwitchRent());
@@ -181,7 +181,7 @@ public class BuyResultPage : DefaultPage
     {
         set
         {
-            atn = value;
+            _amazonSaleRank = value;
         }
     }
 
@@ -189,7 +189,7 @@ public class BuyResultPage : DefaultPage
     {
         set
         {
-            ato = value;
+            _amazonLowPrice = value;
         }
     }
 
