@@ -236,33 +236,33 @@ namespace BraleNia
             }
         }
 
-        private static void SetBooksForBuyRent(BuyResultPage page, BuyDto prices)
+        private static void SetBooksForBuyRent(BuyResultPage page, BuyDto buyDto)
         {
             // Layout is paused while many rows are added and resumed once at the end.
             page.PauseLayout();
             page.ClearItems();
-            foreach (var p in prices.prices)
+            foreach (var price in buyDto.prices)
             {
-                if (p.priceValue <= 0)
+                if (price.priceValue <= 0)
                 {
                     continue;
                 }
 
                 // The displayed amount includes shipping, e.g. 12.50 price + 3.99 shipping shows
                 // 16.49 in USD.
-                var priceValueStr = (p.priceValue + p.shipping).ToUsd();
+                var priceValueStr = (price.priceValue + price.shipping).ToUsd();
                 
                 // Type values other than "Buy" and "Rent" are dropped without a message.
-                switch (p.type)
+                switch (price.type)
                 {
                     case "Buy":
-                        page.AddBuyItem(p.vendor, p.condition, priceValueStr, p);
+                        page.AddBuyItem(price.vendor, price.condition, priceValueStr, price);
                         break;
                     case "Rent":
                         // The term label appears only when rentalTermValue is positive; otherwise
                         // the rent row gets an empty label.
-                        var days = p.rentalTermValue > 0 ? $"{p.rentalTerm}-day rental" : "";
-                        page.AddRentItem(p.vendor, days, priceValueStr, p);
+                        var days = price.rentalTermValue > 0 ? $"{price.rentalTerm}-day rental" : "";
+                        page.AddRentItem(price.vendor, days, priceValueStr, price);
                         break;
                 }
             }
