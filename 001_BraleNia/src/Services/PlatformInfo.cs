@@ -103,7 +103,7 @@ namespace Services
 		}
 
 		//Не активный устаревший способ
-		public bool TryGetStatusBarHeight(out int titleBarHeight)
+		public bool TryGetStatusBarHeight(out int statusBarHeight)
 		{
 			// Exceptions produce a zero height and false.
 			try
@@ -115,14 +115,14 @@ namespace Services
 					var density = _activity.Resources.DisplayMetrics.Density;
 
 					// Pixels to dp, e.g. 84 px at density 3.5 gives 24.
-					titleBarHeight = (int)(marginInPixelSize / density);
+					statusBarHeight = (int)(marginInPixelSize / density);
 					return true;
 				}
 			}
 			catch (Exception)
 			{
 			}
-			titleBarHeight = 0;
+			statusBarHeight = 0;
 			return false;
 		}
 
@@ -130,8 +130,8 @@ namespace Services
 		{
 			try
 			{
-				var ver = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
-				return ver.VersionName;
+				var packageInfo = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
+				return packageInfo.VersionName;
 			}
 			catch (Exception)
 			{
@@ -148,8 +148,8 @@ namespace Services
 		{
 			try
 			{
-				var ver = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
-				return $"{Android.OS.Build.Brand} {Android.OS.Build.Model} {Android.OS.Build.Product} ___ {Android.OS.Build.VERSION.Release} ___ v. {ver.VersionName}";
+				var packageInfo = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
+				return $"{Android.OS.Build.Brand} {Android.OS.Build.Model} {Android.OS.Build.Product} ___ {Android.OS.Build.VERSION.Release} ___ v. {packageInfo.VersionName}";
 			}
 			catch (Exception)
 			{
