@@ -73,10 +73,9 @@ internal class CameraPermissionController
     /// </summary>
     public IDisposable SubscribeForAllowed(Action allowed)
     {
-        Action allowed2;
-        _allowed += allowed2 = allowed;
+        _allowed += allowed;
         CheckCameraPermission(false);
 
-        return Disposable.Create(() => _allowed -= allowed2);
+        return Disposable.Create(() => _allowed -= allowed);
     }
 }
