@@ -33,14 +33,14 @@ internal class CheckboxWidget : HorizontalStackWidget
     Font.Subscribe(it => _text.Font = it);
     // Each of the three sources redraws the image, so changing the images or the state alone is
     // enough.
-    ImageOn.Subscribe(new Action(UpdateImage));
-    ImageOff.Subscribe(new Action(UpdateImage));
-    Checked.Subscribe(new Action(UpdateImage));
-    Gestures.Add((AGesture) new DefaultButtonGesture((AWidget) this)
+    ImageOn.Subscribe(UpdateImage);
+    ImageOff.Subscribe(UpdateImage);
+    Checked.Subscribe(UpdateImage);
+    Gestures.Add(new DefaultButtonGesture(this)
     {
-      Click = new Action(Toggle)
+      Click = Toggle
     });
-    Widgets = ((AWidget) _image, (AWidget) _text);
+    Widgets = (_image, _text);
   }
 
   public string Text
