@@ -25,7 +25,7 @@ public class ContactPage : APage<ContactPageAction>, IContactPage {
             ClickAction = () => RaiseAction2(ContactPageAction.Close()),
         };
 
-        var placeholder = new OverflowWidget {
+        Content = new OverflowWidget {
             Widgets = new AWidget[] {
                 new BorderWidget { FillColor = RgbaColors.White },
                 new ScrollWidget {
@@ -65,8 +65,6 @@ public class ContactPage : APage<ContactPageAction>, IContactPage {
                 floating,
             },
         };
-        
-        Content = placeholder;
         
         // Called last, after Header, Footer and Content have all been assigned.
         CompleteInitialization();
