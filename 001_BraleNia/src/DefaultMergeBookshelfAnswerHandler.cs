@@ -29,9 +29,9 @@ public class DefaultMergeBookshelfAnswerHandler : IOnMergeBookshelfAnswer
 				await _bookshelfMergeController.OnSave(_page.Progress);
 			}
 		}
-		catch (Exception rx)
+		catch (Exception e)
 		{
-			_page.Alert = ErrorUtils.ExtractMessage(rx);
+			_page.Alert = ErrorUtils.ExtractMessage(e);
 		}
 		_completeWithClose();
 	}
@@ -45,9 +45,9 @@ public class DefaultMergeBookshelfAnswerHandler : IOnMergeBookshelfAnswer
 		{
 			await _bookshelfMergeController.OnDelete();
 		}
-		catch (Exception rx)
+		catch (Exception e)
 		{
-			_page.Alert = ErrorUtils.ExtractMessage(rx);
+			_page.Alert = ErrorUtils.ExtractMessage(e);
 		}
 		_completeWithClose();
 	}
