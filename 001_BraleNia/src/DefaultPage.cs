@@ -30,9 +30,9 @@ public class DefaultWebPage: DefaultPage
     set => _browser.CanNavigateTo = value;
   }
   
-  public DefaultWebPage(ImageRepository a, FontRepository? fontRepository = null): base(fontRepository)
+  public DefaultWebPage(ImageRepository imageRepository, FontRepository? fontRepository = null): base(fontRepository)
   {
-    Header = new HeaderWidget(a)
+    Header = new HeaderWidget(imageRepository)
     {
       LeftButton = new (null, RaiseClosePage),
     };
