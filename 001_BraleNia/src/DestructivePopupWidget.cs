@@ -51,8 +51,7 @@ class DestructivePopupWidget : PopupInput2Widget
         // Formatting the input with the same template and comparing whole strings means only the
         // exact digit matches, e.g. "7" against the message for 7.
         var expect = Message2Format.F(Input);
-        var isPassword = Message2 == expect;
-        Button1Enabled = isPassword;
+        Button1Enabled = Message2 == expect;
     }
 
     private void OnYesClicked()
