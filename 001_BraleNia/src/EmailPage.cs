@@ -40,7 +40,7 @@ public class EmailPage : APage<EmailPageAction>
         // not one of the footer destinations.
         Footer = new FooterWidget(imageRepository, FooterAction.Codes.None, code => RaiseAction2(EmailPageAction.Footer(code)));
 
-        var _nameInput = new TextInputWidget()
+        _name = new TextInputWidget()
         {
             Constraints =
             {
@@ -48,10 +48,9 @@ public class EmailPage : APage<EmailPageAction>
             },
             Hint = "Name"
         };
-        _name = _nameInput;
-        var nameInput = WrapInput(_nameInput);
+        var nameInput = WrapInput(_name);
 
-        var _emailInput = new TextInputWidget()
+        _email = new TextInputWidget()
         {
             Constraints =
             {
@@ -60,10 +59,9 @@ public class EmailPage : APage<EmailPageAction>
             Hint = "Email Address",
             InputType = TextInputWidget.InputTypes.Email
         };
-        _email = _emailInput;
-        var emailInput = WrapInput(_emailInput);
+        var emailInput = WrapInput(_email);
 
-        var _messageInput = new TextMultilineInputWidget()
+        _message = new TextMultilineInputWidget()
         {
             Hint = "Message",
             Constraints =
@@ -71,8 +69,7 @@ public class EmailPage : APage<EmailPageAction>
                 Margin = 8
             }
         };
-        _message = _messageInput;
-        var messageInput = WrapInput(_messageInput);
+        var messageInput = WrapInput(_message);
         // WrapInput fixes every wrapper at 42 high; the message wrapper drops that height so the
         // multiline box can take the remaining space in the grid.
         messageInput.Constraints.RemoveFloatValue("height");
@@ -146,9 +143,9 @@ public class EmailPage : APage<EmailPageAction>
     /// Places an input over a bordered background 42 high, so every input shares the "InputBorder"
     /// style.
     /// </summary>
-    private OverflowWidget WrapInput(AWidget aWidget)
+    private OverflowWidget WrapInput(AWidget input)
     {
-        var result = new OverflowWidget()
+        return new OverflowWidget()
         {
             Constraints =
             {
@@ -160,9 +157,8 @@ public class EmailPage : APage<EmailPageAction>
                 {
                     StyleId = "InputBorder"
                 },
-                aWidget
+                input
             }
         };
-        return result;
     }
 }
