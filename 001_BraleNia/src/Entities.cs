@@ -29,7 +29,7 @@ public class BookDto(string? isbn10, string? isbn13, string title, IEnumerable<s
 	/// Null when the isbn13 text does not parse, so only this field shows whether the ISBN is
 	/// valid.
 	/// </summary>
-	public readonly ISBN13? ParsedISBN = ToDto(isbn13);
+	public readonly ISBN13? ParsedISBN = ParseIsbn13(isbn13);
 	/// <summary>
 	/// Field-by-field value comparison, with authors compared by order. ParsedISBN is left out
 	/// because it is derived from isbn13.
@@ -37,15 +37,14 @@ public class BookDto(string? isbn10, string? isbn13, string title, IEnumerable<s
 	public bool Equals2(BookDto other)
 	{
 		if (other is null || GetType() != other.GetType()) return false;
-		var other1 = other;
 		return
-			string.Equals(isbn10, other1.isbn10) &&
-			string.Equals(isbn13, other1.isbn13) &&
-			string.Equals(title, other1.title) &&
-			AreAuthorListsEqual(author, other1.author) &&
-			string.Equals(image, other1.image) &&
-			amazonsalesrank.Equals(other1.amazonsalesrank) &&
-			amazonlowestprice.Equals(other1.amazonlowestprice);
+			string.Equals(isbn10, other.isbn10) &&
+			string.Equals(isbn13, other.isbn13) &&
+			string.Equals(title, other.title) &&
+			AreAuthorListsEqual(author, other.author) &&
+			string.Equals(image, other.image) &&
+			amazonsalesrank.Equals(other.amazonsalesrank) &&
+			amazonlowestprice.Equals(other.amazonlowestprice);
 	}
 	private static bool AreAuthorListsEqual(IReadOnlyList<string> list1, IReadOnlyList<string> list2)
 	{
@@ -54,7 +53,7 @@ public class BookDto(string? isbn10, string? isbn13, string title, IEnumerable<s
 		if (list1.Count != list2.Count) return false;
 		return list1.SequenceEqual(list2);
 	}
-	static ISBN13? ToDto(string? isbn13)
+	static ISBN13? ParseIsbn13(string? isbn13)
 	{
 		if (!ISBN13.TryParse(isbn13, out var isbn)) return null;
 		return isbn;
