@@ -18,16 +18,16 @@ static class ErrorUtils
 	/// The fallback uses the exception type name as the title, e.g. ("TimeoutException", its
 	/// message).
 	/// </summary>
-	static (string Title, string Description) ExtractDefaultMessage(Exception c) => (c.GetType().Name, c.Message);
+	static (string Title, string Description) ExtractDefaultMessage(Exception exception) => (exception.GetType().Name, exception.Message);
 
 	public static (string Title, string Description) ExtractMessage(this Exception exception)
 	{
 		// Cases match on runtime type; anything not listed falls to the default message.
 		return exception switch
 		{
-			BraleNiaApiException exception2 => ExtractMessageFrom(exception2),
-			System.Net.Http.HttpRequestException exception2 => ExtractMessageFrom(exception2),
-			System.Net.WebException exception2 => ExtractMessageFrom(exception2),
+			BraleNiaApiException apiException => ExtractMessageFrom(apiException),
+			System.Net.Http.HttpRequestException httpException => ExtractMessageFrom(httpException),
+			System.Net.WebException webException => ExtractMessageFrom(webException),
 			_ => ExtractDefaultMessage(exception),
 		};
 	}
@@ -38,35 +38,35 @@ static class ErrorUtils
 	static (string Title, string Description) ExtractMessageFrom(System.Net.Http.HttpRequestException _)
 		=> ("Connection Error", "Try checking your Internet");
 
-	public static (string Title, string Description) ExtractMessageFrom(BraleNiaApiException bse)
+	public static (string Title, string Description) ExtractMessageFrom(BraleNiaApiException apiException)
 	{
 		// An inner exception wins over the response body, so the body is parsed only when there is
 		// no inner cause.
-		if (bse.InnerException is not null)
+		if (apiException.InnerException is not null)
 		{
-			return ExtractMessage(bse.InnerException);
+			return ExtractMessage(apiException.InnerException);
 		}
-		else if (ParseError(bse.Content) is { } errorResponse)
+		else if (ParseError(apiException.Content) is { } errorResponse)
 		{
 			return (errorResponse.Title, errorResponse.Description);
 		}
 		else
 		{
-			return ExtractDefaultMessage(bse);
+			return ExtractDefaultMessage(apiException);
 		}
 	}
 
 	public static IReadOnlyList<(string PropertyPath, string Message)> ExtractViolations(Exception exception)
 	{
-		if (exception is BraleNiaApiException bse)
+		if (exception is BraleNiaApiException apiException)
 		{
 			// Only a nested BraleNiaApiException is followed; any other inner exception is passed
 			// over and the body is parsed instead.
-			if (bse.InnerException is BraleNiaApiException inner)
+			if (apiException.InnerException is BraleNiaApiException inner)
 			{
 				return ExtractViolations(inner);
 			}
-			else if (ParseError(bse.Content) is { } errorResponse)
+			else if (ParseError(apiException.Content) is { } errorResponse)
 			{
 				return errorResponse.Violations.Select(it => (it.PropertyPath, it.Message)).ToList();
 			}
@@ -101,57 +101,57 @@ static class ErrorUtils
 	}
 
 	/// <summary>
-	/// Returns true when the email fails; d then holds the message, otherwise it stays empty.
+	/// Returns true when the email fails; error then holds the message, otherwise it stays empty.
 	/// </summary>
-	public static bool IsFailedEmail(string c, out string d)
+	public static bool IsFailedEmail(string email, out string error)
 	{
 		var result = false;
-		d = "";
+		error = "";
 
-		if (c.IsEmpty())
+		if (email.IsEmpty())
 		{
-			d = "Please enter your email.";
+			error = "Please enter your email.";
 			result = true;
 		}
 		else
 		{
-			if (!c.IsEmail())
+			if (!email.IsEmail())
 			{
-				d = "Enter a valid email address.";
+				error = "Enter a valid email address.";
 				result = true;
 			}
 		}
 		return result;
 	}
 
-	public static bool IsFailedPassword(string c, out string d)
+	public static bool IsFailedPassword(string password, out string error)
 	{
 		var result = false;
-		d = "";
+		error = "";
 
-		if (c.IsEmpty())
+		if (password.IsEmpty())
 		{
-			d = "Please enter your password.";
+			error = "Please enter your password.";
 			result = true;
 		}
-		else if (c.Length < 6)
+		else if (password.Length < 6)
 		{
-			d = "Password must be at least 6 characters long.";
+			error = "Password must be at least 6 characters long.";
 			result = true;
 		}
 		return result;
 	}
 
-	public static bool IsFailedInputs(string c, string d, out string e, out string f)
+	public static bool IsFailedInputs(string email, string password, out string emailError, out string passwordError)
 	{
 		var result = false;
 
-		// Separate ifs, not a short-circuit, so both checks run and e and f are set on every call.
-		if (IsFailedEmail(c, out e))
+		// Separate ifs, not a short-circuit, so both checks run and both errors are set on every call.
+		if (IsFailedEmail(email, out emailError))
 		{
 			result = true;
 		}
-		if (IsFailedPassword(d, out f))
+		if (IsFailedPassword(password, out passwordError))
 		{
 			result = true;
 		}
