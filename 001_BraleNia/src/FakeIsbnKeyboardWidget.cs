@@ -25,18 +25,18 @@ namespace BraleNia
 				{
 					Widgets =
 						(
-							AddChild("1", () => InsertCharAction?.Invoke("1")),
-							AddChild("2", () => InsertCharAction?.Invoke("2")),
-							AddChild("3", () => InsertCharAction?.Invoke("3"))
+							CreateKey("1", () => InsertCharAction?.Invoke("1")),
+							CreateKey("2", () => InsertCharAction?.Invoke("2")),
+							CreateKey("3", () => InsertCharAction?.Invoke("3"))
 						),
 				},
 				new HorizontalGridWidget
 				{
 					Widgets =
 						(
-							AddChild("4", () => InsertCharAction?.Invoke("4")),
-							AddChild("5", () => InsertCharAction?.Invoke("5")),
-							AddChild("6", () => InsertCharAction?.Invoke("6"))
+							CreateKey("4", () => InsertCharAction?.Invoke("4")),
+							CreateKey("5", () => InsertCharAction?.Invoke("5")),
+							CreateKey("6", () => InsertCharAction?.Invoke("6"))
 						),
 				},
 				new HorizontalGridWidget
@@ -44,18 +44,18 @@ namespace BraleNia
 
 					Widgets =
 						(
-							AddChild("7", () => InsertCharAction?.Invoke("7")),
-							AddChild("8", () => InsertCharAction?.Invoke("8")),
-							AddChild("9", () => InsertCharAction?.Invoke("9"))
+							CreateKey("7", () => InsertCharAction?.Invoke("7")),
+							CreateKey("8", () => InsertCharAction?.Invoke("8")),
+							CreateKey("9", () => InsertCharAction?.Invoke("9"))
 						),
 				},
 				new HorizontalGridWidget
 				{
 					Widgets =
 						(
-							AddChild("978 / X", () => InsertCharAction?.Invoke("X")),
-							AddChild("0", () => InsertCharAction?.Invoke("0")),
-							AddChild("Delete", () => DeleteCharAction?.Invoke())
+							CreateKey("978 / X", () => InsertCharAction?.Invoke("X")),
+							CreateKey("0", () => InsertCharAction?.Invoke("0")),
+							CreateKey("Delete", () => DeleteCharAction?.Invoke())
 						)
 
 				}}
@@ -64,15 +64,15 @@ namespace BraleNia
 			this.Widgets = (bg, grid);
 		}
 
-		private AWidget AddChild(string text, Action action)
+		private AWidget CreateKey(string text, Action action)
 		{
-			var child = new BorderWidget
+			var background = new BorderWidget
 			{
 				Radius = 4,
 				FillColor = (196, 196, 196)
 			};
 
-			var child2 = new ButtonWidget
+			var button = new ButtonWidget
 			{
 				ClickAction = action,
 				Margin = (0, 0, 0, 1),
@@ -83,17 +83,17 @@ namespace BraleNia
 			// The "Delete" label is replaced by an icon instead of text.
 			if (text == "Delete")
 			{
-				child2.IconSize = (24, 24);
-				child2.Icon = _imageRepository.ButtonDelete.Value;
+				button.IconSize = (24, 24);
+				button.Icon = _imageRepository.ButtonDelete.Value;
 			}
 			else
 			{
-				child2.Text = text;
+				button.Text = text;
 			}
 			return new OverflowWidget
 			{
 				Margin = (3),
-				Widgets = (child, child2),
+				Widgets = (background, button),
 			};
 		}
 	}
