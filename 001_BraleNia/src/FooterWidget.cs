@@ -43,7 +43,7 @@ namespace BraleNia
             }
         }
 
-        public FooterWidget(ImageRepository image, FooterAction.Codes currentCode, Action<FooterAction.Codes> onFooterAction, Services.InteractionBus interaction = null)
+        public FooterWidget(ImageRepository imageRepository, FooterAction.Codes currentCode, Action<FooterAction.Codes> onFooterAction, Services.InteractionBus interaction = null)
         {
             _interaction = interaction;
 
@@ -87,30 +87,30 @@ namespace BraleNia
                 return tab;
             }
 
-            var bookshelf = CreateTab(FooterAction.Codes.OpenBookshelf, image.FooterMyBookshelf, image.FooterMyBookshelfFocus, h =>
+            var bookshelf = CreateTab(FooterAction.Codes.OpenBookshelf, imageRepository.FooterMyBookshelf, imageRepository.FooterMyBookshelfFocus, h =>
             {
                 h.Bookshelf();
             });
             bookshelf.AddChild(_bubble = new RedBubbleWidget());
 
-            var faq = CreateTab(FooterAction.Codes.OpenFaq, image.FooterFaqs, image.FooterFaqsFocus, h =>
+            var faq = CreateTab(FooterAction.Codes.OpenFaq, imageRepository.FooterFaqs, imageRepository.FooterFaqsFocus, h =>
             {
                 h.Faq();
             });
 
-            var contact = CreateTab(FooterAction.Codes.OpenContact, image.FooterContact, image.FooterContactFocus, h =>
+            var contact = CreateTab(FooterAction.Codes.OpenContact, imageRepository.FooterContact, imageRepository.FooterContactFocus, h =>
             {
                 h.Contact();
             });
 
-            _buttonLogin = CreateTab(FooterAction.Codes.OpenLogin, image.FooterLogin, image.FooterLoginFocus, h =>
+            _buttonLogin = CreateTab(FooterAction.Codes.OpenLogin, imageRepository.FooterLogin, imageRepository.FooterLoginFocus, h =>
             {
                 h.User();
             });
 
             // Shares the login code, so it is never shown focused unless the current code is
             // OpenLogin, like the login tab.
-            _buttonMyAccount = CreateTab(FooterAction.Codes.OpenLogin, image.FooterMyAccount, image.FooterMyAccountFocus, h =>
+            _buttonMyAccount = CreateTab(FooterAction.Codes.OpenLogin, imageRepository.FooterMyAccount, imageRepository.FooterMyAccountFocus, h =>
             {
                 h.User();
             });
@@ -119,7 +119,7 @@ namespace BraleNia
             _empty1 = new CanvasWidget();
             _empty2 = new CanvasWidget();
             _empty3 = new CanvasWidget();
-            var list = new HorizontalGridWidget()
+            _list = new HorizontalGridWidget()
             {
                 Widgets = new AWidget[] { bookshelf, _empty1, faq, _empty2, contact, _empty3, _buttonLogin },
                 Constraints =
@@ -128,13 +128,12 @@ namespace BraleNia
                     Bottom = bottomMargin
                 }
             };
-            _list = list;
             var bg = new BorderWidget()
             {
                 FillColor = RgbaColors.White,
             };
 
-            Widgets = (bg, list);
+            Widgets = (bg, _list);
         }
     }
 }
