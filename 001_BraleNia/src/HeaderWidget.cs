@@ -118,6 +118,6 @@ public class HeaderWidget : OverflowWidget
 		];
 
 		// The border is listed first in Widgets and takes its fill from the styled value.
-		BackgroundColorValue.Subscribe(d => border.FillColor = d);
+		BackgroundColorValue.Subscribe(color => border.FillColor = color);
 	}
 }
