@@ -71,7 +71,7 @@ public class HomePage : APage<HomePageAction>
         _platformInfo = platformInfo;
         
         Header = new HeaderWidget(imageRepository);
-        Footer = new FooterWidget(imageRepository, FooterAction.Codes.None, c => RaiseAction2(HomePageAction.Footer(c)));
+        Footer = new FooterWidget(imageRepository, FooterAction.Codes.None, code => RaiseAction2(HomePageAction.Footer(code)));
 
         _sellBuySegment = new SegmentWidget
         {
@@ -250,8 +250,8 @@ public class HomePage : APage<HomePageAction>
         // A page is "big enough" only when the height left after safe-area insets exceeds 85% of
         // the physical screen. On a 2000-pixel screen that means more than 1700 pixels, which a
         // raised on-screen keyboard usually prevents.
-        var realHeight = _platformInfo.ScreenHeight * 0.85;
-        var isBigEnough = safeHeight > realHeight;
+        var thresholdHeight = _platformInfo.ScreenHeight * 0.85;
+        var isBigEnough = safeHeight > thresholdHeight;
 
         if (isBigEnough)
         {
