@@ -182,8 +182,8 @@ class HomePageController
         {
             // When auto-adding stores the book, no price page opens. A full shelf surfaces as
             // BookshelfLimitReachedException and shows the login popup.
-            var alreadyExists = await _autoAddFeature.TryAdd(isbn);
-            if (alreadyExists)
+            var handled = await _autoAddFeature.TryAdd(isbn);
+            if (handled)
             {
                 _braleniaAnalytics.Track("ak_auto_adding_true");
             }
@@ -214,7 +214,7 @@ class HomePageController
         catch (Exception e)
         {
             var message = ErrorUtils.ExtractMessage(e);
-            _page.ShowMultilineMessage(message.Item2);
+            _page.ShowMultilineMessage(message.Description);
         }
     }
 }
