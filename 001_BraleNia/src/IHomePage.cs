@@ -24,6 +24,6 @@ namespace BraleNia
 
 		void HideKeyboard();
 		void ActivateCamera();
-		void ShowMessage(string a, bool b=true);
+		void ShowMessage(string message, bool autoHide=true);
 	}
 }

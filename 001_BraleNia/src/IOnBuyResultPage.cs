@@ -16,5 +16,5 @@ public interface IOnBuyResultPage
 {
 	void SwitchBuy();
 	void SwitchRent();
-	void Buy(BuyPriceDto s);
+	void Buy(BuyPriceDto buyPrice);
 }

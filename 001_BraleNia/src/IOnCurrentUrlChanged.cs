@@ -13,5 +13,5 @@ public interface IOnCurrentUrlChanged
 	/// <summary>
 	/// Handler for URL changes; receives the new URL as its only argument.
 	/// </summary>
-	void OnUrlChanged(string c);
+	void OnUrlChanged(string url);
 }

@@ -15,7 +15,7 @@ namespace BraleNia;
 /// </summary>
 public interface IOnSellResultPage
 {
-	void Sell(SellPriceDto s);
+	void Sell(SellPriceDto sellPrice);
 	void AddToBookshelf();
 	void RemoveFromBookshelf();
 }
