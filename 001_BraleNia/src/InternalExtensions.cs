@@ -9,16 +9,16 @@ using System.Net.Http;
 namespace BraleNia
 {
 	/// <summary>
-	/// Sequence extensions; the first overload takes a selector d mapping each item to a T2.
+	/// Sequence extensions; the first overload takes a selector mapping each item to a T2.
 	/// </summary>
 	static class InternalExtensions
 	{
-		public static void EnsureNoDuplicates<T, T2>(this IEnumerable<T> c, Func<T, T2> d)
+		public static void EnsureNoDuplicates<T, T2>(this IEnumerable<T> source, Func<T, T2> selector)
 		{
 
 		}
 
-		public static void EnsureNoDuplicates<T>(this IEnumerable<T> c)
+		public static void EnsureNoDuplicates<T>(this IEnumerable<T> source)
 		{
 
 		}
