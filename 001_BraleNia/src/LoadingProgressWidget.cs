@@ -24,14 +24,14 @@ namespace BraleNia
 		/// Width 200 at Progress 30 fills 60. The clamp keeps the red part within 0..Width for any
 		/// Progress value.
 		/// </summary>
-		public override void OnVisual(DrawHelper c)
+		public override void OnVisual(DrawHelper drawHelper)
 		{
 			// A corner radius of half the height gives rounded ends.
-			c.FillRoundRect(0, 0, c.Width, c.Height, c.Height / 2, GrayColor);
+			drawHelper.FillRoundRect(0, 0, drawHelper.Width, drawHelper.Height, drawHelper.Height / 2, GrayColor);
 
-			var width = c.Width * Progress / 100f;
+			var width = drawHelper.Width * Progress / 100f;
 
-			c.FillRoundRect(0, 0, Math.Max(0, Math.Min(c.Width, width)),c.Height, c.Height / 2, RedColor);
+			drawHelper.FillRoundRect(0, 0, Math.Max(0, Math.Min(drawHelper.Width, width)),drawHelper.Height, drawHelper.Height / 2, RedColor);
 		}
 
 		private readonly RgbaColor GrayColor = ImageRepository.ColorGray1.WithAlpha(77);
