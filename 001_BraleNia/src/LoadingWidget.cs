@@ -87,16 +87,16 @@ internal class LoadingWidget : OverflowWidget
 		Progress = new Progress<(int Numerator, int Denominator)>(ProgressHandler);
 	}
 	
-	private void ProgressHandler((int value, int total) p)
+	private void ProgressHandler((int value, int total) progress)
 	{
-		var (x, y) = p;
-		Console.WriteLine($"[Progress][{Environment.CurrentManagedThreadId}] {x}/{y}");
+		var (value, total) = progress;
+		Console.WriteLine($"[Progress][{Environment.CurrentManagedThreadId}] {value}/{total}");
 		// A zero denominator hides the bar and skips the division.
-		_progress.Visible = y != 0;
-		if (y != 0)
+		_progress.Visible = total != 0;
+		if (total != 0)
 		{
 			// Integer percentage that truncates: 3/8 gives 300 / 8 = 37.
-			_progress.Progress = x * 100 / y;
+			_progress.Progress = value * 100 / total;
 		}
 	}
 }
