@@ -157,13 +157,12 @@ namespace BraleNia
         /// </summary>
         internal static UniversalPopupWidget BuildMergeBookshelfPopup(FontRepository fontRepository, Services.InteractionBus interaction)
         {
-            var Interaction = interaction;
             return new UniversalPopupBuilder(fontRepository)
                 .WithTitle("Bookshelf")
                 .WithMessage("Add the books you've saved to your account for access on all devices?")
-                .WithButton("Save to Account", () => Interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Save()))
-                .WithButton("Delete", ImageRepository.ColorRed1, () => Interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Delete()))
-                .WithSecondaryButton("Cancel", () => Interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Cancel()))
+                .WithButton("Save to Account", () => interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Save()))
+                .WithButton("Delete", ImageRepository.ColorRed1, () => interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Delete()))
+                .WithSecondaryButton("Cancel", () => interaction.Dispatch<IOnMergeBookshelfAnswer>(h => h.Cancel()))
                 .Build();
         }
 
