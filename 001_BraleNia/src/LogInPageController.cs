@@ -79,10 +79,10 @@ namespace BraleNia
             // check, until the using block exits.
             using (page.LoadingUsing())
             {
-                TokenApiDto logInUser;
+                TokenApiDto reply;
                 try
                 {
-                    logInUser = await _braleNiaApiService.LogInAsync(email, password);
+                    reply = await _braleNiaApiService.LogInAsync(email, password);
                 }
                 catch (Exception e)
                 {
@@ -94,7 +94,7 @@ namespace BraleNia
                 // check is shown like a failed login.
                 try
                 {
-                    if (await _bookshelfMergeController.OnLogin(email, logInUser.Token))
+                    if (await _bookshelfMergeController.OnLogin(email, reply.Token))
                     {
                         _state!.CompleteWithOpenUser();
                     }
@@ -125,8 +125,8 @@ namespace BraleNia
 
             foreach (var pair in ErrorUtils.ExtractViolations(e))
             {
-                var field = pair.Item1;
-                var message = pair.Item2;
+                var field = pair.PropertyPath;
+                var message = pair.Message;
 
                 switch (field)
                 {
@@ -138,8 +138,8 @@ namespace BraleNia
                         break;
                 }
             }
-            var tuple = ErrorUtils.ExtractMessage(e);
-            await page.ShowAlertAsync(tuple.Item1, tuple.Item2);
+            var error = ErrorUtils.ExtractMessage(e);
+            await page.ShowAlertAsync(error.Title, error.Description);
         }
 
         void IOnShowSignUpPagePressedHandler.ShowSignUp()
