@@ -16,10 +16,10 @@ namespace BraleNia
             _mergeBookshelfPopup = LogInPage.BuildMergeBookshelfPopup(fontRepository, Interaction);
             // The popup is only added when the base content is a container; otherwise it is never
             // attached to the page.
-            if (Content is ContainerWidget widgets)
+            if (Content is ContainerWidget container)
             {
                 // Appended last so the popup draws above the web content.
-                widgets.Widgets = widgets.Widgets.Concat(new[] { _mergeBookshelfPopup }).ToList();
+                container.Widgets = container.Widgets.Concat(new[] { _mergeBookshelfPopup }).ToList();
             }
         }
 
