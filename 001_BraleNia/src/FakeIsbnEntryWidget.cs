@@ -97,7 +97,7 @@ namespace BraleNia
 			}
 			for (var i = 0; i < _taps.Length; i++)
 			{
-				var x = i;
+				var index = i;
 				_taps[i] = new ContainerWidget
 				{
 					Y = 0,
@@ -106,7 +106,7 @@ namespace BraleNia
 				};
 				_taps[i].Gestures.Add(new LeftClickGesture(() =>
 				{
-					CursorPosition = x;
+					CursorPosition = index;
 				}));
 				_taps[i].Gestures.Add(new LongLeftClickGesture(() =>
 				{
@@ -145,12 +145,12 @@ namespace BraleNia
 			w.Height = Height;
 		}
 
-		private void ApplyText(TextWidget w, char text, int x)
+		private void ApplyText(TextWidget w, char ch, int x)
 		{
 			w.Visible = true;
 			w.X = x * SYMBOL_WIDTH;
 			w.Height = Height;
-			w.Text = $"{text}";
+			w.Text = $"{ch}";
 			w.TextColor = TextColor;
 			w.TextSize = TextSize;
 		}
