@@ -84,9 +84,9 @@ static class ErrorUtils
 		try
 		{
 			var node = JsonNode.Parse(content);
-			if (_dataMapperProvider.GetLoginDataMapper().TryMap<ErrorWrapperApiDto>(node, out var loginResponse))
+			if (_dataMapperProvider.GetLoginDataMapper().TryMap<ErrorWrapperApiDto>(node, out var error))
 			{
-				return loginResponse;
+				return error;
 			}
 		}
 		catch (Exception)
