@@ -115,7 +115,7 @@ namespace BraleNia
 				widgets.Add(_taps[i]);
 			}
 			Widgets = widgets.ToImmutableList();
-			SizeValue.Changed += HeightValue_Changed;
+			SizeValue.Changed += OnSizeChanged;
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace BraleNia
 		}
 
 
-		private void HeightValue_Changed()
+		private void OnSizeChanged()
 		{
 			OnTextChanged(false);
 		}
