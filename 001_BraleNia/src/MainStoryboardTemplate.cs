@@ -36,26 +36,26 @@ namespace BraleNia
     /// so at most one run is live. With tokens given, the new source is linked to them, so cancelling the
     /// caller's token also cancels the run. With none, only Stop or a later call can cancel it.
     /// </summary>
-    private static CancellationTokenSource NewCts(ref CancellationTokenSource c, params CancellationToken[] d)
+    private static CancellationTokenSource NewCts(ref CancellationTokenSource field, params CancellationToken[] linkedTokens)
     {
-      var a = d.Length == 0? new CancellationTokenSource(): CancellationTokenSource.CreateLinkedTokenSource(d);
+      var source = linkedTokens.Length == 0? new CancellationTokenSource(): CancellationTokenSource.CreateLinkedTokenSource(linkedTokens);
       // The exchange and then cancel order means a concurrent reader sees either the old or the
       // new source, never null. The old run's pending screen is cancelled only after the new
       // source is in place.
-      var b = Interlocked.Exchange(ref c, a);
-      b?.Cancel();
-      b?.Dispose();
-      return a;
+      var old = Interlocked.Exchange(ref field, source);
+      old?.Cancel();
+      old?.Dispose();
+      return source;
     }
 
     /// <summary>
     /// Clears the field first, then cancels and disposes. A second Stop finds null and does nothing.
     /// </summary>
-    private static void DeleteCts(ref CancellationTokenSource c)
+    private static void DeleteCts(ref CancellationTokenSource field)
     {
-      var a = Interlocked.Exchange(ref c, null);
-      a?.Cancel();
-      a?.Dispose();
+      var old = Interlocked.Exchange(ref field, null);
+      old?.Cancel();
+      old?.Dispose();
     }
 
     /// <summary>
