@@ -281,8 +281,8 @@ public class MainStoryboard : MainStoryboardTemplate
 
     protected override void SignUpPage(SignUpPageState state)
     {
-        SignUpPageController lc = new(_pageActivator, _apiService, _bookshelfControllerManager, _activeUserController, _settingsController);
-        lc.Run(state);
+        SignUpPageController suc = new(_pageActivator, _apiService, _bookshelfControllerManager, _activeUserController, _settingsController);
+        suc.Run(state);
     }
 
     protected override void MyAccountPage(MyAccountPageState state)
@@ -311,7 +311,7 @@ public class MainStoryboard : MainStoryboardTemplate
 
     protected override void XLogin(XLoginState s)
     {
-        XLoginController flc = new(_pageActivator, _dependencies, _apiService, _bookshelfControllerManager, _activeUserController);
-        flc.Run(s);
+        XLoginController xlc = new(_pageActivator, _dependencies, _apiService, _bookshelfControllerManager, _activeUserController);
+        xlc.Run(s);
     }
 }
