@@ -84,24 +84,23 @@ public class MyAccountPage : DefaultPage
         // without rebuilding the button.
         _braleNiaPro = CreateButton("BraleNia Pro", (System.Action)(() => _proAccountAction?.Invoke()));
         TextWidget textWidget = new TextWidget();
-        ButtonWidget buttonWidget1 = new ButtonWidget()
+        ButtonWidget logoutButton = new ButtonWidget()
         {
             StyleId = "Secondary1",
             Text = "Log Out"
         };
-        buttonWidget1.Constraints.Height = 42f;
-        buttonWidget1.Command.Add((System.Action)Logout);
-        ButtonWidget component = buttonWidget1;
-        ButtonWidget buttonWidget2 = new ButtonWidget()
+        logoutButton.Constraints.Height = 42f;
+        logoutButton.Command.Add((System.Action)Logout);
+        ButtonWidget deleteButton = new ButtonWidget()
         {
             Text = "Delete account",
             TextColor = ImageRepository.ColorRed1,
             Font = fontRepository.Normal
         };
-        buttonWidget2.Constraints.Height = 24f;
+        deleteButton.Constraints.Height = 24f;
         // Runs only after _popupClear is assigned below, because the lambda reads the field when
         // the button is tapped.
-        buttonWidget2.Command.Add((System.Action)(() => _popupClear.ShowPopup()));
+        deleteButton.Command.Add((System.Action)(() => _popupClear.ShowPopup()));
         _popupClear = new DestructivePopupWidget(fontRepository)
         {
             Message = "Do you really want to delete account?",
@@ -121,11 +120,11 @@ public class MyAccountPage : DefaultPage
                 (AWidget)borderWidget,
                 _braleNiaPro,
                 (AWidget) textWidget,
-                (AWidget) component,
-                (AWidget) buttonWidget2
+                (AWidget) logoutButton,
+                (AWidget) deleteButton
             }
         };
-        BorderWidget borderWidget1 = new BorderWidget()
+        BorderWidget background = new BorderWidget()
         {
             FillColor = ImageRepository.ColorBG
         };
@@ -133,7 +132,7 @@ public class MyAccountPage : DefaultPage
         Content = new OverflowWidget()
         {
             Widgets = (WidgetCollection)(
-                (AWidget) borderWidget1,
+                (AWidget) background,
                 (AWidget) verticalGridWidget,
                 (AWidget) _popupClear,
                 (AWidget) _logoutPopup)
@@ -160,8 +159,8 @@ public class MyAccountPage : DefaultPage
     /// </summary>
     private AWidget CreateButton(string text, System.Action action)
     {
-        ButtonWidget component = new ButtonWidget();
-        component.Command.Add(action);
+        ButtonWidget button = new ButtonWidget();
+        button.Command.Add(action);
         TextWidget textWidget = new TextWidget()
         {
             Text = text,
@@ -170,16 +169,15 @@ public class MyAccountPage : DefaultPage
             FontSize = 18f,
             HorizontalTextAlignment = TextAlignment.Left
         };
-        ImageWidget imageWidget1 = new ImageWidget()
+        ImageWidget arrow = new ImageWidget()
         {
             Image = _imageRepository.GetImage("MyAccountArrowRight.png")
         };
-        imageWidget1.Constraints.Size = (24f, 24f);
-        imageWidget1.Constraints.Right = 0f;
-        ImageWidget imageWidget2 = imageWidget1;
+        arrow.Constraints.Size = (24f, 24f);
+        arrow.Constraints.Right = 0f;
         OverflowWidget overflowWidget = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) component, (AWidget) textWidget, (AWidget) imageWidget2)
+            Widgets = (WidgetCollection)((AWidget) button, (AWidget) textWidget, (AWidget) arrow)
         };
         overflowWidget.Constraints.Height = 32f;
         return overflowWidget;
