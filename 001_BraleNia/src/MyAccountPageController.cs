@@ -29,25 +29,23 @@ internal class MyAccountPageController : IOnLogOutRequested, IOnDeleteUserReques
     public async void Run(MainStoryboardTemplate.MyAccountPageState state)
     {
         _state = state;
-        MyAccountPage page1 = _pageActivator.ActivateMyAccountPage();
-        _page = page1;
-        page1.Email = _activeUserController.Email;
-        MyAccountPage page2 = page1;
+        MyAccountPage page = _pageActivator.ActivateMyAccountPage();
+        _page = page;
+        page.Email = _activeUserController.Email;
         bool isAvailable = _proAccountFeature.IsAvailable;
         // Always assigned and never null, so the Pro row stays visible. The isAvailable value read
         // above is not used.
-        page2.ProAccount = new System.Action(_proAccountFeature.Open);
+        page.ProAccount = _proAccountFeature.Open;
         // Registers this controller and the footer handler, replacing any handlers from an earlier
         // run of the page.
-        page1.Interaction.Reset(
+        page.Interaction.Reset(
             (object) this,
             (object) new OnFooterHandler(
                 new System.Action(state.CompleteWithOpenBookshelf),
                 new System.Action(state.CompleteWithOpenContact),
                 new System.Action(state.CompleteWithOpenFaq),
                 new System.Action(state.CompleteWithOpenUser)));
-        MyAccountPage myAccountPage = page1;
-        myAccountPage.BookshelfIsEmpty = await _bookshelfControllerManager.IsRemoteBookshelfEmptyAsync();
+        page.BookshelfIsEmpty = await _bookshelfControllerManager.IsRemoteBookshelfEmptyAsync();
     }
 
     void IOnClosePage.Close() => _state.CompleteWithOpenHome();
