@@ -42,17 +42,17 @@ public class PageActivatorBase : IPageActivator
 	/// at a time. The theme is set before the window is shown. The new page gets the current
 	/// safe-area insets at once, and again on each platform change.
 	/// </summary>
-	public T ActivatePage<T>(T choose) where T : IPage
+	public T ActivatePage<T>(T page) where T : IPage
 	{
 		var oldActivePage = _activePageValue.Value;
 		if (oldActivePage is not null) oldActivePage.IsActive = false;
-		choose.Root.Content.Theme = _theme;
-		_activePageValue.Value = choose;
+		page.Root.Content.Theme = _theme;
+		_activePageValue.Value = page;
 		UpdateSafeArea();
-		choose.IsActive = true;
-		_singleWindowHost.ShowWindow(choose.Root);
-		choose.HasActiveUser = _activeUserController.HasToken;
-		return choose;
+		page.IsActive = true;
+		_singleWindowHost.ShowWindow(page.Root);
+		page.HasActiveUser = _activeUserController.HasToken;
+		return page;
 	}
 	/// <summary>
 	/// Each call creates a new page instance, so no page state is kept between visits.
