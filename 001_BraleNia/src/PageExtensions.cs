@@ -13,15 +13,13 @@ namespace BraleNia
 		/// Sets IsLoading now and clears it when the returned handle is disposed, so wrap work in a
 		/// using block to reset it even on exceptions.
 		/// </summary>
-		public static IDisposable LoadingUsing(this IHomePage a)
+		public static IDisposable LoadingUsing(this IHomePage page)
 		{
-			var p = a;
-					
-			p.IsLoading = true;
+			page.IsLoading = true;
 
 			return Disposable.Create
 			(
-				() => p.IsLoading = false
+				() => page.IsLoading = false
 			);
 		}
 	}
