@@ -78,7 +78,7 @@ class Popup2ListWidget : OverflowWidget
             Text = "No",
             TextColor = ImageRepository.ColorBlue2,
         };
-        var popupList = new VerticalStackWidget
+        var popup = new VerticalStackWidget
         {
             Constraints =
             {
@@ -87,7 +87,6 @@ class Popup2ListWidget : OverflowWidget
             },
             Widgets = (_title, hr1, _button1, hr2, _button2)
         };
-        var popup = popupList;
         // Background drawn beneath the list; its size tracks the list through the subscription
         // below.
         var alertBg = new BorderWidget

@@ -21,12 +21,11 @@ namespace BraleNia
 
 		// Full-screen container whose empty left-click gesture takes clicks meant for the page
 		// behind the popup.
-		var r = new Widgets.Core.ContainerWidget {
+		var background = new Widgets.Core.ContainerWidget {
 			HorizontalAlignment = global::Widgets.Core.Alignment.Stretch,
 			VerticalAlignment = global::Widgets.Core.Alignment.Stretch,
 		};
-		r.Gestures.Add (global::Widgets.Core.LeftClickGesture.Empty);
-		var background = r;
+		background.Gestures.Add (global::Widgets.Core.LeftClickGesture.Empty);
 
 			_title = new Widgets.Core.TextWidget {
 				Height = 24,

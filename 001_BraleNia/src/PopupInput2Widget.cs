@@ -162,12 +162,11 @@ class PopupInput2Widget : OverflowWidget
         };
         // Fixed size: the sum of 32+16 title, 30, 24, 42+24 input box, 1 rule and 46 grid does not
         // need measuring, unlike Popup2ListWidget.
-        var popupList = new VerticalStackWidget
+        var popup = new VerticalStackWidget
         {
             Size = (305, 158),
             Widgets = (_title, _message, _message2, inputBox, hr1, grid)
         };
-        var popup = popupList;
         var alertBg = new BorderWidget
         {
             FillColor = (0xcc, 0xcc, 0xcc),
