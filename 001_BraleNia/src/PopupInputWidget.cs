@@ -67,7 +67,7 @@ namespace BraleNia
             Visible = false;
             var bg = new BorderWidget
             {
-                FillColor = ImageRepository.ColorBlue2.WithAlpha((byte)153),
+                FillColor = ImageRepository.ColorBlue2.WithAlpha(153),
             };
             var fill = new ContainerWidget();
             // An empty click gesture on the full-size fill layer catches taps outside the dialog
@@ -111,7 +111,7 @@ namespace BraleNia
             var separator = new BorderWidget
             {
                 Height = 1,
-                FillColor = RgbaColor.FromRgb(0x3C3C43).WithAlpha((byte)91)
+                FillColor = RgbaColor.FromRgb(0x3C3C43).WithAlpha(91)
             };
             var verticalSeparator = new BorderWidget
             {

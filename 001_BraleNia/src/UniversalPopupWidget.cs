@@ -156,7 +156,7 @@ namespace BraleNia
                 var top = _buttons.Count == 0 ? 16 : 0;
                 _content.Add(new BorderWidget
                 {
-                    FillColor = RgbaColor.FromRgb(0x3C3C43).WithAlpha((byte)91),
+                    FillColor = RgbaColor.FromRgb(0x3C3C43).WithAlpha(91),
                     Constraints =
                     {
                         Height = 1,
@@ -192,7 +192,7 @@ namespace BraleNia
         {
             var bg = new BorderWidget
             {
-                FillColor = ImageRepository.ColorBlue2.WithAlpha((byte)153),
+                FillColor = ImageRepository.ColorBlue2.WithAlpha(153),
             };
             var fill = new ContainerWidget();
             fill.Gestures.Add(SimpleClickGesture.Empty);
