@@ -30,7 +30,7 @@ internal class PopupStory : PopupStoryTemplate
     private readonly Action _openEmail;
     private readonly SettingsController _settingsController;
     private readonly IExternalAppService _externalAppService;
-    private TaskCompletionSource<bool>? _cts;
+    private TaskCompletionSource<bool>? _result;
 
     public PopupStory(HomePage page, Action openEmail, SettingsController settingsController, IExternalAppService externalAppService)
     {
@@ -46,14 +46,14 @@ internal class PopupStory : PopupStoryTemplate
     /// </summary>
     public async Task<bool> Run()
     {
-        _cts = new();
+        _result = new();
 
         await RunFromStart();
 
         // Sets false only when OpenEmail has not already set true, because TrySetResult keeps the
         // first result.
-        _cts.TrySetResult(false);
-        var result = await _cts.Task;
+        _result.TrySetResult(false);
+        var result = await _result.Task;
         Log.Debug($"PopupStory.Run() returns {result}");
         return result;
     }
@@ -61,17 +61,17 @@ internal class PopupStory : PopupStoryTemplate
     protected override void IsNeedDisplay(IsNeedDisplayState state)
     {
         // History holds one entry per shown prompt: "good", "bad", "later" or "stop".
-        var c = _settingsController.ShowPopupHistory;
+        var history = _settingsController.ShowPopupHistory;
         // Stops asking after five prompts or an explicit stop.
-        if (c.Length >= 5 || c.Contains("stop"))
+        if (history.Length >= 5 || history.Contains("stop"))
         {
             state.CompleteWithNo();
             return;
         }
         // Two "bad" answers in a row end the prompts for good.
-        for (int i = 0; i < c.Length - 1; i++)
+        for (int i = 0; i < history.Length - 1; i++)
         {
-            if (c[i] == "bad" && c[i + 1] == "bad")
+            if (history[i] == "bad" && history[i + 1] == "bad")
             {
                 state.CompleteWithNo();
                 return;
@@ -81,15 +81,14 @@ internal class PopupStory : PopupStoryTemplate
         // Search-count threshold grows with each prompt shown. Example: empty history needs 50;
         // ["later"] needs 100; ["bad"] needs 150; ["later","good"] needs 200. A first answer of
         // "bad" adds 100 instead of 50.
-        int min2 = 50;
-        int secs = min2;
-        for (int i = 0; i < c.Length; i++)
+        int threshold = 50;
+        for (int i = 0; i < history.Length; i++)
         {
-            var step = (c[0] == "bad" || i > 0) ? 100 : 50;
-            secs += step;
+            var step = (history[0] == "bad" || i > 0) ? 100 : 50;
+            threshold += step;
         }
 
-        if (_settingsController.HomePageSearchCounter >= secs)
+        if (_settingsController.HomePageSearchCounter >= threshold)
         {
             state.CompleteWithYes();
             return;
@@ -100,7 +99,7 @@ internal class PopupStory : PopupStoryTemplate
 
     protected override void OpenEmail(OpenEmailState state)
     {
-        _cts!.TrySetResult(true);
+        _result!.TrySetResult(true);
         _openEmail();
         state.CompleteWithOk();
     }
