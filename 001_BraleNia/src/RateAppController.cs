@@ -45,7 +45,7 @@ internal class RateAppController
 		if (token.IsCancellationRequested)
 			return;
 
-		var wasAccepted = await TryShowAsync(popup, openEmail);
+		await TryShowAsync(popup, openEmail);
 	}
 
 	public async Task<bool> TryShowAsync(AsyncPopup2ListWidget popup, Action openEmail)
