@@ -38,24 +38,22 @@ public class ResetPasswordPage : DefaultPage
         {
             FillColor = ImageRepository.ColorBG
         };
-        TextWidget textWidget1 = new TextWidget()
+        TextWidget title = new TextWidget()
         {
             Text = "Reset Password",
             StyleId = "BigMessage"
         };
-        textWidget1.Constraints.Top = 16f;
-        textWidget1.Constraints.Height = 32f;
-        TextWidget content3 = textWidget1;
-        TextWidget textWidget2 = new TextWidget()
+        title.Constraints.Top = 16f;
+        title.Constraints.Height = 32f;
+        TextWidget instructions = new TextWidget()
         {
             Text = "If you can't remember your password, enter the email address associated with your account and we'll send you a link to reset your password.",
             TextColor = ImageRepository.ColorBlue2,
             Multiline = true
         };
-        textWidget2.Constraints.Top = 8f;
-        TextWidget textWidget = textWidget2;
+        instructions.Constraints.Top = 8f;
         // Wraps the long instruction text to the available width so it does not overflow the page.
-        textWidget.AutoWrap();
+        instructions.AutoWrap();
         _email = new ExtendedTextInputWidget(imageRepository)
         {
             Label = "Email",
@@ -65,13 +63,12 @@ public class ResetPasswordPage : DefaultPage
                 Top = 32f
             }
         };
-        ButtonWidget buttonWidget = new ButtonWidget() {
+        ButtonWidget resetButton = new ButtonWidget() {
             StyleId = "Primary1",
             Text="Reset"};
-        buttonWidget.Constraints.Height = 42f;
-        buttonWidget.Constraints.Top = 24f;
-        buttonWidget.Command.Add((System.Action) OnResetPressed);
-        ButtonWidget component = buttonWidget;
+        resetButton.Constraints.Height = 42f;
+        resetButton.Constraints.Top = 24f;
+        resetButton.Command.Add((System.Action) OnResetPressed);
         TextWithLinkWidget label = new TextWithLinkWidget(
                 "Already have an account?",
                 "Log In",
@@ -82,40 +79,38 @@ public class ResetPasswordPage : DefaultPage
                 Top = 24f
             }
         };
-        VerticalStackWidget verticalStackWidget1 = new VerticalStackWidget()
+        VerticalStackWidget form = new VerticalStackWidget()
         {
             Padding = (Thickness)(16f, 0f)
         };
-        verticalStackWidget1.Constraints.Top = 0.0f;
+        form.Constraints.Top = 0.0f;
         // The form stack holds the instructions, email field, Reset button and login link. The
         // title stays outside it, so it remains visible in both states.
-        verticalStackWidget1.Widgets = (WidgetCollection)((AWidget) textWidget, (AWidget) _email, (AWidget) component, (AWidget) label);
-        _content1 = verticalStackWidget1;
-        ImageWidget imageWidget = new ImageWidget()
+        form.Widgets = (WidgetCollection)((AWidget) instructions, (AWidget) _email, (AWidget) resetButton, (AWidget) label);
+        _content1 = form;
+        ImageWidget image = new ImageWidget()
         {
             Image = imageRepository.GetImage("ResetPasswordEmailSent.png"),
             ImageAlignment = ImageAlignment.Center
         };
-        imageWidget.Constraints.Top = 120f;
-        imageWidget.Constraints.Height = 138f;
-        ImageWidget image = imageWidget;
-        TextWidget textWidget3 = new TextWidget()
+        image.Constraints.Top = 120f;
+        image.Constraints.Height = 138f;
+        TextWidget sentMessage = new TextWidget()
         {
             Text = "We've sent you a password reset email.",
             StyleId = "BigMessage",
             FontSize = 20f
         };
-        textWidget3.Constraints.Top = 4f;
-        textWidget3.Constraints.Height = 32f;
-        TextWidget child = textWidget3;
+        sentMessage.Constraints.Top = 4f;
+        sentMessage.Constraints.Height = 32f;
         // Hidden at first, so the form shows until IsCompleted is set.
-        VerticalStackWidget verticalStackWidget2 = new VerticalStackWidget()
+        VerticalStackWidget confirmation = new VerticalStackWidget()
         {
             Visible = false
         };
-        verticalStackWidget2.Constraints.Top = 0.0f;
-        verticalStackWidget2.Widgets = (WidgetCollection)((AWidget) image, (AWidget) child);
-        _content2 = verticalStackWidget2;
+        confirmation.Constraints.Top = 0.0f;
+        confirmation.Widgets = (WidgetCollection)((AWidget) image, (AWidget) sentMessage);
+        _content2 = confirmation;
         // Both panels share one overflow area, so showing one and hiding the other swaps them in
         // place.
         OverflowWidget overflowWidget = new OverflowWidget()
@@ -124,7 +119,7 @@ public class ResetPasswordPage : DefaultPage
         };
         VerticalGridWidget verticalGridWidget = new VerticalGridWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) content3, (AWidget) overflowWidget)
+            Widgets = (WidgetCollection)((AWidget) title, (AWidget) overflowWidget)
         };
         Content = new OverflowWidget()
         {
