@@ -63,12 +63,12 @@ internal class ResetPasswordPageController : IOnShowLogInPagePressedHandler, IOn
     // violations appear only through the general alert.
     this._page.EmailError = "";
     this._page.Alert = ErrorUtils.ExtractMessage(exception);
-    foreach ((string, string) valueTuple in ErrorUtils.ExtractViolations(exception))
+    foreach ((string, string) violation in ErrorUtils.ExtractViolations(exception))
     {
-      string str1 = valueTuple.Item1;
-      string str2 = valueTuple.Item2;
-      if (str1 == "email")
-        this._page.EmailError = str2;
+      string field = violation.Item1;
+      string message = violation.Item2;
+      if (field == "email")
+        this._page.EmailError = message;
     }
   }
 }
