@@ -40,14 +40,14 @@ class ScannerVisorWidget: ContainerWidget
     Widgets = [_camera, _visor];
   }
 
-  private void OnDetection(FrameResult? f)
+  private void OnDetection(FrameResult? frame)
   {
-    if (f == null)
+    if (frame == null)
     {
       return;
     }
     // Stored as portrait (short side first) regardless of how the frame reports its orientation.
-    _cameraSize.Value = new (Math.Min(f.Width, f.Height), Math.Max(f.Width, f.Height));
+    _cameraSize.Value = new (Math.Min(frame.Width, frame.Height), Math.Max(frame.Width, frame.Height));
   }
 
   private void OnSize()
