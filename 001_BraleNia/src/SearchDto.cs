@@ -14,10 +14,10 @@ namespace BraleNia
 	{
 		public readonly IReadOnlyList<SearchBookDto> books;
 
-		public SearchDto(IEnumerable<SearchBookDto> a)
+		public SearchDto(IEnumerable<SearchBookDto> source)
 		{
 			// Copies the sequence once so later changes to the source cannot alter books.
-			books = a.ToArray();
+			books = source.ToArray();
 		}
 	}
 }
