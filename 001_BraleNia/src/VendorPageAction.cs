@@ -19,17 +19,17 @@ public class VendorPageAction
   /// Url is only set when a caller passes it; the factories shown leave it null, and FooterCode
   /// stays None except for Footer actions.
   /// </summary>
-  private VendorPageAction(Codes c, string? d = null, FooterAction.Codes f = FooterAction.Codes.None)
+  private VendorPageAction(Codes code, string? url = null, FooterAction.Codes footerCode = FooterAction.Codes.None)
   {
-    Code = c;
-    Url = d;
-    FooterCode = f;
+    Code = code;
+    Url = url;
+    FooterCode = footerCode;
   }
 
   public static VendorPageAction Close() => new(Codes.Close);
   /// <summary>
   /// FooterCode is meaningful only when Code is Footer.
   /// </summary>
-  public static VendorPageAction Footer(FooterAction.Codes c) => new(Codes.Footer, null, c);
+  public static VendorPageAction Footer(FooterAction.Codes footerCode) => new(Codes.Footer, null, footerCode);
   public static VendorPageAction Print() => new(Codes.Print);
 }
