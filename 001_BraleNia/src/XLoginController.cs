@@ -66,12 +66,12 @@ public class XLoginController :
         Console.WriteLine("==== URL ===> " + url?.Split('?')[0]);
         // Returning false cancels the navigation once a token is found on the https callback
         // authority; any other URL, including unparsable ones, is allowed.
-        if (Uri.TryCreate(url, UriKind.Absolute, out var u)
+        if (Uri.TryCreate(url, UriKind.Absolute, out var uri)
             && Uri.TryCreate("https://" + _apiService.ApiHost.Replace("api.", "") + "/callback", UriKind.Absolute, out var callbackUri)
-            && u.Scheme == Uri.UriSchemeHttps
-            && string.Equals(u.Authority, callbackUri.Authority, StringComparison.OrdinalIgnoreCase))
-            if (u.AbsolutePath == "/callback")
-                foreach (var queryString in u.Query?.Split('?', '&') ?? [])
+            && uri.Scheme == Uri.UriSchemeHttps
+            && string.Equals(uri.Authority, callbackUri.Authority, StringComparison.OrdinalIgnoreCase))
+            if (uri.AbsolutePath == "/callback")
+                foreach (var queryString in uri.Query?.Split('?', '&') ?? [])
                 {
                     var keyValue = queryString.Split('=');
                     if (keyValue.Length == 2 && keyValue[0] == "token")
