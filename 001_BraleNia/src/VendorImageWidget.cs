@@ -22,9 +22,9 @@ namespace BraleNia
             }
         }
 
-        public VendorImageWidget(ImageRepository ir) 
+        public VendorImageWidget(ImageRepository imageRepository) 
         {
-            _imageRepository = ir;
+            _imageRepository = imageRepository;
         }
 
         /// <summary>
