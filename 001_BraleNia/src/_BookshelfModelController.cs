@@ -53,7 +53,7 @@ public interface IOnBookshelfPage
 	void ClearList();
 	void OpenEmailList();
 	void OpenYoutube();
-	void EmailList(string c);
+	void EmailList(string email);
 	void RemoveBook(ISBN13 isbn13);
 	void SellBook(ISBN13 isbn13);
 	void CopyText(string text);

@@ -14,7 +14,7 @@ public interface IOnShowSignUpPagePressedHandler
 }
 public interface IOnCopyText
 {
-	void CopyText(string s);
+	void CopyText(string text);
 }
 public interface IOnShowLogInPagePressedHandler
 {
