@@ -80,13 +80,13 @@ internal class SegmentWidget : OverflowWidget
 		{
 			// Each closure needs its own copy. The for-loop variable is shared, so every button
 			// would report items.Length.
-			var index1 = index;
+			var itemIndex = index;
 			var item = new ButtonWidget
 			{
 				BorderRadius = 7,
 				ClickAction = () =>
 				{
-					SegmentIndex = index1;
+					SegmentIndex = itemIndex;
 					UpdateColors();
 				}
 			};
@@ -110,16 +110,16 @@ internal class SegmentWidget : OverflowWidget
 
 	private void UpdateColors()
 	{
-		for (var c = 0; c < _host.Widgets.Count; c++)
+		for (var i = 0; i < _host.Widgets.Count; i++)
 		{
-			if (_host.Widgets[c] is ButtonWidget btn)
+			if (_host.Widgets[i] is ButtonWidget btn)
 			{
 				// An index outside the item range leaves every segment inactive.
-				var isActive = c == SegmentIndex;
+				var isActive = i == SegmentIndex;
 				btn.TextColor = isActive ? ActiveForeColor : InactiveForeColor;
 				btn.BorderFillColor = isActive ? ActiveBackColor : InactiveBackColor;
 
-				var info = _segmentItems[c];
+				var info = _segmentItems[i];
 				// String items have null icons, so this clears any icon on them.
 				btn.Icon = isActive ? info.ActiveIcon : info.InactiveIcon;
 				// A null IconSize keeps the button's current icon size.
