@@ -49,7 +49,7 @@ public class SellInfoLineWidget : OverflowWidget
 			}
 		};
 
-		var dollar = new TextWidget
+		_price = new TextWidget
 		{
 			Text = "$999.99",
 			HorizontalTextAlignment = TextAlignment.Left,
@@ -63,8 +63,6 @@ public class SellInfoLineWidget : OverflowWidget
 				Right = 0,
 			}
 		};
-
-		_price = dollar;
 
 		_button = new ButtonWidget
 		{
