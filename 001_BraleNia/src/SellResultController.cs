@@ -99,17 +99,16 @@ internal class SellResultController : IOnSellResultPage, IOnClosePage, IOnNewSca
 	void IOnSellResultPage.Sell(SellPriceDto sellPrice)
 	{
 		_braleniaAnalytics.OffersSell();
-		SellPriceDto sellPriceDto = sellPrice;
-		string text = sellPriceDto.clickUrl;
+		string link = sellPrice.clickUrl;
 		// Without a vendor click URL, falls back to a link built from the vendor id and the
 		// ISBN-13.
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(link))
 		{
-			text = "https://api.bralenia.com/exits/sell/" + sellPriceDto.vendor.id + "/" + _isbn.Value;
+			link = "https://api.bralenia.com/exits/sell/" + sellPrice.vendor.id + "/" + _isbn.Value;
 		}
 		_openVendor(new VendorPageParams
 		{
-			Link = text
+			Link = link
 		});
 	}
 
@@ -205,17 +204,17 @@ internal class SellResultController : IOnSellResultPage, IOnClosePage, IOnNewSca
 			}
 			try
 			{
-				SellDto val = await _braleNiaApiService.GetSellPricesAsync(isbn, true);
-				page.Progress.Report((val.fetched, val.expected));
+				SellDto response = await _braleNiaApiService.GetSellPricesAsync(isbn, true);
+				page.Progress.Report((response.fetched, response.expected));
 				if (sell == null)
 				{
-					sell = val;
+					sell = response;
 				}
 				// Keeps the response with the most vendors fetched, so a later poll that reports
 				// fewer can never replace it.
-				if (sell.fetched < val.fetched)
+				if (sell.fetched < response.fetched)
 				{
-					sell = val;
+					sell = response;
 				}
 				// Stops early once every expected vendor has answered; otherwise the best partial
 				// response after ten tries is used.
@@ -259,7 +258,7 @@ internal class SellResultController : IOnSellResultPage, IOnClosePage, IOnNewSca
 			page.SetSellItems(list);
 			return;
 		}
-		bool flag = false;
+		bool hasPayingOffer = false;
 		foreach (SellPriceDto item in sell.prices)
 		{
 			// Skips offers with no price text or with a dash in it. Offers at zero are still
@@ -267,18 +266,18 @@ internal class SellResultController : IOnSellResultPage, IOnClosePage, IOnNewSca
 			if (item.price != null && !item.price.Contains("-"))
 			{
 				float priceValue = item.priceValue;
-				bool item2 = priceValue > 0f;
-				string item3 = ((priceValue > 0f) ? priceValue.ToUsd() : null);
-				list.Add((item.vendor, item3, item));
-				if (item2)
+				bool isPaying = priceValue > 0f;
+				string priceLabel = ((priceValue > 0f) ? priceValue.ToUsd() : null);
+				list.Add((item.vendor, priceLabel, item));
+				if (isPaying)
 				{
-					flag = true;
+					hasPayingOffer = true;
 				}
 			}
 		}
 		// When no listed offer pays more than zero, the whole list is dropped, so the page shows
 		// no offers rather than a list of zero-price rows.
-		if (!flag)
+		if (!hasPayingOffer)
 		{
 			list.Clear();
 		}
