@@ -21,13 +21,12 @@ public class SignUpPage : DefaultPage
     {
         Header = new HeaderWidget(imageRepository);
         Footer = new FooterWidget(imageRepository, FooterAction.Codes.OpenLogin, null, Interaction);
-        TextWidget textWidget1 = new TextWidget()
+        TextWidget title = new TextWidget()
         {
             Text = "Sign Up",
             StyleId = "BigMessage"
         };
-        textWidget1.Constraints.Height = 32f;
-        TextWidget content1 = textWidget1;
+        title.Constraints.Height = 32f;
         _email = new ExtendedTextInputWidget(imageRepository)
         {
             Label = "Email",
@@ -50,33 +49,31 @@ public class SignUpPage : DefaultPage
         checkboxWidget1.Constraints.Left = 0f;
         checkboxWidget1.Constraints.Top = 8f;
         checkboxWidget1.Constraints.Height = 96f;
-        ButtonWidget buttonWidget1 = new ButtonWidget()
+        ButtonWidget signUpButton = new ButtonWidget()
         {
             StyleId = "Primary1",
             Text = "Sign Up"
         };
-        buttonWidget1.Constraints.Height = 42f;
-        buttonWidget1.Constraints.Top = 24f;
-        buttonWidget1.Command.Add((System.Action)OnSignUpPressed);
-        ButtonWidget component = buttonWidget1;
-        TextWithLinkWidget child1 = new TextWithLinkWidget("Already have an account?", "Log In", (System.Action)(() => Interaction.Dispatch((System.Action<IOnShowLogInPagePressedHandler>)(h => h.ShowLogIn()))))
+        signUpButton.Constraints.Height = 42f;
+        signUpButton.Constraints.Top = 24f;
+        signUpButton.Command.Add((System.Action)OnSignUpPressed);
+        TextWithLinkWidget logInLink = new TextWithLinkWidget("Already have an account?", "Log In", (System.Action)(() => Interaction.Dispatch((System.Action<IOnShowLogInPagePressedHandler>)(h => h.ShowLogIn()))))
         {
             Constraints = {
                 Height = 32f,
                 Top = 24f
             }
         };
-        VerticalStackWidget verticalStackWidget = new VerticalStackWidget();
-        verticalStackWidget.Padding = (Thickness)(16f, 16f, 16f, 16f);
-        verticalStackWidget.Widgets = (WidgetCollection)new AWidget[5]
+        VerticalStackWidget form = new VerticalStackWidget();
+        form.Padding = (Thickness)(16f, 16f, 16f, 16f);
+        form.Widgets = (WidgetCollection)new AWidget[5]
         {
-            (AWidget) content1,
+            (AWidget) title,
             (AWidget) _email,
             _password,
-            (AWidget) component,
-            (AWidget) child1
+            (AWidget) signUpButton,
+            (AWidget) logInLink
         };
-        VerticalStackWidget child2 = verticalStackWidget;
         BorderWidget borderWidget = new BorderWidget()
         {
             FillColor = ImageRepository.ColorBG
@@ -88,7 +85,7 @@ public class SignUpPage : DefaultPage
         // space.
         ScrollWidget scrollWidget = new ScrollWidget()
         {
-            Content = (AWidget)child2
+            Content = (AWidget)form
         };
         // The popup is added last so it draws over the form.
         Content = new OverflowWidget()
