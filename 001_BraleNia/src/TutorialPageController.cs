@@ -30,12 +30,11 @@ internal class TutolialPageController(
     ITutorialPage page = _pageActivator.ActivateTutorial();
     while (page.IsActive)
     {
-      TutorialPageAction tutorialPageAction = await page.GetActionAsync2();
-      TutorialPageAction.Codes? code = tutorialPageAction?.Code;
-      TutorialPageAction.Codes codes = TutorialPageAction.Codes.Close;
+      TutorialPageAction action = await page.GetActionAsync2();
+      TutorialPageAction.Codes? code = action?.Code;
       // A null action leaves code without a value, so the HasValue check keeps it from matching
       // Close through the default of zero.
-      if (code.GetValueOrDefault() == codes && code.HasValue)
+      if (code.GetValueOrDefault() == TutorialPageAction.Codes.Close && code.HasValue)
       {
         // The caller's callback runs before leaving the loop, so it sees the page still active.
         close();
