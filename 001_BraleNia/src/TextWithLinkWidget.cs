@@ -8,29 +8,29 @@ namespace BraleNia
     {
         public TextWithLinkWidget(string text,string link,Action action)
         {
-            var tw = new TextWidget()
+            var label = new TextWidget()
             {
                 Text = text,
                 TextColor = ImageRepository.ColorBlue2
             };
-            tw.AutoHug();
+            label.AutoHug();
 
-            var bw = new ButtonWidget()
+            var linkButton = new ButtonWidget()
             {
                 Text = $" {link} ",
                 TextColor = ImageRepository.ColorRed1
             };
-            bw.Command.Add(action);
+            linkButton.Command.Add(action);
             // Both parts hug their content so the horizontal stack places the link right after the
             // text.
-            bw.AutoHug();
+            linkButton.AutoHug();
 
-            var hw = new HorizontalStackWidget
+            var stack = new HorizontalStackWidget
             {
-                Widgets = ((AWidget)tw, (AWidget)bw)
+                Widgets = ((AWidget)label, (AWidget)linkButton)
             };
 
-            Widgets = hw;
+            Widgets = stack;
         }
     }
 }
