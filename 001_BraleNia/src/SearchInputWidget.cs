@@ -21,7 +21,7 @@ namespace BraleNia
 		public BindableCallback EditAccepted => _search.EditAccepted;
 		public BindableCallback EditCancelled => _search.EditCancelled;
 
-		public SearchInputWidget(ImageRepository r)
+		public SearchInputWidget(ImageRepository imageRepository)
 		{
 			// The input's left margin of 40 clears the icon at 8 plus its width of 24, with 8 more
 			// as a gap.
@@ -33,7 +33,7 @@ namespace BraleNia
 				},
 				new ImageWidget
 				{
-					Image = r.IconSearch.Value,
+					Image = imageRepository.IconSearch.Value,
 					Constraints =
 					{
 						Size = (24, 24),
