@@ -73,11 +73,11 @@ namespace BraleNia
 			{
 				return 0;
 			}
-			var dx = -(_host.Widgets.Count - 1) * Width;
+			var minX = -(_host.Widgets.Count - 1) * Width;
 
-			if (x <= dx)
+			if (x <= minX)
 			{
-				return dx;
+				return minX;
 			}
 			return x;
 		}
