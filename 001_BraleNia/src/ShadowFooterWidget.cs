@@ -23,10 +23,10 @@ namespace BraleNia
             {
                 // Alpha goes from 0 at the top row to 9 at the bottom row, so the shade grows
                 // darker downward.
-                RgbaColor c = (0, 0, 0, (byte)(n));
+                RgbaColor color = (0, 0, 0, (byte)(n));
                 yield return new ShapeUnit(
                     (0, n),
-                    c,
+                    color,
                     new Line(width, n),
                     new Line(width, n + 1),
                     new Line(0, n + 1)

@@ -22,10 +22,10 @@ namespace BraleNia
             {
                 // Alpha steps 50, 40, 30, 20, 10, one value for each one-point row, so it fades
                 // downward.
-                RgbaColor c = (0, 0, 0, (byte)(50 - n * 10));
+                RgbaColor color = (0, 0, 0, (byte)(50 - n * 10));
                 yield return new ShapeUnit(
                     (0, n),
-                    c,
+                    color,
                     new Line(width, n),
                     new Line(width, n + 1),
                     new Line(0, n + 1)
