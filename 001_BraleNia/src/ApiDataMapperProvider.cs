@@ -42,7 +42,7 @@ public class ApiDataMapperProvider
 		dataMapper.RegisterJsonObject<SellPriceDto> (
 			deserialize: m => new (
 				price: m.GetField<float> ("price"),
-				price2: m.GetField<string> ("price"),
+				priceText: m.GetField<string> ("price"),
 				clickUrl: m.GetField<string> ("clickUrl"),
 				vendor: m.GetField<VendorDto> ("vendor")
 			),
@@ -72,7 +72,7 @@ public class ApiDataMapperProvider
 		dataMapper.RegisterJsonObject<BuyPriceDto> (
 			deserialize: m => new (
 				price: m.GetField<float> ("price"),
-				price2: m.GetField<string> ("price"),
+				priceText: m.GetField<string> ("price"),
 				shipping: m.GetField<float> ("shipping"),
 				sellerName: m.GetField<string> ("sellerName"),
 				vendor: m.GetField<VendorDto> ("vendor"),

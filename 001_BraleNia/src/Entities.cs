@@ -76,12 +76,12 @@ public class BuyDto(int fetched, int expected, BookDto book, IEnumerable<BuyPric
 	public readonly IReadOnlyCollection<BuyPriceDto> prices = prices.ToArray();
 }
 /// <summary>
-/// The numeric price goes into priceValue; price2 is the display text stored as price.
+/// The numeric price goes into priceValue; priceText is the display text stored as price.
 /// </summary>
-public class BuyPriceDto(float price, string price2, float shipping, string sellerName, VendorDto vendor, string type, float rentalTermValue, string rentalTerm, string condition, string marketplaceName, string url, string clickUrl)
+public class BuyPriceDto(float price, string priceText, float shipping, string sellerName, VendorDto vendor, string type, float rentalTermValue, string rentalTerm, string condition, string marketplaceName, string url, string clickUrl)
 {
 	public readonly float priceValue = price;
-	public readonly string price = price2;
+	public readonly string price = priceText;
 	public readonly float shipping = shipping;
 	public readonly VendorDto vendor = vendor;
 	public readonly string sellerName = sellerName;
@@ -110,13 +110,13 @@ public class SellDto(int fetched, int expected, BookDto book, IEnumerable<SellPr
 	public readonly IReadOnlyCollection<SellPriceDto> prices = prices.ToArray();
 }
 
-public class SellPriceDto(float price, string price2, string clickUrl, VendorDto vendor)
+public class SellPriceDto(float price, string priceText, string clickUrl, VendorDto vendor)
 {
 	/// <summary>
 	/// Negative prices are clamped to 0, so a positive-price check leaves them out.
 	/// </summary>
 	public readonly float priceValue = System.Math.Max(0, price);
-	public readonly string price = price2;
+	public readonly string price = priceText;
 	public readonly string clickUrl = clickUrl;
 	public readonly VendorDto vendor = vendor;
 }

@@ -22,7 +22,7 @@ public interface IPageActivator
 	/// <summary>
 	/// Returns the page as the same type T it was given, so callers keep the specific type.
 	/// </summary>
-	T ActivatePage<T>(T specification) where T : IPage;
+	T ActivatePage<T>(T page) where T : IPage;
 	LogInPage ActivateLoginPage();
 	SignUpPage ActivateSignUpPage();
 	MyAccountPage ActivateMyAccountPage();
