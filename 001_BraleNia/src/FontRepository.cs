@@ -1,52 +1,37 @@
-using System;
 using Widgets.Core;
 
 namespace BraleNia;
 
-/// <summary>
-/// Best sell offer for a book: vendor slug and its price.
-/// </summary>
-public class BestSellOfferInfo
+public class FontRepository
 {
-    public readonly BookDto Book;
-    public readonly string VendorSlug;
-    public readonly float Price;
+    private readonly IImageFactory _imageFactory;
+    public readonly IFont Shrink;
+    public readonly IFont Roboto400;
+    public readonly IFont Roboto500;
+    public readonly IFont Roboto700;
+    public IFont Normal => Roboto400;
+    public IFont Bold => Roboto700;
 
-    public BestSellOfferInfo(BookDto book, string vendorSlug, float price)
+    public FontRepository(IImageFactory imageFactory)
     {
-        Book = book;
-        VendorSlug = vendorSlug;
-        Price = price;
+        _imageFactory = imageFactory;
+        // Each stream is disposed after loading, so LoadFont must read the whole font before
+        // returning.
+        using (Stream stream = GetStream("Oswald-Regular.ttf")) Shrink = _imageFactory.LoadFont(stream);
+        using (Stream stream = GetStream("Roboto-Regular-400.ttf")) Roboto400 = _imageFactory.LoadFont(stream);
+        using (Stream stream = GetStream("Roboto-Medium-500.ttf")) Roboto500 = _imageFactory.LoadFont(stream);
+        using (Stream stream = GetStream("Roboto-Bold-700.ttf")) Roboto700 = _imageFactory.LoadFont(stream);
     }
-}
 
-/// <summary>
-/// Cached sell price result, valid until Expired.
-/// </summary>
-public class BookSellPriceInfo
-{
-    public readonly DateTimeOffset Expired;
-    public readonly SellDto Dto;
-
-    public BookSellPriceInfo(
-        DateTimeOffset expired,
-        SellDto dto)
+    /// <summary>
+    /// Matches by suffix because resource names carry a namespace prefix. The first match wins, and
+    /// null is returned when none match.
+    /// </summary>
+    private static Stream GetStream(string filename)
     {
-        Expired = expired;
-        Dto = dto;
-    }
-}
+        System.Reflection.Assembly assembly = typeof(FontRepository).Assembly;
+        foreach (string name in assembly.GetManifestResourceNames()) if (name.EndsWith(filename)) return assembly.GetManifestResourceStream(name);
 
-public class BookBuyPriceInfo
-{
-    public readonly DateTimeOffset Expired;
-    public readonly BuyDto Dto;
-
-    public BookBuyPriceInfo(
-        DateTimeOffset expired,
-        BuyDto dto)
-    {
-        Expired = expired;
-        Dto = dto;
+        return null;
     }
 }
