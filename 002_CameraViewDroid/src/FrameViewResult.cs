@@ -15,14 +15,14 @@ namespace CameraView.Droid
         /// <summary>
         /// The first result after the camera opens has no detector result and no bytes.
         /// </summary>
-        public FrameViewResult(DetectorViewResult p, int ah, int ai, int aj, byte[] ak, ImageFormatType al)
+        public FrameViewResult(DetectorViewResult detectorResult, int width, int height, int rotation, byte[] bytes, ImageFormatType format)
         {
-            this.DetectorResult = p;
-            this.Width = ah;
-            this.Height = ai;
-            this.Rotation = aj;
-            this.Bytes = ak;
-            this.Format = al;
+            this.DetectorResult = detectorResult;
+            this.Width = width;
+            this.Height = height;
+            this.Rotation = rotation;
+            this.Bytes = bytes;
+            this.Format = format;
         }
 
         /// <summary>
