@@ -59,14 +59,14 @@ namespace CameraView.Droid
             // becomes 2066.
             var yValue = (255 & y) - 16;
             if (yValue < 0) yValue = 0;
-            var uValue = (255 & v) - 128;
-            var vValue = (255 & u) - 128;
+            var vValue = (255 & v) - 128;
+            var uValue = (255 & u) - 128;
 
             var yj = 1192 * yValue;
             
-            var red = yj + 1634 * uValue;
-            var green = yj - 833 * uValue - 400 * vValue;
-            var blue = yj + 2066 * vValue;
+            var red = yj + 1634 * vValue;
+            var green = yj - 833 * vValue - 400 * uValue;
+            var blue = yj + 2066 * uValue;
 
             // 262143 is 18 bits, which is 8 bits of channel above the 10-bit scale.
             if (red < 0) red = 0; else if (red > 262143) red = 262143;
