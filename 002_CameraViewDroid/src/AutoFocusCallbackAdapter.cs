@@ -13,10 +13,10 @@ namespace CameraView.Droid
 
         private readonly TaskCompletionSource<bool> _tcs = new TaskCompletionSource<bool>();
 
-        public void OnAutoFocus(bool p, Camera ah)
+        public void OnAutoFocus(bool success, Camera camera)
         {
             // TrySetResult, so a repeated callback cannot throw on an already completed task.
-            this._tcs.TrySetResult(p);
+            this._tcs.TrySetResult(success);
         }
     }
 }

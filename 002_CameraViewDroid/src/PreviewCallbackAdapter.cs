@@ -12,14 +12,14 @@ namespace CameraView.Droid
     {
         private readonly Action<byte[], Camera> _onPreviewFrame;
 
-        public PreviewCallbackAdapter(Action<byte[], Camera> p)
+        public PreviewCallbackAdapter(Action<byte[], Camera> onPreviewFrame)
         {
-            _onPreviewFrame = p;
+            _onPreviewFrame = onPreviewFrame;
         }
 
-        public void OnPreviewFrame(byte[] p, Camera ah)
+        public void OnPreviewFrame(byte[] data, Camera camera)
         {
-            this._onPreviewFrame(p, ah);
+            this._onPreviewFrame(data, camera);
         }
     }
 }
