@@ -16,20 +16,20 @@ namespace CameraView.Droid
         /// Polls every 200 ms until granted or stopped. Changed fires only for a grant seen while
         /// still started, never when permission was already there.
         /// </summary>
-        public async void Start(Context p)
+        public async void Start(Context context)
         {
             // A second Start while polling is ignored.
             if (_started) return;
             this._started = true;
 
-            if (this.HasPermission(p))
+            if (this.HasPermission(context))
             {
                 _started = false;
                 return;
             }
 
             do { await Task.Delay(200); }
-            while (_started && !HasPermission(p));
+            while (_started && !HasPermission(context));
 
             if (_started)
             {
@@ -43,7 +43,7 @@ namespace CameraView.Droid
             this._started = false;
         }
 
-        public virtual bool HasPermission(Context p)
+        public virtual bool HasPermission(Context context)
         {
             // Below API 23 permissions are granted at install.
             if ((int)Build.VERSION.SdkInt < 23)
@@ -51,7 +51,7 @@ namespace CameraView.Droid
                 return true;
             }
             Console.WriteLine("=== CheckSelfPermission ===");
-            return p.CheckSelfPermission(Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
+            return context.CheckSelfPermission(Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
         }
     }
 }
