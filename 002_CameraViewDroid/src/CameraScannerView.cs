@@ -49,23 +49,23 @@ namespace CameraView.Droid
 
         public IExternalDetector ExternalDetector;
 
-        public CameraScannerView(Context p, ICameraPermissionMonitor ah) : base(p)
+        public CameraScannerView(Context context, ICameraPermissionMonitor permissionMonitor) : base(context)
         {
             // A null monitor falls back to the default polling one.
-            this._permissionMonitor = ah ?? new DefaultCameraPermissionMonitor();
+            this._permissionMonitor = permissionMonitor ?? new DefaultCameraPermissionMonitor();
 
             this.SetBackgroundColor(new Color(130, 130, 136)); // #828288
 
             _holderCallback = new SurfaceHolderCallbackAdapter(
-                new Action<ISurfaceHolder>(this.OnSurfaceCreated),
-                new Action<ISurfaceHolder, Format, int, int>(this.OnSurfaceChanged),
-                new Action<ISurfaceHolder>(this.OnSurfaceDestroyed));
+                this.OnSurfaceCreated,
+                this.OnSurfaceChanged,
+                this.OnSurfaceDestroyed);
 
-            _callbackWithBuffer = new PreviewCallbackAdapter(new Action<byte[], Camera>(this.OnPreviewFrameCallback));
+            _callbackWithBuffer = new PreviewCallbackAdapter(this.OnPreviewFrameCallback);
 
-            _barcodeDetector = CreateBarcodeDetector(p);
-            _textDetector = CreateTextDetector(p);
-            _barcodeAndTextDetector = CreateBarcodeAndTextDetector(p);
+            _barcodeDetector = CreateBarcodeDetector(context);
+            _textDetector = CreateTextDetector(context);
+            _barcodeAndTextDetector = CreateBarcodeAndTextDetector(context);
 
             // Reflects only the barcode detector, whatever the scan mode.
             this.IsOperational = _barcodeDetector.IsOperational;
