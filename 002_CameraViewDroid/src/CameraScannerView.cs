@@ -135,12 +135,12 @@ namespace CameraView.Droid
             }
         }
 
-        private (Camera, int) CreateAndInitCamera(Context p, PreviewCallbackAdapter ah, ISurfaceHolder ai)
+        private (Camera, int) CreateAndInitCamera(Context context, PreviewCallbackAdapter previewCallback, ISurfaceHolder holder)
         {
             Camera camera = null;
             try
             {
-                if (!_permissionMonitor.HasPermission(p))
+                if (!_permissionMonitor.HasPermission(context))
                 {
                     // Yields (null, 0); the monitor's Changed event retries later.
                     return default;
@@ -148,8 +148,7 @@ namespace CameraView.Droid
 
                 // If no back camera exists this is null, and the GetParameters call below throws
                 // into the catch, which returns default.
-                var (_camera, rotation) = CreateCamera(p);
-                camera = _camera;
+                (camera, var rotation) = CreateCamera(context);
 
                 var parameters = camera.GetParameters();
                 // Read before SetParameters; the callback buffers are sized from it.
@@ -165,7 +164,7 @@ namespace CameraView.Droid
                 parameters.PreviewFormat = format;
 
                 camera.SetParameters(parameters);
-                camera.SetPreviewCallbackWithBuffer(ah);
+                camera.SetPreviewCallbackWithBuffer(previewCallback);
                 // Frames arrive only while a queued buffer is free. Each is returned after
                 // processing, so four allow that many frames in flight.
                 camera.AddCallbackBuffer(CreatePreviewBuffer(previewSize, format));
@@ -173,7 +172,7 @@ namespace CameraView.Droid
                 camera.AddCallbackBuffer(CreatePreviewBuffer(previewSize, format));
                 camera.AddCallbackBuffer(CreatePreviewBuffer(previewSize, format));
 
-                camera.SetPreviewDisplay(ai);
+                camera.SetPreviewDisplay(holder);
                 camera.StartPreview();
 
                 return (camera, rotation);
@@ -398,7 +397,7 @@ namespace CameraView.Droid
             return new byte[(int)Math.Ceiling(p.Height * p.Width * b / (double)8) + 1];
         }
 
-        private static (Camera, int) CreateCamera(Context p)
+        private static (Camera, int) CreateCamera(Context context)
         {
             // Only the back camera is used; -1 means none exists.
             var id = GetIdForRequestedCamera(CameraFacing.Back);
@@ -407,21 +406,21 @@ namespace CameraView.Droid
                 return (null, 0);
             }
 
-            var c = Camera.Open(id);
-            var rotation = SetupRotation(p, c, id);
+            var camera = Camera.Open(id);
+            var rotation = SetupRotation(context, camera, id);
 
             Console.WriteLine($"rotation: {rotation}");
 
-            return (c, rotation);
+            return (camera, rotation);
         }
 
-        private static int GetIdForRequestedCamera(CameraFacing p)
+        private static int GetIdForRequestedCamera(CameraFacing facing)
         {
             var info = new Camera.CameraInfo();
             for (int i = 0, c = Camera.NumberOfCameras; i < c; i++)
             {
                 Camera.GetCameraInfo(i, info);
-                if (info.Facing == p)
+                if (info.Facing == facing)
                 {
                     return i;
                 }
@@ -429,11 +428,11 @@ namespace CameraView.Droid
             return -1;
         }
 
-        private static int SetupRotation(Context p, Camera ah, int ai)
+        private static int SetupRotation(Context context, Camera camera, int cameraId)
         {
-            var windowManager = p.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
+            var windowManager = context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
             var info = new Camera.CameraInfo();
-            Camera.GetCameraInfo(ai, info);
+            Camera.GetCameraInfo(cameraId, info);
 
             var cameraOrientation = info.Orientation;
 
@@ -448,7 +447,7 @@ namespace CameraView.Droid
                 rotation = 360 - rotation;  // compensate the mirror
             }
 
-            ah.SetDisplayOrientation(rotation);
+            camera.SetDisplayOrientation(rotation);
 
             return rotation;
         }
