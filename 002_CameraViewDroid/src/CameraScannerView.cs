@@ -202,9 +202,9 @@ namespace CameraView.Droid
                 // start 200 ms later, however long detection takes.
                 _processingTimeLimit = DateTime.Now.AddSeconds(1 / this.DetectionPerSecondsLimit);
 
-                var p = camera.GetParameters();
-                var size = (p.PreviewSize.Width, p.PreviewSize.Height);
-                var format = p.PreviewFormat;
+                var parameters = camera.GetParameters();
+                var size = (parameters.PreviewSize.Width, parameters.PreviewSize.Height);
+                var format = parameters.PreviewFormat;
 
                 // Detection runs on the thread pool; FrameReady fires after the await resumes.
                 var detectorResult = await Task.Run(() => this.ProcessFrame(data, size, format));
@@ -233,7 +233,7 @@ namespace CameraView.Droid
             }
         }
 
-        private DetectorViewResult ProcessFrame(byte[] p, (int, int) ah, ImageFormatType ai)
+        private DetectorViewResult ProcessFrame(byte[] data, (int, int) size, ImageFormatType format)
         {
             try
             {
@@ -241,10 +241,10 @@ namespace CameraView.Droid
                 {
                     // An external detector replaces the built-in ones entirely and gets the raw
                     // buffer.
-                    return ExternalDetector?.Detect(p, ah.Item1, ah.Item2, ai, _mode);
+                    return ExternalDetector?.Detect(data, size.Item1, size.Item2, format, _mode);
                 }
 
-                var buffer = Java.Nio.ByteBuffer.Wrap(p);
+                var buffer = Java.Nio.ByteBuffer.Wrap(data);
 
                 _frameId++;
 
@@ -252,7 +252,7 @@ namespace CameraView.Droid
                     .SetId(_frameId)
                     .SetTimestampMillis((long)(DateTime.Now - _startTime).TotalMilliseconds)
                     .SetRotation((FrameRotation)(_rotation / 90))
-                    .SetImageData(buffer, ah.Item1, ah.Item2, (int)ai)
+                    .SetImageData(buffer, size.Item1, size.Item2, (int)format)
                     .Build();
 
                 // Any other mode yields a null result.
@@ -261,17 +261,17 @@ namespace CameraView.Droid
                     case CameraScannerViewMode.BarcodeOnly:
                         {
                             var barcodes = _barcodeDetector.Detect(frame);
-                            return BuildDetectionResult(ah, barcodes);
+                            return BuildDetectionResult(size, barcodes);
                         }
                     case CameraScannerViewMode.TextOnly:
                         {
                             var texts = _textDetector.Detect(frame);
-                            return BuildDetectionResult(ah, texts);
+                            return BuildDetectionResult(size, texts);
                         }
                     case CameraScannerViewMode.BarcodeAndText:
                         {
                             var items = _barcodeAndTextDetector.Detect(frame);
-                            return BuildDetectionResult(ah, items);
+                            return BuildDetectionResult(size, items);
                         }
                 }
             }
@@ -282,14 +282,14 @@ namespace CameraView.Droid
             return null;
         }
 
-        private DetectorViewResult BuildDetectionResult((int, int) p, Android.Util.SparseArray ah)
+        private DetectorViewResult BuildDetectionResult((int, int) size, Android.Util.SparseArray items)
         {
             var textBlocks = new System.Collections.Generic.List<DetectorViewResult.TextBlock>();
             var barcodes = new System.Collections.Generic.List<DetectorViewResult.Barcode>();
 
-            for (int i = 0, c = ah.Size(); i < c; i++)
+            for (int i = 0, c = items.Size(); i < c; i++)
             {
-                var data = (Java.Lang.Object)ah.ValueAt(i);
+                var data = (Java.Lang.Object)items.ValueAt(i);
                 // Exact type match; other item types are skipped, and barcodes with an empty
                 // display value are dropped.
                 if (data.GetType() == typeof(TextBlock))
@@ -312,7 +312,7 @@ namespace CameraView.Droid
 
             // Reports the size in display orientation: 640x480 at 90 or 270 degrees becomes
             // 480x640.
-            var rotedSize = Invert(p.Item1, p.Item2);
+            var rotedSize = Invert(size.Item1, size.Item2);
             var cameraWidth = rotedSize.Item1;
             var cameraHeight = rotedSize.Item2;
 
@@ -455,17 +455,17 @@ namespace CameraView.Droid
         /// <summary>
         /// Swaps the pair for 90 and 270 degrees, and keeps it for every other rotation.
         /// </summary>
-        private (T, T) Invert<T>(T p, T ah)
+        private (T, T) Invert<T>(T first, T second)
         {
             switch (_rotation)
             {
                 case 90:
                 case 270:
-                    return (ah, p);
+                    return (second, first);
                 case 0:
                 case 180:
                 default:
-                    return (p, ah);
+                    return (first, second);
             }
         }
     }
