@@ -319,14 +319,14 @@ namespace CameraView.Droid
             return new DetectorViewResult(cameraWidth, cameraHeight, textBlocks, barcodes);
         }
 
-        public void SetScanMode(CameraScannerViewMode p)
+        public void SetScanMode(CameraScannerViewMode mode)
         {
-            this._mode = p;
+            this._mode = mode;
             // Same as the constructor: only the barcode detector decides this.
             this.IsOperational = _barcodeDetector.IsOperational;
         }
 
-        public void SetTorch(bool p)
+        public void SetTorch(bool enabled)
         {
             if (_camera != null)
             {
@@ -334,7 +334,7 @@ namespace CameraView.Droid
                 {
                     var parameters = _camera.GetParameters();
                     // Failures, such as a mode the device rejects, are logged and swallowed.
-                    parameters.FlashMode = p ? Camera.Parameters.FlashModeTorch : Camera.Parameters.FlashModeOff;
+                    parameters.FlashMode = enabled ? Camera.Parameters.FlashModeTorch : Camera.Parameters.FlashModeOff;
                     _camera.SetParameters(parameters);
                 }
                 catch (Exception e)
