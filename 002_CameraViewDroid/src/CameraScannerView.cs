@@ -345,14 +345,14 @@ namespace CameraView.Droid
         }
 
         /// <summary>
-        /// Runs only while p is the current camera; a release or replacement ends the loop after
+        /// Runs only while camera is still current; a release or replacement ends the loop after
         /// the current wait. The first delay lets the preview start.
         /// </summary>
-        private async void StartAutoFocus(Camera p)
+        private async void StartAutoFocus(Camera camera)
         {
             await Task.Delay(TimeSpan.FromSeconds(1));
 
-            while (_camera == p)
+            while (_camera == camera)
             {
                 try
                 {
@@ -381,12 +381,12 @@ namespace CameraView.Droid
             return c.Build();
         }
 
-        private static Detector CreateBarcodeAndTextDetector(Context p)
+        private static Detector CreateBarcodeAndTextDetector(Context context)
         {
-            var r1 = new TextRecognizer.Builder(p).Build();
-            var r2 = new BarcodeDetector.Builder(p).Build();
+            var textRecognizer = new TextRecognizer.Builder(context).Build();
+            var barcodeDetector = new BarcodeDetector.Builder(context).Build();
             // Barcode results come before text results.
-            return new MultiDetector.Builder().Add(r2).Add(r1).Build();
+            return new MultiDetector.Builder().Add(barcodeDetector).Add(textRecognizer).Build();
         }
 
         private static byte[] CreatePreviewBuffer(Camera.Size p, ImageFormatType ah)
