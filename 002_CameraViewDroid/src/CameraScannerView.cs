@@ -369,16 +369,14 @@ namespace CameraView.Droid
             }
         }
 
-        private static Detector CreateTextDetector(Context p)
+        private static Detector CreateTextDetector(Context context)
         {
-            var c = new TextRecognizer.Builder(p);
-            return c.Build();
+            return new TextRecognizer.Builder(context).Build();
         }
 
-        private static Detector CreateBarcodeDetector(Context p)
+        private static Detector CreateBarcodeDetector(Context context)
         {
-            var c = new BarcodeDetector.Builder(p);
-            return c.Build();
+            return new BarcodeDetector.Builder(context).Build();
         }
 
         private static Detector CreateBarcodeAndTextDetector(Context context)
@@ -389,12 +387,12 @@ namespace CameraView.Droid
             return new MultiDetector.Builder().Add(barcodeDetector).Add(textRecognizer).Build();
         }
 
-        private static byte[] CreatePreviewBuffer(Camera.Size p, ImageFormatType ah)
+        private static byte[] CreatePreviewBuffer(Camera.Size size, ImageFormatType format)
         {
-            var b = ImageFormat.GetBitsPerPixel(ah); // bits for each pixel
+            var bitsPerPixel = ImageFormat.GetBitsPerPixel(format);
             // ceil(width * height * bits / 8) + 1: NV21 at 12 bits and 640x480 gives 460800 + 1 =
             // 460801 bytes.
-            return new byte[(int)Math.Ceiling(p.Height * p.Width * b / (double)8) + 1];
+            return new byte[(int)Math.Ceiling(size.Height * size.Width * bitsPerPixel / (double)8) + 1];
         }
 
         private static (Camera, int) CreateCamera(Context context)

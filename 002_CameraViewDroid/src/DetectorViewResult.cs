@@ -14,12 +14,12 @@ namespace CameraView.Droid
         public readonly TextBlock[] TextBlocks;
         public readonly Barcode[] Barcodes;
         
-        public DetectorViewResult(int cameraWidth, int cameraHeight, IEnumerable<TextBlock> data, IEnumerable<Barcode> barcodes)
+        public DetectorViewResult(int cameraWidth, int cameraHeight, IEnumerable<TextBlock> textBlocks, IEnumerable<Barcode> barcodes)
         {
             this.CameraWidth = cameraWidth;
             this.CameraHeight = cameraHeight;
             // Copies, so later changes to the source sequences do not show here.
-            this.TextBlocks = data.ToArray();
+            this.TextBlocks = textBlocks.ToArray();
             this.Barcodes = barcodes.ToArray();
         }
 
@@ -60,9 +60,9 @@ namespace CameraView.Droid
             public readonly (int, int) P3;
             public readonly (int, int) P4;
             
-            public Barcode(string p, (int, int) p1, (int, int) p2, (int, int) p3, (int, int) p4)
+            public Barcode(string value, (int, int) p1, (int, int) p2, (int, int) p3, (int, int) p4)
             {
-                this.Value = p;
+                this.Value = value;
                 this.P1 = p1;
                 this.P2 = p2;
                 this.P3 = p3;
@@ -73,8 +73,8 @@ namespace CameraView.Droid
             /// Takes the first four points; extras are ignored, and fewer throws
             /// IndexOutOfRangeException.
             /// </summary>
-            public Barcode(string p, (int, int)[] points)
-                : this(p, points[0], points[1], points[2], points[3])
+            public Barcode(string value, (int, int)[] points)
+                : this(value, points[0], points[1], points[2], points[3])
             {
             }
         }
