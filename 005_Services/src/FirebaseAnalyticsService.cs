@@ -10,9 +10,9 @@ public class FirebaseAnalyticsService : IAnalyticsService
     private FirebaseAnalytics? _firebaseAnalytics;
     private bool _isAvailable;
 
-    public FirebaseAnalyticsService(AndroidAppLifecycleService f)
+    public FirebaseAnalyticsService(AndroidAppLifecycleService lifecycleService)
     {
-        _activityService = f;
+        _activityService = lifecycleService;
         // Fire-and-forget: the constructor returns before the screen is available, so LogEvent
         // calls made until InitAsync finishes are dropped.
         InitAsync();
@@ -20,9 +20,9 @@ public class FirebaseAnalyticsService : IAnalyticsService
 
     private async void InitAsync()
     {
-        var p = await _activityService.GetActivityAsync();
+        var activity = await _activityService.GetActivityAsync();
 
-        _firebaseAnalytics = FirebaseAnalytics.GetInstance(p);
+        _firebaseAnalytics = FirebaseAnalytics.GetInstance(activity);
         _isAvailable = _firebaseAnalytics != null;
     }
 
