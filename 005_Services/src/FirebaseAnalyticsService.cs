@@ -6,13 +6,13 @@ using System.Collections.Generic;
 
 public class FirebaseAnalyticsService : IAnalyticsService
 {
-    private readonly AndroidAppLifecycleService _activityService;
+    private readonly AndroidAppLifecycleService _lifecycleService;
     private FirebaseAnalytics? _firebaseAnalytics;
     private bool _isAvailable;
 
     public FirebaseAnalyticsService(AndroidAppLifecycleService lifecycleService)
     {
-        _activityService = lifecycleService;
+        _lifecycleService = lifecycleService;
         // Fire-and-forget: the constructor returns before the screen is available, so LogEvent
         // calls made until InitAsync finishes are dropped.
         InitAsync();
@@ -20,7 +20,7 @@ public class FirebaseAnalyticsService : IAnalyticsService
 
     private async void InitAsync()
     {
-        var activity = await _activityService.GetActivityAsync();
+        var activity = await _lifecycleService.GetActivityAsync();
 
         _firebaseAnalytics = FirebaseAnalytics.GetInstance(activity);
         _isAvailable = _firebaseAnalytics != null;
@@ -35,9 +35,9 @@ public class FirebaseAnalyticsService : IAnalyticsService
         var bundle = new Bundle();
         if (parameters != null)
         {
-            foreach (var p in parameters)
+            foreach (var parameter in parameters)
             {
-                bundle.PutString(p.Key, p.Value);
+                bundle.PutString(parameter.Key, parameter.Value);
             }
         }
 
