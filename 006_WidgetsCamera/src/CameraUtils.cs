@@ -12,7 +12,7 @@ public static class CameraUtils
     /// A 13-digit candidate not starting with one of these is rejected before its checksum is
     /// computed.
     /// </summary>
-    private static readonly string[] IsIsbnPrefix13 = { "978", "979", "290" };
+    private static readonly string[] Isbn13Prefixes = { "978", "979", "290" };
 
     /// <summary>
     /// Only exact lengths 10 and 13 are considered; anything else, including null, returns false.
@@ -38,7 +38,7 @@ public static class CameraUtils
                         return false;
                 return q10 % 11 == 0; //must be % 11
             }
-        else if (ar.Length == 13 && IsIsbnPrefix13.Any(it => ar.StartsWith(it))) //ISBN 13
+        else if (ar.Length == 13 && Isbn13Prefixes.Any(it => ar.StartsWith(it))) //ISBN 13
             if (ar.ToCharArray().All(it => char.IsDigit(it)) == false)
                 return false;
             else {
