@@ -17,36 +17,36 @@ public static class CameraUtils
     /// <summary>
     /// Only exact lengths 10 and 13 are considered; anything else, including null, returns false.
     /// </summary>
-    private static bool IsISBN(this string? ar)
+    private static bool IsISBN(this string? value)
     {
-        if (ar == null)
+        if (value == null)
             return false;
-        if (ar.Length == 10) //ISBN 10
-            if (ar.ToCharArray()[..9].All(it => char.IsDigit(it)) == false)
+        if (value.Length == 10) //ISBN 10
+            if (value.ToCharArray()[..9].All(it => char.IsDigit(it)) == false)
                 return false;
             else {
-                var q10 = 0;
-                var f10 = ar.ToUpper(); 
+                var sum = 0;
+                var upper = value.ToUpper(); 
                 // Weights run 10 down to 1, and X counts as 10 in any position checked here.
                 // Example: 0306406152 sums to 132, and 132 % 11 == 0.
-                for (var g10 = 0; g10 < 10; g10++)
-                    if (f10[g10] == 'X')
-                        q10 += 10 * (10 - g10);
-                    else if (char.IsDigit(f10[g10]))
-                        q10 += (f10[g10] - '0') * (10 - g10);
+                for (var i = 0; i < 10; i++)
+                    if (upper[i] == 'X')
+                        sum += 10 * (10 - i);
+                    else if (char.IsDigit(upper[i]))
+                        sum += (upper[i] - '0') * (10 - i);
                     else
                         return false;
-                return q10 % 11 == 0; //must be % 11
+                return sum % 11 == 0; //must be % 11
             }
-        else if (ar.Length == 13 && Isbn13Prefixes.Any(it => ar.StartsWith(it))) //ISBN 13
-            if (ar.ToCharArray().All(it => char.IsDigit(it)) == false)
+        else if (value.Length == 13 && Isbn13Prefixes.Any(it => value.StartsWith(it))) //ISBN 13
+            if (value.ToCharArray().All(it => char.IsDigit(it)) == false)
                 return false;
             else {
-                int[] s13 = ar.ToCharArray().Select(it => it - '0').ToArray();
+                int[] digits = value.ToCharArray().Select(it => it - '0').ToArray();
                 // Odd positions are weighted 3 and even positions 1. Example: 9780306406157 sums
                 // to 93, and (10 - 3) % 10 == 7 matches the last digit.
-                var t13 = 3 * (s13[1] + s13[3] + s13[5] + s13[7] + s13[9] + s13[11]) + s13[0] + s13[2] + s13[4] + s13[6] + s13[8] + s13[10];
-                return s13[12] == (10 - t13 % 10) % 10; //must be % 10
+                var sum = 3 * (digits[1] + digits[3] + digits[5] + digits[7] + digits[9] + digits[11]) + digits[0] + digits[2] + digits[4] + digits[6] + digits[8] + digits[10];
+                return digits[12] == (10 - sum % 10) % 10; //must be % 10
             }
         return false;
     }
