@@ -51,52 +51,52 @@ public static class CameraUtils
         return false;
     }
 
-    public static string JoinStrings<T>(this IEnumerable<T> ar) => string.Join(string.Empty, ar.Select(it => it + string.Empty).ToArray());
+    public static string JoinStrings<T>(this IEnumerable<T> items) => string.Join(string.Empty, items.Select(it => it + string.Empty).ToArray());
 
-    private static bool TryExtractIsbn13(this string? ar, out string? @as)
+    private static bool TryExtractIsbn13(this string? text, out string? isbn)
     {
         // Null is treated as empty, so the loop does not run and the method returns false.
-        ar ??= "";
-        var at = string.Join("", ar.ToCharArray().Where(it => char.IsDigit(it)));
+        text ??= "";
+        var digits = string.Join("", text.ToCharArray().Where(it => char.IsDigit(it)));
         // Slides a 13-wide window over the digits only, so separators such as hyphens or spaces
         // never split a number. The first valid window wins.
-        for (var i = 0; i <= at.Length - 13; i++)
+        for (var i = 0; i <= digits.Length - 13; i++)
         {
-            var s13 = string.Join("", at.ToCharArray().Skip(i).Take(13));
-            if (IsISBN(s13))
+            var candidate = string.Join("", digits.ToCharArray().Skip(i).Take(13));
+            if (IsISBN(candidate))
             {
-                @as = s13;
+                isbn = candidate;
                 return true;
             }
         }
-        @as = null;
+        isbn = null;
         return false;
     }
 
-    private static bool TryExtractIsbn10(this string? ar, out string? @as)
+    private static bool TryExtractIsbn10(this string? text, out string? isbn)
     {
-        ar ??= "";
+        text ??= "";
         // X is kept here because it can be the check character of a 10-digit number.
-        var at = string.Join("", ar.ToCharArray().Where(it => char.IsDigit(it) || it == 'x' || it == 'X'));
-        for (var i = 0; i <= at.Length - 10; i++)
+        var chars = string.Join("", text.ToCharArray().Where(it => char.IsDigit(it) || it == 'x' || it == 'X'));
+        for (var i = 0; i <= chars.Length - 10; i++)
         {
-            var s10 = string.Join("", at.ToCharArray().Skip(i).Take(10));
-            if (IsISBN(s10))
+            var candidate = string.Join("", chars.ToCharArray().Skip(i).Take(10));
+            if (IsISBN(candidate))
             {
-                @as = s10;
+                isbn = candidate;
                 return true;
             }
         }
-        @as = null;
+        isbn = null;
         return false;
     }
 
     /* Split by \n .. and each char by digit or X  */
-    public static IEnumerable<string> EnumerateChunks(IEnumerable<string> ar)
+    public static IEnumerable<string> EnumerateChunks(IEnumerable<string> texts)
     {
         // One buffer is reused; it is cleared per line, so a chunk never spans two lines.
         var chars = new List<char>();
-        foreach (var text in ar)
+        foreach (var text in texts)
         {
             var lines = text.Split('\n');
             foreach (var line in lines)
@@ -143,10 +143,10 @@ public static class CameraUtils
         }
     }
 
-    public static IEnumerable<string> GetIsbnList(this FrameResult? ar)
+    public static IEnumerable<string> GetIsbnList(this FrameResult? frame)
     {
-        var r = ar?.DetectorResult;
-        return r == null ? Enumerable.Empty<string>() : GetIsbnList(r.Barcodes.Select(it => it.Value), r.TextBlocks.Select(it => it.Text));
+        var detectorResult = frame?.DetectorResult;
+        return detectorResult == null ? Enumerable.Empty<string>() : GetIsbnList(detectorResult.Barcodes.Select(it => it.Value), detectorResult.TextBlocks.Select(it => it.Text));
     }
 
     /// <summary>
