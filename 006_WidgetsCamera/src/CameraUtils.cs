@@ -105,24 +105,24 @@ public static class CameraUtils
                 int breakCount = 0;
                 foreach (var ch in line)
                 {
-                    char ch2;
+                    char mapped;
                     switch (ch)
                     {
                         case 'O':
-                            ch2 = '0';
+                            mapped = '0';
                             break;
                         case 'I':
                         case 'l':
-                            ch2 = '1';
+                            mapped = '1';
                             break;
                         case 'b':
-                            ch2 = '6';
+                            mapped = '6';
                             break;
                         default:
-                            ch2 = ch;
+                            mapped = ch;
                             break;
                     }
-                    if (char.IsDigit(ch2) || ch2 == 'x' || ch2 == 'X')
+                    if (char.IsDigit(mapped) || mapped == 'x' || mapped == 'X')
                     {
                         // Four or more non-digit characters in a row end the current chunk;
                         // shorter gaps are dropped, so "978-0-306" stays one chunk.
@@ -131,7 +131,7 @@ public static class CameraUtils
                             yield return string.Join("", chars);
                             chars.Clear();
                         }
-                        chars.Add(ch2);
+                        chars.Add(mapped);
                         breakCount = 0;
                     }
                     else
