@@ -67,7 +67,7 @@ namespace Utils
             // digit arithmetic runs.
             if (current != null
              &&  current.Length == 13
-             && IsIsbnPrefix13.Any(it => current.StartsWith(it))
+             && Isbn13Prefixes.Any(it => current.StartsWith(it))
              && current.ToCharArray().All(char.IsDigit))
              {
                 var digits = current.ToCharArray().Select(it => it - '0').ToArray();
@@ -89,7 +89,7 @@ namespace Utils
              return false;
         }
 
-        private static readonly IReadOnlyList<string> IsIsbnPrefix13 = ["978", "979", "290"];
+        private static readonly IReadOnlyList<string> Isbn13Prefixes = ["978", "979", "290"];
 
         /// <summary>
         /// Drops the ISBN-10 check digit, prefixes 978 and works out a new mod-10 check digit, e.g.
