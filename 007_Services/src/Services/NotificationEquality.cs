@@ -34,7 +34,7 @@ namespace Services
 		/// <summary>
 		/// Same keys with the same values, in any order.
 		/// </summary>
-		public static bool Equal (IReadOnlyDictionary<string, string> a, IReadOnlyDictionary<string, string> b) =>
-			a.Count == b.Count && a.All (it => b.TryGetValue (it.Key, out var value) && value == it.Value);
+		public static bool Equal (IReadOnlyDictionary<string, string> payload, IReadOnlyDictionary<string, string> other) =>
+			payload.Count == other.Count && payload.All (it => other.TryGetValue (it.Key, out var value) && value == it.Value);
 	}
 }
