@@ -28,20 +28,20 @@ namespace Services
         /// </summary>
         public virtual bool TryMap<TResult>(object obj, out TResult result)
         {
-            var key = (obj?.GetType(), typeof(TResult));
+            var key = (Source: obj?.GetType(), Result: typeof(TResult));
             if (_converters.TryGetValue(key, out var conv))
             {
                 // Any exception from the converter itself passes through to the caller.
                 result = (TResult)conv(this, obj);
                 return true;
             }
-            if (key.Item1 is not null)
+            if (key.Source is not null)
             {
                 foreach (var baseType in _interfaces)
                 {
-                    if (baseType.IsAssignableFrom(key.Item1))
+                    if (baseType.IsAssignableFrom(key.Source))
                     {
-                        if (_converters.TryGetValue((baseType, key.Item2), out conv))
+                        if (_converters.TryGetValue((baseType, key.Result), out conv))
                         {
                             _converters[key] = conv;
                             result = (TResult)conv(this, obj);
