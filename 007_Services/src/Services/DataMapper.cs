@@ -14,10 +14,10 @@ namespace Services
         private readonly HashSet<Type> _interfaces = new();
 
         public void Register<TSource, TResult>(Func<IDataMapper, TSource, TResult> converter) =>
-            _converters[(typeof(TSource), typeof(TResult))] = (s, src) => src is TSource v ? converter(s, v) : throw new NotSupportedException();
+            _converters[(typeof(TSource), typeof(TResult))] = (mapper, source) => source is TSource value ? converter(mapper, value) : throw new NotSupportedException();
 
         public void RegisterNull<TResult>(Func<IDataMapper, TResult> converter) =>
-            _converters[(null, typeof(TResult))] = (s, _) => converter(s);
+            _converters[(null, typeof(TResult))] = (mapper, _) => converter(mapper);
 
         /** Using baseTypes is much more generalistic, but slower (searches the base types) */
         public void RegisterInterface<T>() => _interfaces.Add(typeof(T));

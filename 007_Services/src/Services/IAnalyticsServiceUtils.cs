@@ -14,7 +14,7 @@ namespace Services
             if (payload.Length > 0)
             {
                 data = new Dictionary<string, string>();
-                foreach (var (Key, Value) in payload) data[Key] = Value;
+                foreach (var (key, value) in payload) data[key] = value;
             }
             self.LogEvent(eventName, data);
         }
