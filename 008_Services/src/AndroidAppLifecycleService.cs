@@ -102,7 +102,7 @@ public class AndroidAppLifecycleService : IAppLifecycleService
 
     public Android.Content.Context ApplicationConext => Android.App.Application.Context;
 
-    private int _index = 8000;
+    private int _nextRequestCode = 8000;
     private readonly Dictionary<int, Action<Android.App.Result, Android.Content.Intent>> _onActivityResultActions = new();
 
     /// <summary>
@@ -111,7 +111,7 @@ public class AndroidAppLifecycleService : IAppLifecycleService
     /// </summary>
     public int RegisterActionForResult(Action<Android.App.Result, Android.Content.Intent> action)
     {
-        var requestCode = _index++;
+        var requestCode = _nextRequestCode++;
         _onActivityResultActions[requestCode] = action;
         return requestCode;
     }
