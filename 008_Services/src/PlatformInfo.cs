@@ -72,7 +72,7 @@ public class PlatformInfo : IPlatformInfo
         ScreenHeight = activity.Resources.DisplayMetrics.HeightPixels / density;
 
         // Insets are tracked only from API level 35; below that they stay at zero.
-        if ((int)Build.VERSION.SdkInt < 35)
+        if (Build.VERSION.SdkInt < BuildVersionCodes.VanillaIceCream)
             return;
         activity.Window.DecorView.SetOnApplyWindowInsetsListener(_listener);
         // Null until the view is attached. The listener then supplies the values later.

@@ -9,8 +9,8 @@ public class Storage : IStorage
 
     public Storage()
     {
-        // Mode 0 makes the file private to the app.
-        _preferences = Application.Context.GetSharedPreferences("_name_", 0);
+        // Private mode makes the file private to the app.
+        _preferences = Application.Context.GetSharedPreferences("_name_", FileCreationMode.Private);
     }
 
     public string LoadString(string key, string defaultValue)
