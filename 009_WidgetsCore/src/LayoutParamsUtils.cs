@@ -19,12 +19,12 @@ public static class LayoutParamsUtils
     }
     
     /// <summary>
-    /// Returns the fallback v when the key is missing, so GetRight and GetBottom read 0 for unset
+    /// Returns the fallback when the key is missing, so GetRight and GetBottom read 0 for unset
     /// edges.
     /// </summary>
-    static float GetValueInternal(this LayoutConstraints self, string key, float v)
+    static float GetValueInternal(this LayoutConstraints self, string key, float fallback)
     {
-        if (!TryGetValueInternal(self, key, out var result)) return v;
+        if (!TryGetValueInternal(self, key, out var result)) return fallback;
 
         return result;
     }
@@ -80,7 +80,7 @@ public static class LayoutParamsUtils
         self.WithWidth(width)
             .WithHeight(height);
 
-    public static bool TryGetHeight(this LayoutConstraints self, out float v) => self.TryGetValueInternal("height", out v);
+    public static bool TryGetHeight(this LayoutConstraints self, out float result) => self.TryGetValueInternal("height", out result);
 
     public static bool TryGetWidthProportional(this LayoutConstraints? self, out float result) => self.TryGetValueInternal("width_proportional", out result);
     public static bool TryGetHeightProportional(this LayoutConstraints self, out float result) => self.TryGetValueInternal("height_proportional", out result);
@@ -94,10 +94,10 @@ public static class LayoutParamsUtils
 
     public static bool TryGetOrder(this LayoutConstraints self, out int result)
     {
-        var r = self.TryGetValueInternal("order", out var f);
+        var found = self.TryGetValueInternal("order", out var value);
         // The cast truncates toward zero, so 2.7 reads back as 2; when nothing is stored the
         // result is 0 and the method returns false.
-        result = (int)f;
-        return r;
+        result = (int)value;
+        return found;
     }
 }
