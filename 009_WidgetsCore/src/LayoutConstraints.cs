@@ -25,21 +25,21 @@ public class LayoutConstraints
 
     private event Action? _subscribersList;
 
-    private LayoutConstraints SetValue<T>(ref Dictionary<string, T>? _values, string id, T value)
+    private LayoutConstraints SetValue<T>(ref Dictionary<string, T>? values, string id, T value)
     {
-        if (_values == null)
+        if (values == null)
         {
-            _values = new Dictionary<string, T>();
+            values = new Dictionary<string, T>();
         }
         else
         {
             // Writing a value equal to the stored one returns early without notifying, which
             // avoids redundant layout passes.
-            if (_values.TryGetValue(id, out var oldValue) && Equals(oldValue, value))
+            if (values.TryGetValue(id, out var oldValue) && Equals(oldValue, value))
                 return this;
         }
 
-        _values[id] = value;
+        values[id] = value;
         // Subscribers run synchronously after the store, so they already see the new value.
         _subscribersList?.Invoke();
         return this;
@@ -47,13 +47,13 @@ public class LayoutConstraints
 
     public LayoutConstraints SetFloatValue(string id, float value) => SetValue(ref _floatValues, id, value);
 
-    private LayoutConstraints RemoveValue<T>(Dictionary<string, T>? _values, string id)
+    private LayoutConstraints RemoveValue<T>(Dictionary<string, T>? values, string id)
     {
-        if (_values == null)
+        if (values == null)
             return this;
 
         // Removing an absent id, or any id before the first set, notifies nobody.
-        if (!_values.Remove(id))
+        if (!values.Remove(id))
             return this;
 
         _subscribersList?.Invoke();
@@ -67,10 +67,10 @@ public class LayoutConstraints
         return this;
     }
 
-    bool TryGetValue<T>(Dictionary<string, T>? _values, string id, out T value)
+    bool TryGetValue<T>(Dictionary<string, T>? values, string id, out T value)
     {
-        if (_values != null)
-            return _values.TryGetValue(id, out value);
+        if (values != null)
+            return values.TryGetValue(id, out value);
 
         value = default!;
         return false;
@@ -83,9 +83,9 @@ public class LayoutConstraints
         if (TryGetValue(_floatValues, id, out value))
             return true;
 
-        if (TryGetValue(_floatFuncValues, id, out var f))
+        if (TryGetValue(_floatFuncValues, id, out var func))
         {
-            value = f();
+            value = func();
             return true;
         }
 
