@@ -97,16 +97,16 @@ public class BindableValue<T> : IObservable<T>, IEnumerable
 
 	public IDisposable Subscribe (Action action, Utils.CompositeDisposable disposables)
 	{
-		var d = Subscribe (action);
-		disposables.Add (d);
-		return d;
+		var subscription = Subscribe (action);
+		disposables.Add (subscription);
+		return subscription;
 	}
 
 	public IDisposable Subscribe (Action<T> action, Utils.CompositeDisposable disposables)
 	{
-		var d = Subscribe (action);
-		disposables.Add (d);
-		return d;
+		var subscription = Subscribe (action);
+		disposables.Add (subscription);
+		return subscription;
 	}
 
 	/// <summary>
