@@ -49,21 +49,21 @@ public class Arc : AShapeSegment
     public readonly double Radius;
     public readonly Boolean IsRightSide;
     public readonly Boolean IsLargeArc;
-    public Arc(double x, double y, double r,Boolean RightSide, Boolean LargeArc)
+    public Arc(double x, double y, double radius,Boolean isRightSide, Boolean isLargeArc)
     {
         Point = (x, y);
-        Radius = r;
-        IsRightSide = RightSide;
-        IsLargeArc = LargeArc;
+        Radius = radius;
+        IsRightSide = isRightSide;
+        IsLargeArc = isLargeArc;
     }
      /// <summary>
      /// The short form uses the small arc on the non-right side, the same as passing false for both
      /// flags.
      /// </summary>
-     public Arc(double x, double y, double r)
+     public Arc(double x, double y, double radius)
     {
         Point = (x, y);
-        Radius = r;
+        Radius = radius;
         IsRightSide = false;
         IsLargeArc = false;
     }
