@@ -31,9 +31,9 @@ class CanvasWidgetView : View, IWidgetView
     private readonly Paint _paint = new();
     private readonly Paint _imagePaint = new(PaintFlags.AntiAlias | PaintFlags.FilterBitmap);
 
-    public CanvasWidgetView(ViewFactory e)
-        : base(e.Context) {
-        _factory = e;
+    public CanvasWidgetView(ViewFactory factory)
+        : base(factory.Context) {
+        _factory = factory;
         LayoutParameters = new FrameLayout.LayoutParams(0, 0);
         // A hardware layer lets the Clear blend mode in OnDraw wipe only this view's layer.
         SetLayerType(LayerType.Hardware, null);

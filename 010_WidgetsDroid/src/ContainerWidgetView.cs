@@ -25,10 +25,10 @@ class ContainerWidgetView : FrameLayout, IWidgetView
     private readonly CompositeDisposable _disposables = new();
     public readonly BindableValue<ContainerWidget?> WidgetValue = new(null);
 
-    public ContainerWidgetView(ViewFactory e)
-        : base(e.Context)
+    public ContainerWidgetView(ViewFactory factory)
+        : base(factory.Context)
     {
-        _factory = e;
+        _factory = factory;
         LayoutParameters = new FrameLayout.LayoutParams(0, 0);
         WidgetValue.Changed += OnWidgetChanged;
     }

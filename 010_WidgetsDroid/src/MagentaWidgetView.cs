@@ -23,10 +23,10 @@ class MagentaWidgetView : View, IWidgetView
     private readonly CompositeDisposable _disposables = new();
     public readonly BindableValue<AWidget?> WidgetValue = new(null);
 
-    public MagentaWidgetView(ViewFactory e)
-        : base(e.Context)
+    public MagentaWidgetView(ViewFactory factory)
+        : base(factory.Context)
     {
-        _factory = e;
+        _factory = factory;
         LayoutParameters = new FrameLayout.LayoutParams(0, 0);
         WidgetValue.Changed += OnWidgetChanged;
     }

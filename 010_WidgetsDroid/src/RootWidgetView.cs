@@ -32,10 +32,10 @@ public class RootWidgetView : FrameLayout
     /// </summary>
     public readonly BindableValue<RootWidget?> WidgetValue = new(null);
 
-    internal RootWidgetView(ViewFactory e)
-        : base(e.Context)
+    internal RootWidgetView(ViewFactory factory)
+        : base(factory.Context)
     {
-        _factory = e;
+        _factory = factory;
         WidgetValue.Changed += OnWidgetChanged;
     }
 

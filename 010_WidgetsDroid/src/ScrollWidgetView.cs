@@ -23,14 +23,14 @@ class ScrollWidgetView : ScrollView, IWidgetView
 
     private readonly FrameLayout _contentWrapperView;
 
-    public ScrollWidgetView(ViewFactory e)
-        : base(e.Context)
+    public ScrollWidgetView(ViewFactory factory)
+        : base(factory.Context)
     {
-        _factory = e;
+        _factory = factory;
         LayoutParameters = new FrameLayout.LayoutParams(0, 0);
         // The wrapper matches the width and wraps the height so the content can be taller than the
         // view and scroll.
-        _contentWrapperView = new FrameLayout(e.Context) { LayoutParameters = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.WrapContent) };
+        _contentWrapperView = new FrameLayout(factory.Context) { LayoutParameters = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.WrapContent) };
         AddView(_contentWrapperView);
         WidgetValue.Changed += OnWidgetChanged;
         // Widget values are in widget units and are scaled to pixels; negative values are clamped

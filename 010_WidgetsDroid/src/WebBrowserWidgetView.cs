@@ -35,9 +35,9 @@ namespace Widgets.Droid
         readonly Utils.CompositeDisposable _disposables = new Utils.CompositeDisposable();
 
         public readonly BindableValue<WebBrowserWidget> WidgetValue = new BindableValue<WebBrowserWidget>(null);
-        public WebBrowserWidgetView(ViewFactory e) : base(e.Context)
+        public WebBrowserWidgetView(ViewFactory factory) : base(factory.Context)
         {
-            _factory = e;
+            _factory = factory;
             LayoutParameters = new Android.Widget.FrameLayout.LayoutParams(0, 0);
             Settings.JavaScriptEnabled = true;
             WidgetValue.Changed += OnWidgetChanged;
