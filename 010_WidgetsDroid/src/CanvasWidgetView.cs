@@ -181,12 +181,12 @@ class CanvasWidgetView : View, IWidgetView
     /// <summary>
     /// Any exception stops the current frame silently instead of crashing the app.
     /// </summary>
-    protected override void OnDraw(Canvas e)
+    protected override void OnDraw(Canvas canvas)
     {
         try
         {
             // The canvas is cleared first so that units removed since the last frame disappear.
-            e.DrawColor(Color.Transparent, PorterDuff.Mode.Clear);
+            canvas.DrawColor(Color.Transparent, PorterDuff.Mode.Clear);
 
             float density = _factory.Density;
             // The layout parameters give the pixel size and are converted to widget units; this
@@ -218,7 +218,7 @@ class CanvasWidgetView : View, IWidgetView
 
                         if (hasFill)
                         {
-                            e.DrawPath(path, this.PrepareFillPaint(shapeUnit.FillColor));
+                            canvas.DrawPath(path, this.PrepareFillPaint(shapeUnit.FillColor));
                         }
 
 
@@ -229,7 +229,7 @@ class CanvasWidgetView : View, IWidgetView
                         }
                         // Both paints reuse one Paint object, so the fill paint must be used
                         // before the stroke paint is prepared.
-                        e.DrawPath(path, this.PrepareStrokePaint(shapeUnit.StrokeColor, (float)shapeUnit.StrokeThickness));
+                        canvas.DrawPath(path, this.PrepareStrokePaint(shapeUnit.StrokeColor, (float)shapeUnit.StrokeThickness));
 
                         break;
                     case ImageUnit imageUnit:
@@ -242,7 +242,7 @@ class CanvasWidgetView : View, IWidgetView
                         // Angles under 0.001 degrees are drawn with a plain rectangle copy,
                         // without a matrix.
                         if (Math.Abs(imageUnit.Angle) < 0.001)
-                            e.DrawBitmap(image.Bitmap, new Rect(0, 0, image.Bitmap.Width, image.Bitmap.Height), new RectF((float)imageUnit.X * density, (float)imageUnit.Y * density, (float)(imageUnit.X + imageUnit.Width) * density, (float)(imageUnit.Y + imageUnit.Height) * density), _imagePaint);
+                            canvas.DrawBitmap(image.Bitmap, new Rect(0, 0, image.Bitmap.Width, image.Bitmap.Height), new RectF((float)imageUnit.X * density, (float)imageUnit.Y * density, (float)(imageUnit.X + imageUnit.Width) * density, (float)(imageUnit.Y + imageUnit.Height) * density), _imagePaint);
                         else
                         {
                             Android.Graphics.Matrix matrix = new Android.Graphics.Matrix();
@@ -252,7 +252,7 @@ class CanvasWidgetView : View, IWidgetView
                             matrix.PostScale((float)imageUnit.Width * density / image.Bitmap.Width, (float)imageUnit.Height * density / image.Bitmap.Height);
                             matrix.PostRotate(-(float)imageUnit.Angle);
                             matrix.PostTranslate((float)imageUnit.X * density, (float)imageUnit.Y * density);
-                            e.DrawBitmap(image.Bitmap, matrix, _imagePaint);
+                            canvas.DrawBitmap(image.Bitmap, matrix, _imagePaint);
                         }
                         break;
                     case TextUnit text:
@@ -260,7 +260,7 @@ class CanvasWidgetView : View, IWidgetView
                         // TextSize is in widget units and is scaled to pixels; the y position is
                         // the text baseline.
                         paint.TextSize = text.TextSize * density;
-                        e.DrawText(text.Text, (float)text.Position.X * density, (float)text.Position.Y * density, paint);
+                        canvas.DrawText(text.Text, (float)text.Position.X * density, (float)text.Position.Y * density, paint);
                         break;
                 }
             }

@@ -56,11 +56,11 @@ class MagentaWidgetView : View, IWidgetView
         return this._paint;
     }
 
-    protected override void OnDraw(Canvas e)
+    protected override void OnDraw(Canvas canvas)
     {
         PrepareFillPaint(RgbaColors.Magenta);
         // Width and Height are already whole pixels, so the rectangle covers the view exactly.
-        e.DrawRect(new Rect(0, 0, (int)Width, (int)Height), _paint);
+        canvas.DrawRect(new Rect(0, 0, (int)Width, (int)Height), _paint);
 
     }
 }
