@@ -60,7 +60,7 @@ class MagentaWidgetView : View, IWidgetView
     {
         PrepareFillPaint(RgbaColors.Magenta);
         // Width and Height are already whole pixels, so the rectangle covers the view exactly.
-        canvas.DrawRect(new Rect(0, 0, (int)Width, (int)Height), _paint);
+        canvas.DrawRect(new Rect(0, 0, Width, Height), _paint);
 
     }
 }
