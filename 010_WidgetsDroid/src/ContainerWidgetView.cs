@@ -62,30 +62,29 @@ class ContainerWidgetView : FrameLayout, IWidgetView
         {
             // Every event uses -1 as the finger id; only the first pointer's position is sent.
             int fingerId = -1; // here's no multitouch support yet
-            var eventArgs = e;
-            float x = eventArgs.GetX() / _factory.Density;
-            float y = eventArgs.GetY() / _factory.Density;
-            switch (eventArgs.Action)
+            float x = e.GetX() / _factory.Density;
+            float y = e.GetY() / _factory.Density;
+            switch (e.Action)
             {
                 case MotionEventActions.Down:
-                    var ffde = new FingerDownEvent(x, y, fingerId);
+                    var downEvent = new FingerDownEvent(x, y, fingerId);
                     foreach (var gesture in widget.Gestures)
-                        gesture.OnEvent(ffde);
+                        gesture.OnEvent(downEvent);
                     break;
                 case MotionEventActions.Move:
-                    var ffme = new FingerMoveEvent(x, y, fingerId);
+                    var moveEvent = new FingerMoveEvent(x, y, fingerId);
                     foreach (var gesture in widget.Gestures)
-                        gesture.OnEvent(ffme);
+                        gesture.OnEvent(moveEvent);
                     break;
                 case MotionEventActions.Up:
-                    var ffue = new FingerUpEvent(x, y, fingerId);
+                    var upEvent = new FingerUpEvent(x, y, fingerId);
                     foreach (var gesture in widget.Gestures)
-                        gesture.OnEvent(ffue);
+                        gesture.OnEvent(upEvent);
                     break;
                 case MotionEventActions.Cancel:
-                    var ffce = new FingerCancelEvent(x, y, fingerId);
+                    var cancelEvent = new FingerCancelEvent(x, y, fingerId);
                     foreach (var gesture in widget.Gestures)
-                        gesture.OnEvent(ffce);
+                        gesture.OnEvent(cancelEvent);
                     break;
             }
             // The event is consumed whenever gestures exist, even for actions that are not
