@@ -132,21 +132,21 @@ class ContainerWidgetView : FrameLayout, IWidgetView
             if (index < this.ChildCount && this.GetChildAt(index) is IWidgetView existView && existView.Widget == child)
                 continue;
 
-            IWidgetView? wpfchild = null;
-            int wpfindex = -1;
+            IWidgetView? foundView = null;
+            int foundIndex = -1;
             // The search starts after index because earlier positions are already correct.
             for (int i = index + 1; i < this.ChildCount; i++)
                 if (this.GetChildAt(i) is IWidgetView view && view.Widget == child)
                 {
-                    wpfchild = view;
-                    wpfindex = i;
+                    foundView = view;
+                    foundIndex = i;
                     break;
                 }
 
-            if (wpfchild != null && wpfindex >= 0)
+            if (foundView != null && foundIndex >= 0)
             {
-                this.RemoveViewAt(wpfindex);
-                this.AddView(wpfchild.NativeView, index);
+                this.RemoveViewAt(foundIndex);
+                this.AddView(foundView.NativeView, index);
             }
             else
             {
