@@ -76,17 +76,17 @@ class CanvasWidgetView : View, IWidgetView
         (double X, double Y) prevPoint = unit.StartPoint;
         path.MoveTo((float)unit.StartPoint.X * density, (float)unit.StartPoint.Y * density);
 
-        foreach (var item in unit.Segments)
+        foreach (var segment in unit.Segments)
         {
-            switch (item)
+            switch (segment)
             {
                 case Polyline polyline:
-                    foreach (var pt0 in polyline.Points)
+                    foreach (var point in polyline.Points)
                     {
-                        path.LineTo((float)pt0.X * density, (float)pt0.Y * density);
+                        path.LineTo((float)point.X * density, (float)point.Y * density);
                         // Each segment starts at the end of the previous one, so the last point
                         // must be tracked for arcs.
-                        prevPoint = pt0;
+                        prevPoint = point;
                     }
                     break;
                 case Line line:
@@ -95,10 +95,10 @@ class CanvasWidgetView : View, IWidgetView
                     break;
                 case Core.Arc arc:
                     float r = (float)arc.Radius * density;
-                    Core.Vector2 pt11 = (Vector2)prevPoint * density;
-                    Core.Vector2 pt12 = (Vector2)arc.Point * density;
+                    Core.Vector2 arcStart = (Vector2)prevPoint * density;
+                    Core.Vector2 arcEnd = (Vector2)arc.Point * density;
 
-                    var chord = pt12 - pt11;
+                    var chord = arcEnd - arcStart;
                     float chordLen = chord.Length();
                     // A radius shorter than half the chord cannot reach both ends, so it is
                     // widened to half the chord, giving a half circle. Example: ends 10 apart with
@@ -107,37 +107,37 @@ class CanvasWidgetView : View, IWidgetView
                     {
                         r = chordLen / 2;
                     }
-                    var half = (pt11 + pt12) * 0.5f; // center of the chord
+                    var half = (arcStart + arcEnd) * 0.5f; // center of the chord
                     // This is the distance from the chord midpoint to the center. With r = 5 and a
                     // chord of 8, sqrt(25 - 16) = 3.
                     float sagitta = (float)Math.Sqrt(r * r - chordLen * chordLen / 4);
 
                     // The center lies on the side chosen by the direction and large-arc flags.
-                    var cc = arc.IsRightSide != arc.IsLargeArc
+                    var center = arc.IsRightSide != arc.IsLargeArc
                         ? half - chord.Rotate90().Normalized() * sagitta // center
                         : half + chord.Rotate90().Normalized() * sagitta; // center
 
-                    float ang1 = (pt11 - cc).GetAngleDegrees();
-                    float ang2 = (pt12 - cc).GetAngleDegrees();
+                    float ang1 = (arcStart - center).GetAngleDegrees();
+                    float ang2 = (arcEnd - center).GetAngleDegrees();
 
                     // The +720 keeps the operand positive before % so both sweeps fall in 0..360.
                     // Example: ang1 = 350 and ang2 = 10 give 20 ccw and 340 cw.
-                    float sweepAng = (ang2 - ang1 + 720) % 360; // ccw, 0..360
-                    float sweepAng2 = (ang1 - ang2 + 720) % 360; // cw, 0..360
+                    float ccwSweep = (ang2 - ang1 + 720) % 360; // ccw, 0..360
+                    float cwSweep = (ang1 - ang2 + 720) % 360; // cw, 0..360
 
                     // A large arc takes the longer of the two sweeps and a small arc the shorter;
                     // a negative value means clockwise.
                     float sweepAngle = arc.IsLargeArc
-                        ? (sweepAng > sweepAng2 ? sweepAng : -sweepAng2) // two options: clockwise, counter-clockwise
-                        : (sweepAng < sweepAng2 ? sweepAng : -sweepAng2);
+                        ? (ccwSweep > cwSweep ? ccwSweep : -cwSweep) // two options: clockwise, counter-clockwise
+                        : (ccwSweep < cwSweep ? ccwSweep : -cwSweep);
 
-                    path.ArcTo(cc.X - r, cc.Y - r, cc.X + r, cc.Y + r, ang1, sweepAngle, false);
+                    path.ArcTo(center.X - r, center.Y - r, center.X + r, center.Y + r, ang1, sweepAngle, false);
                     prevPoint = arc.Point;
                     break;
                 default:
                     // Unknown segment kinds end drawing for the whole frame, because OnDraw
                     // catches the exception.
-                    throw new Exception($"segment not supported {item}");
+                    throw new Exception($"segment not supported {segment}");
             }
         }
 
