@@ -47,12 +47,12 @@ namespace Widgets.Droid
       Gravity = Android.Views.GravityFlags.Top | Android.Views.GravityFlags.Left;
       SetMaxLines(100);
 
-      TextChanged += TextInputWidgetView_TextChanged;
+      TextChanged += TextMultilineInputWidgetView_TextChanged;
 
       WidgetValue.Changed += OnWidgetChanged;
     }
 
-    private void TextInputWidgetView_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
+    private void TextMultilineInputWidgetView_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
     {
       var w = WidgetValue.Value;
       if (w == null)
