@@ -72,14 +72,14 @@ namespace Widgets.Droid
 			return new FrameResult (ToDetectorResult (frame.DetectorResult), frame.Width, frame.Height, frame.Rotation, getPixel);
 		}
 
-		static DetectorResult? ToDetectorResult (DetectorViewResult? r)
+		static DetectorResult? ToDetectorResult (DetectorViewResult? result)
 		{
-			if (r is null)
+			if (result is null)
 				return null;
 			static Vector2 V ((int X, int Y) p) => new (p.X, p.Y);
-			return new DetectorResult (r.CameraWidth, r.CameraHeight,
-				r.TextBlocks.Select (t => new DetectorResult.TextBlock (t.Text, V (t.P1), V (t.P2), V (t.P3), V (t.P4))),
-				r.Barcodes.Select (b => new DetectorResult.Barcode (b.Value, V (b.P1), V (b.P2), V (b.P3), V (b.P4))));
+			return new DetectorResult (result.CameraWidth, result.CameraHeight,
+				result.TextBlocks.Select (t => new DetectorResult.TextBlock (t.Text, V (t.P1), V (t.P2), V (t.P3), V (t.P4))),
+				result.Barcodes.Select (b => new DetectorResult.Barcode (b.Value, V (b.P1), V (b.P2), V (b.P3), V (b.P4))));
 		}
 	}
 }
