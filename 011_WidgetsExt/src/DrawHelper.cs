@@ -14,11 +14,11 @@ public class DrawHelper
     /// <summary>
     /// Sizes arrive as double and are stored as float, so very large values lose precision.
     /// </summary>
-    public DrawHelper(double v, double w, List<AVisualUnit> @as)
+    public DrawHelper(double width, double height, List<AVisualUnit> units)
     {
-        Width = (float)v;
-        Height = (float)w;
-        _units = @as;
+        Width = (float)width;
+        Height = (float)height;
+        _units = units;
     }
 
     public void FillRoundRect(double x, double y, double width, double height, double radius, RgbaColor fillColor)
