@@ -59,7 +59,7 @@ public partial class OverflowWidget : ContainerWidget
         TryGetValueDelegate start,
         TryGetValueDelegate end)
     {
-        float x, size1;
+        float x, sizeToApply;
         if (actual(out var actualValue))
         {
             if (start(out var startValue))
@@ -74,7 +74,7 @@ public partial class OverflowWidget : ContainerWidget
             {
                 x = (size - actualValue) / 2f;
             }
-            size1 = actualValue;
+            sizeToApply = actualValue;
         }
         else
         {
@@ -83,9 +83,9 @@ public partial class OverflowWidget : ContainerWidget
             start(out var startValue);
             end(out var endValue);
             x = startValue;
-            size1 = size - startValue - endValue;
+            sizeToApply = size - startValue - endValue;
         }
-        return (x, size1);
+        return (x, sizeToApply);
     }
 
     internal static TryGetValueDelegate GetterForWidth(AWidget child)
