@@ -81,7 +81,7 @@ public partial class HorizontalGridWidget : ContainerWidget
         }
     }
 
-    internal delegate bool TryGetValue2Delegate(LayoutConstraints p0, out float p1);
+    internal delegate bool TryGetConstraintValueDelegate(LayoutConstraints constraints, out float value);
 
     internal static (float width, float height) CalculateSize(
         OverflowWidget.TryGetValueDelegate tryGetWidth,
@@ -116,9 +116,9 @@ public partial class HorizontalGridWidget : ContainerWidget
         float myWidth,
         float horizontalPadding,
         Func<AWidget, OverflowWidget.TryGetValueDelegate> tryGetWidth,
-        TryGetValue2Delegate tryGetWidthProportional,
-        TryGetValue2Delegate tryGetLeft,
-        TryGetValue2Delegate tryGetRight
+        TryGetConstraintValueDelegate tryGetWidthProportional,
+        TryGetConstraintValueDelegate tryGetLeft,
+        TryGetConstraintValueDelegate tryGetRight
     )
     {
         // Calculate the space available for flexible widths
@@ -130,10 +130,10 @@ public partial class HorizontalGridWidget : ContainerWidget
             : 0;
         foreach (var widget in children)
         {
-            var c = widget.Constraints;
-            tryGetLeft(c, out var l);
-            tryGetRight(c, out var r);
-            totalSpacing += l + r;
+            var constraints = widget.Constraints;
+            tryGetLeft(constraints, out var left);
+            tryGetRight(constraints, out var right);
+            totalSpacing += left + right;
             var fixedWidth = tryGetWidth(widget);
             if (fixedWidth(out var width))
             {
@@ -141,7 +141,7 @@ public partial class HorizontalGridWidget : ContainerWidget
             }
             else
             {
-                if (!tryGetWidthProportional(c, out var proportional))
+                if (!tryGetWidthProportional(constraints, out var proportional))
                 {
                     proportional = 1f;
                 }
