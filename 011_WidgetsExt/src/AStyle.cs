@@ -17,14 +17,14 @@ public abstract class AStyle(Type widgetType, string? styleId, AStyle? basedOn)
         _setters.Add(it => setter((T)it));
     }
 
-    public void Apply(AWidget v)
+    public void Apply(AWidget widget)
     {
         // The style applies only to exactly its own widget type, not to subclasses.
-        if (v.GetType() != WidgetType) throw new Exception();
+        if (widget.GetType() != WidgetType) throw new Exception();
         // Base styles run first, so the setters of this style override values the base set.
-        BasedOn?.Apply(v);
+        BasedOn?.Apply(widget);
         foreach (var setter in _setters)
-            setter(v);
+            setter(widget);
     }
 }
 

@@ -6,20 +6,20 @@ public class Theme : ITheme
 {
     readonly Dictionary<(Type WidgetType, string? StyleId), AStyle> _styles = [];
 
-    public T Add<T>(T v) where T : AStyle
+    public T Add<T>(T style) where T : AStyle
     {
-        var key = (v.WidgetType, v.StyleId);
+        var key = (style.WidgetType, style.StyleId);
         // Adding a style with the same type and id replaces the earlier one.
-        _styles[key] = v;
-        return v;
+        _styles[key] = style;
+        return style;
     }
 
-    public void Apply(AWidget v, string? styleId)
+    public void Apply(AWidget widget, string? styleId)
     {
         // The lookup uses the exact runtime type, so a style registered for a base type does not
         // apply to subclasses.
-        var key = (v.GetType(), styleId);
+        var key = (widget.GetType(), styleId);
         // Styles presence is up to the package user
-        if (_styles.TryGetValue(key, out var style)) style.Apply(v);
+        if (_styles.TryGetValue(key, out var style)) style.Apply(widget);
     }
 }
