@@ -7,17 +7,17 @@ public static class FontExtensions
     /// <summary>
     /// Set Size.X and Size.Y by text and size
     /// </summary>
-    public static TextWidget ResizeByText(this TextWidget v)
+    public static TextWidget ResizeByText(this TextWidget widget)
     {
-        if (v.Font is { } font)
+        if (widget.Font is { } font)
         {
             // Constraints.Size keeps the measured size as-is, while Size gets the Vector2
             // conversion of the same value.
-            var size = font.MeasureText(v.Text, v.TextSize);
-            v.Constraints.Size = size;
-            v.Size = (Vector2)size;
+            var size = font.MeasureText(widget.Text, widget.TextSize);
+            widget.Constraints.Size = size;
+            widget.Size = (Vector2)size;
         }
 
-        return v;
+        return widget;
     }
 }

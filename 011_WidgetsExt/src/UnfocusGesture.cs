@@ -24,10 +24,10 @@ public class UnfocusGesture(Action callback) : AGesture
     /// <summary>
     /// Helper static method for recursively unfocusing text inputs inside container and scroll widgets
     /// </summary>
-    public static void UnfocusRecursive(AWidget v)
+    public static void UnfocusRecursive(AWidget widget)
     {
         // Unknown widget types are skipped; only containers and scroll widgets are recursed into.
-        switch (v)
+        switch (widget)
         {
             case ContainerWidget w:
                 foreach (var x in w.Widgets)
