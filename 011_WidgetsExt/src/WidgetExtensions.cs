@@ -4,23 +4,23 @@ namespace Widgets.Ext;
 
 public static class WidgetExtensions
 {
-    public static void InsertText(this TextInputWidget v, string value)
+    public static void InsertText(this TextInputWidget input, string value)
     {
         // Selection is a (start, end) pair; the text from start up to end is replaced by the
         // inserted value.
-        var (start, end) = v.Selection;
-        var text = v.Text ?? "";
+        var (start, end) = input.Selection;
+        var text = input.Text ?? "";
         // A start at or beyond the text length keeps the whole text on the left, so inserting past
         // the end appends.
         var left = start < text.Length ? text[..start] : text;
         // An end at or beyond the length leaves nothing on the right.
         var right = end < text.Length ? text[end..] : "";
-        v.Text = left + value + right;
+        input.Text = left + value + right;
         var newStart = left.Length + value.Length;
         // Clamps the caret to the new text length in case the Text setter changed what was stored.
-        if (newStart > (v.Text ?? "").Length) newStart = (v.Text ?? "").Length;
+        if (newStart > (input.Text ?? "").Length) newStart = (input.Text ?? "").Length;
         // Collapses the selection to a caret just after the inserted value.
-        v.Selection = (newStart, newStart);
+        input.Selection = (newStart, newStart);
     }
     
     public static void WrapText(this TextWidget widget)
@@ -37,64 +37,64 @@ public static class WidgetExtensions
             && !height.EqualsEpsilon(newHeight)) widget.Height = newHeight;
     }
 
-    public static void Hug(this TextWidget text)
+    public static void Hug(this TextWidget widget)
     {
-        if (text.Font is not { } font) return;
+        if (widget.Font is not { } font) return;
 
-        var textSize = (Vector2)font.MeasureText(text.Text, text.TextSize);
-        var size = text.Size;
+        var textSize = (Vector2)font.MeasureText(widget.Text, widget.TextSize);
+        var size = widget.Size;
         // Skips the Size assignment when it already matches the measured text within the epsilon,
         // so no redundant update happens.
         if (size.X.EqualsEpsilon(textSize.X) && size.Y.EqualsEpsilon(textSize.Y)) return;
 
-        text.Size = textSize;
+        widget.Size = textSize;
     }
 
-    public static void Hug(this ButtonWidget text)
+    public static void Hug(this ButtonWidget button)
     {
-        if (text.Font is not { } font) return;
+        if (button.Font is not { } font) return;
 
-        var textSize = (Vector2)font.MeasureText(text.Text, text.TextSize);
-        var size = text.Size;
+        var textSize = (Vector2)font.MeasureText(button.Text, button.TextSize);
+        var size = button.Size;
         // Same check as the TextWidget overload: Size is assigned only if it differs from the
         // measured text.
         if (size.X.EqualsEpsilon(textSize.X) && size.Y.EqualsEpsilon(textSize.Y)) return;
 
-        text.Size = textSize;
+        button.Size = textSize;
     }
 
-    public static bool EqualsEpsilon(this float v, float other, float epsilon = 0.00001f)
-        => Math.Abs(v - other) < epsilon;
+    public static bool EqualsEpsilon(this float value, float other, float epsilon = 0.00001f)
+        => Math.Abs(value - other) < epsilon;
 
-    public static (string Text, (float Width, float Height)) BuildWrappedText(this TextWidget v, string? text)
+    public static (string Text, (float Width, float Height)) BuildWrappedText(this TextWidget widget, string? text)
     {
         // With no font or no text, the current text and size come back unchanged.
-        if (v.Font == null || text == null) return (v.Text, ((float, float))v.Size);
+        if (widget.Font == null || text == null) return (widget.Text, ((float, float))widget.Size);
 
-        var textSize = v.FontSize;
-        var width = v.Width;
+        var textSize = widget.FontSize;
+        var width = widget.Width;
         // Any run of spaces, tabs or line breaks splits words, so existing line breaks are dropped
         // and the text is re-wrapped from scratch.
         var words = text.Split([' ', '\r', '\t', '\n'], StringSplitOptions.RemoveEmptyEntries);
         var lines = new List<List<string>> { new() };
 
-        void NewLine(string line)
+        void NewLine(string word)
         {
             // The first word on an empty line is always placed even if it is wider than the width,
             // so a single long word is never split and never loops.
             if (lines.Last().Count == 0)
-                lines.Last().Add(line);
+                lines.Last().Add(word);
             else
-                lines.Add([line]);
+                lines.Add([word]);
         }
 
         for (var i = 0; i < words.Length; i++)
         {
             var word = words[i];
-            var str = string.Join(" ", lines.Last().Concat([word]));
+            var candidateLine = string.Join(" ", lines.Last().Concat([word]));
             // Tests the current line plus the candidate word; the fit test is strict, so a line
             // exactly as wide as the width moves the word down.
-            if (v.Font.MeasureText(str, textSize).Item1 < width)
+            if (widget.Font.MeasureText(candidateLine, textSize).Item1 < width)
                 lines.Last().Add(word);
             else
                 NewLine(word);
@@ -103,7 +103,7 @@ public static class WidgetExtensions
         // Lines are joined with newlines; for empty input this yields an empty string measured as
         // a single line.
         var resultText = string.Join("\n", lines.Select(line => string.Join(" ", line)));
-        var result = v.Font.MeasureText(resultText, textSize);
+        var result = widget.Font.MeasureText(resultText, textSize);
         return (resultText, result);
     }
 }
