@@ -48,14 +48,14 @@ public class BorderWidget : CanvasWidget
     {
         if (Radius > 0) // "Rect" pattern
         {
-            // widthRadius and heightRadius hold the full extents, not halves.
-            var widthRadius = right - left; // intentionally
-            var heightRadius = bottom - top;
+            // width and height hold the full extents, not halves.
+            var width = right - left; // intentionally
+            var height = bottom - top;
             var radius = Radius;
             // A radius larger than half an extent is replaced by half of that extent; e.g. radius 30
             // on a 40-wide box becomes 20, so the corner arcs never overlap.
-            if (radius > widthRadius / 2) radius = widthRadius / 2;
-            if (radius > heightRadius / 2) radius = heightRadius / 2;
+            if (radius > width / 2) radius = width / 2;
+            if (radius > height / 2) radius = height / 2;
             // The path starts at the top edge just left of the top-right corner and goes
             // clockwise, alternating corner arcs and edges.
             return new ShapeUnit((right - radius, top), fillColor, true, strokeThickness, strokeColor, [
