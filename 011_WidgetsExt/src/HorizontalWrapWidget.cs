@@ -83,15 +83,15 @@ public class HorizontalWrapWidget : ExtContainerWidget
     /// </summary>
     private float PlaceLine(float left, float y, IReadOnlyList<(Vector2 size, AWidget widget)> line)
     {
-        var maxY = line.Max(it => it.size.Y);
+        var lineHeight = line.Max(it => it.size.Y);
         foreach (var (size, widget) in line)
         {
-            var (offset, height) = OverflowWidget.CalculateVerticalSize(maxY, widget);
+            var (offset, height) = OverflowWidget.CalculateVerticalSize(lineHeight, widget);
             widget.Size = (size.X, height);
             widget.Position = (left, y + offset);
             left += size.X + HorizontalSpacing;
         }
 
-        return maxY;
+        return lineHeight;
     }
 }
