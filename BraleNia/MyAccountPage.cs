@@ -57,7 +57,7 @@ public class MyAccountPage : DefaultPage
         };
         HorizontalGridWidget gridWidget = new HorizontalGridWidget()
         {
-            Widgets = (WidgetCollection)((AWidget)image, (AWidget)_email),
+            Widgets = (image, _email),
             Spacing = 8f
         };
         gridWidget.Constraints.Height = 38f;
@@ -73,16 +73,16 @@ public class MyAccountPage : DefaultPage
         checkboxWidget2.Constraints.Height = 24f;
         // Neither this row nor the Buyback Vendors row is placed in the layout below, and both
         // have empty actions.
-        CreateButton("Change Password", (System.Action)(() => { }));
+        CreateButton("Change Password", () => { });
         BorderWidget borderWidget = new BorderWidget()
         {
             FillColor = ImageRepository.ColorBlue2
         };
         borderWidget.Constraints.Height = 1f;
-        CreateButton("Buyback Vendors", (System.Action)(() => { }));
+        CreateButton("Buyback Vendors", () => { });
         // The lambda reads the field when tapped, so a later ProAccount assignment takes effect
         // without rebuilding the button.
-        _braleNiaPro = CreateButton("BraleNia Pro", (System.Action)(() => _proAccountAction?.Invoke()));
+        _braleNiaPro = CreateButton("BraleNia Pro", () => _proAccountAction?.Invoke());
         TextWidget textWidget = new TextWidget();
         ButtonWidget logoutButton = new ButtonWidget()
         {
@@ -90,7 +90,7 @@ public class MyAccountPage : DefaultPage
             Text = "Log Out"
         };
         logoutButton.Constraints.Height = 42f;
-        logoutButton.Command.Add((System.Action)Logout);
+        logoutButton.Command.Add(Logout);
         ButtonWidget deleteButton = new ButtonWidget()
         {
             Text = "Delete account",
@@ -100,28 +100,28 @@ public class MyAccountPage : DefaultPage
         deleteButton.Constraints.Height = 24f;
         // Runs only after _popupClear is assigned below, because the lambda reads the field when
         // the button is tapped.
-        deleteButton.Command.Add((System.Action)(() => _popupClear.ShowPopup()));
+        deleteButton.Command.Add(() => _popupClear.ShowPopup());
         _popupClear = new DestructivePopupWidget(fontRepository)
         {
             Message = "Do you really want to delete account?",
-            DestructiveAction = (System.Action)(() => Interaction.Dispatch<IOnDeleteUserRequested>((System.Action<IOnDeleteUserRequested>)(h => h.DeleteUser())))
+            DestructiveAction = () => Interaction.Dispatch<IOnDeleteUserRequested>(h => h.DeleteUser())
         };
         // "Save" copies the bookshelf to the device before logging out, "Clear" logs out without
         // copying, and Cancel only closes the popup.
-        _logoutPopup = new UniversalPopupBuilder(fontRepository).WithTitle("Bookshelf").WithMessage("Do you want to save your Bookshelf locally for logged-out use?").WithButton("Save Bookshelf Locally", (System.Action)(() => Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.SaveBookshelfAndLogOut())))).WithButton("Clear Local Bookshelf", (System.Action)(() => Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.LogOut())))).WithSecondaryButton("Cancel Log Out").Build();
+        _logoutPopup = new UniversalPopupBuilder(fontRepository).WithTitle("Bookshelf").WithMessage("Do you want to save your Bookshelf locally for logged-out use?").WithButton("Save Bookshelf Locally", () => Interaction.Dispatch<IOnLogOutRequested>(h => h.SaveBookshelfAndLogOut())).WithButton("Clear Local Bookshelf", () => Interaction.Dispatch<IOnLogOutRequested>(h => h.LogOut())).WithSecondaryButton("Cancel Log Out").Build();
 
         VerticalGridWidget verticalGridWidget = new VerticalGridWidget()
         {
             Padding = (Thickness)16f,
             Spacing = 16f,
-            Widgets = (WidgetCollection)new AWidget[6]
+            Widgets = new AWidget[6]
             {
-                (AWidget)gridWidget,
-                (AWidget)borderWidget,
+                gridWidget,
+                borderWidget,
                 _braleNiaPro,
-                (AWidget) textWidget,
-                (AWidget) logoutButton,
-                (AWidget) deleteButton
+                textWidget,
+                logoutButton,
+                deleteButton
             }
         };
         BorderWidget background = new BorderWidget()
@@ -131,11 +131,11 @@ public class MyAccountPage : DefaultPage
         // Later children draw on top, so the popups come after the grid to cover it when visible.
         Content = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)(
-                (AWidget) background,
-                (AWidget) verticalGridWidget,
-                (AWidget) _popupClear,
-                (AWidget) _logoutPopup)
+            Widgets = (
+                background,
+                verticalGridWidget,
+                _popupClear,
+                _logoutPopup)
         };
         CompleteInitialization();
     }
@@ -146,7 +146,7 @@ public class MyAccountPage : DefaultPage
     {
         if (BookshelfIsEmpty)
         {
-            Interaction.Dispatch<IOnLogOutRequested>((System.Action<IOnLogOutRequested>)(h => h.LogOut()));
+            Interaction.Dispatch<IOnLogOutRequested>(h => h.LogOut());
         }
         else
         {
@@ -177,7 +177,7 @@ public class MyAccountPage : DefaultPage
         arrow.Constraints.Right = 0f;
         OverflowWidget overflowWidget = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) button, (AWidget) textWidget, (AWidget) arrow)
+            Widgets = (button, textWidget, arrow)
         };
         overflowWidget.Constraints.Height = 32f;
         return overflowWidget;

@@ -39,12 +39,12 @@ internal class MyAccountPageController : IOnLogOutRequested, IOnDeleteUserReques
         // Registers this controller and the footer handler, replacing any handlers from an earlier
         // run of the page.
         page.Interaction.Reset(
-            (object) this,
-            (object) new OnFooterHandler(
-                new System.Action(state.CompleteWithOpenBookshelf),
-                new System.Action(state.CompleteWithOpenContact),
-                new System.Action(state.CompleteWithOpenFaq),
-                new System.Action(state.CompleteWithOpenUser)));
+            this,
+            new OnFooterHandler(
+                state.CompleteWithOpenBookshelf,
+                state.CompleteWithOpenContact,
+                state.CompleteWithOpenFaq,
+                state.CompleteWithOpenUser));
         page.BookshelfIsEmpty = await _bookshelfControllerManager.IsRemoteBookshelfEmptyAsync();
     }
 

@@ -68,11 +68,11 @@ public class ResetPasswordPage : DefaultPage
             Text="Reset"};
         resetButton.Constraints.Height = 42f;
         resetButton.Constraints.Top = 24f;
-        resetButton.Command.Add((System.Action) OnResetPressed);
+        resetButton.Command.Add(OnResetPressed);
         TextWithLinkWidget label = new TextWithLinkWidget(
                 "Already have an account?",
                 "Log In",
-                (System.Action) OnLogInPressed)
+                OnLogInPressed)
         {
             Constraints = {
                 Height = 24f,
@@ -86,7 +86,7 @@ public class ResetPasswordPage : DefaultPage
         form.Constraints.Top = 0.0f;
         // The form stack holds the instructions, email field, Reset button and login link. The
         // title stays outside it, so it remains visible in both states.
-        form.Widgets = (WidgetCollection)((AWidget) instructions, (AWidget) _email, (AWidget) resetButton, (AWidget) label);
+        form.Widgets = (instructions, _email, resetButton, label);
         _content1 = form;
         ImageWidget image = new ImageWidget()
         {
@@ -109,21 +109,21 @@ public class ResetPasswordPage : DefaultPage
             Visible = false
         };
         confirmation.Constraints.Top = 0.0f;
-        confirmation.Widgets = (WidgetCollection)((AWidget) image, (AWidget) sentMessage);
+        confirmation.Widgets = (image, sentMessage);
         _content2 = confirmation;
         // Both panels share one overflow area, so showing one and hiding the other swaps them in
         // place.
         OverflowWidget overflowWidget = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) _content2, (AWidget) _content1)
+            Widgets = (_content2, _content1)
         };
         VerticalGridWidget verticalGridWidget = new VerticalGridWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) title, (AWidget) overflowWidget)
+            Widgets = (title, overflowWidget)
         };
         Content = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) borderWidget, (AWidget) verticalGridWidget)
+            Widgets = (borderWidget, verticalGridWidget)
         };
         CompleteInitialization();
     }

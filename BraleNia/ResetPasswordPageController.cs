@@ -29,8 +29,8 @@ internal class ResetPasswordPageController : IOnShowLogInPagePressedHandler, IOn
     this._page.Email = this._settingsController.UserEmail;
     // Always starts on the form, even when the page is reused after a successful reset.
     this._page.IsCompleted = false;
-    OnFooterHandler handler = new OnFooterHandler((System.Action) (() => state.CompleteWithOpenBookshelf()), (System.Action) (() => state.CompleteWithOpenContact()), (System.Action) (() => state.CompleteWithOpenFaq()), (System.Action) (() => state.CompleteWithOpenUser()));
-    this._page.Interaction.Reset((object) this, (object) handler);
+    OnFooterHandler handler = new OnFooterHandler(() => state.CompleteWithOpenBookshelf(), () => state.CompleteWithOpenContact(), () => state.CompleteWithOpenFaq(), () => state.CompleteWithOpenUser());
+    this._page.Interaction.Reset(this, handler);
   }
 
   void IOnShowLogInPagePressedHandler.ShowLogIn() => this._state.CompleteWithLogIn();

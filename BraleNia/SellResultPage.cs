@@ -132,7 +132,7 @@ namespace BraleNia
             // one of them visible.
             var overflowWidget = new OverflowWidget
             {
-                Widgets = ((AWidget)_sellRecycled, _nothingToSell),
+                Widgets = (_sellRecycled, _nothingToSell),
             };
             // Children are stacked in order, so the popups come last to draw above the list and
             // the floating button.
@@ -147,7 +147,7 @@ namespace BraleNia
                     new VerticalGridWidget
                     {
                         Spacing = 8,
-                        Widgets = ((AWidget)_sellBookInfo, (AWidget)overflowWidget),
+                        Widgets = (_sellBookInfo, overflowWidget),
                     },
                     newSearchFloatingButton,
                     Popup,

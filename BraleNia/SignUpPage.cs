@@ -56,8 +56,8 @@ public class SignUpPage : DefaultPage
         };
         signUpButton.Constraints.Height = 42f;
         signUpButton.Constraints.Top = 24f;
-        signUpButton.Command.Add((System.Action)OnSignUpPressed);
-        TextWithLinkWidget logInLink = new TextWithLinkWidget("Already have an account?", "Log In", (System.Action)(() => Interaction.Dispatch((System.Action<IOnShowLogInPagePressedHandler>)(h => h.ShowLogIn()))))
+        signUpButton.Command.Add(OnSignUpPressed);
+        TextWithLinkWidget logInLink = new TextWithLinkWidget("Already have an account?", "Log In", () => Interaction.Dispatch((System.Action<IOnShowLogInPagePressedHandler>)(h => h.ShowLogIn())))
         {
             Constraints = {
                 Height = 32f,
@@ -66,13 +66,13 @@ public class SignUpPage : DefaultPage
         };
         VerticalStackWidget form = new VerticalStackWidget();
         form.Padding = (Thickness)(16f, 16f, 16f, 16f);
-        form.Widgets = (WidgetCollection)new AWidget[5]
+        form.Widgets = new AWidget[5]
         {
-            (AWidget) title,
-            (AWidget) _email,
+            title,
+            _email,
             _password,
-            (AWidget) signUpButton,
-            (AWidget) logInLink
+            signUpButton,
+            logInLink
         };
         BorderWidget borderWidget = new BorderWidget()
         {
@@ -85,12 +85,12 @@ public class SignUpPage : DefaultPage
         // space.
         ScrollWidget scrollWidget = new ScrollWidget()
         {
-            Content = (AWidget)form
+            Content = form
         };
         // The popup is added last so it draws over the form.
         Content = new OverflowWidget()
         {
-            Widgets = (WidgetCollection)((AWidget) borderWidget, (AWidget) scrollWidget, (AWidget) _mergeBookshelfPopup)
+            Widgets = (borderWidget, scrollWidget, _mergeBookshelfPopup)
         };
         CompleteInitialization();
     }

@@ -27,7 +27,7 @@ namespace BraleNia
 
             var stack = new HorizontalStackWidget
             {
-                Widgets = ((AWidget)label, (AWidget)linkButton)
+                Widgets = (label, linkButton)
             };
 
             Widgets = stack;

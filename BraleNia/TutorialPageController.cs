@@ -143,7 +143,7 @@ public class TutorialPage : APage<TutorialPageAction>,
     // Order sets stacking: the background is drawn first, then text and picture on top.
     return new OverflowWidget()
     {
-      Widgets = ((AWidget) borderWidget, (AWidget) prefixWidget, (AWidget) labelWidget, (AWidget) imageWidget)
+      Widgets = (borderWidget, prefixWidget, labelWidget, imageWidget)
     };
   }
 
@@ -209,7 +209,7 @@ public class TutorialPage : APage<TutorialPageAction>,
     
     return new OverflowWidget()
     {
-      Widgets = ((AWidget) borderWidget, (AWidget) prefixWidget, (AWidget) labelWidget, (AWidget) imageWidget, (AWidget) button)
+      Widgets = (borderWidget, prefixWidget, labelWidget, imageWidget, button)
     };
   }
 }
