@@ -61,16 +61,16 @@ public class MyAccountPage : DefaultPage
             Spacing = 8f
         };
         gridWidget.Constraints.Height = 38f;
-        CheckboxWidget checkboxWidget1 = new CheckboxWidget();
-        checkboxWidget1.Text = "Current College Student";
-        checkboxWidget1.TextColor = ImageRepository.ColorBlue2;
-        checkboxWidget1.Constraints.Left = 0f;
-        checkboxWidget1.Constraints.Height = 24f;
-        CheckboxWidget checkboxWidget2 = new CheckboxWidget();
-        checkboxWidget2.Text = "Receive Newsletter";
-        checkboxWidget2.TextColor = ImageRepository.ColorBlue2;
-        checkboxWidget2.Constraints.Left = 0f;
-        checkboxWidget2.Constraints.Height = 24f;
+        CheckboxWidget collegeStudentCheckbox = new CheckboxWidget();
+        collegeStudentCheckbox.Text = "Current College Student";
+        collegeStudentCheckbox.TextColor = ImageRepository.ColorBlue2;
+        collegeStudentCheckbox.Constraints.Left = 0f;
+        collegeStudentCheckbox.Constraints.Height = 24f;
+        CheckboxWidget newsletterCheckbox = new CheckboxWidget();
+        newsletterCheckbox.Text = "Receive Newsletter";
+        newsletterCheckbox.TextColor = ImageRepository.ColorBlue2;
+        newsletterCheckbox.Constraints.Left = 0f;
+        newsletterCheckbox.Constraints.Height = 24f;
         // Neither this row nor the Buyback Vendors row is placed in the layout below, and both
         // have empty actions.
         CreateButton("Change Password", () => { });

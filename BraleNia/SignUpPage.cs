@@ -43,12 +43,12 @@ public class SignUpPage : DefaultPage
         };
         // This checkbox is not added to the stack below, so it never appears and its state is not
         // sent with sign-up.
-        CheckboxWidget checkboxWidget1 = new CheckboxWidget();
-        checkboxWidget1.Text = "Become a Pro! Maximize your profit ...";
-        checkboxWidget1.TextColor = ImageRepository.ColorBlue2;
-        checkboxWidget1.Constraints.Left = 0f;
-        checkboxWidget1.Constraints.Top = 8f;
-        checkboxWidget1.Constraints.Height = 96f;
+        CheckboxWidget becomeProCheckbox = new CheckboxWidget();
+        becomeProCheckbox.Text = "Become a Pro! Maximize your profit ...";
+        becomeProCheckbox.TextColor = ImageRepository.ColorBlue2;
+        becomeProCheckbox.Constraints.Left = 0f;
+        becomeProCheckbox.Constraints.Top = 8f;
+        becomeProCheckbox.Constraints.Height = 96f;
         ButtonWidget signUpButton = new ButtonWidget()
         {
             StyleId = "Primary1",
