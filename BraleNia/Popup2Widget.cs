@@ -13,7 +13,7 @@ namespace BraleNia
 		{
 			// Starts hidden so the overlay does not cover the page until a caller shows it.
 			Visible = false;
-			var background1 = new Widgets.Ext.BorderWidget {
+			var backdrop = new Widgets.Ext.BorderWidget {
 				FillColor = ImageRepository.ColorBlue2.WithAlpha (0x99),
 				HorizontalAlignment = global::Widgets.Core.Alignment.Stretch,
 				VerticalAlignment = global::Widgets.Core.Alignment.Stretch,
@@ -84,7 +84,7 @@ namespace BraleNia
 
 			// Panel background takes the stack's size so the rounded card lines up exactly behind
 			// the content.
-			var background2 = new Widgets.Ext.BorderWidget {
+			var panelBackground = new Widgets.Ext.BorderWidget {
 				FillColor = (0xCC, 0xCC, 0xCC),
 				Radius = 14,
 				Size = stack.Size,
@@ -92,7 +92,7 @@ namespace BraleNia
 				VerticalAlignment = global::Widgets.Core.Alignment.Center,
 			};
 
-			Widgets = ((Widgets.Core.AWidget) background1, (Widgets.Core.AWidget) background, (Widgets.Core.AWidget) background2, (Widgets.Core.AWidget) stack);
+			Widgets = ((Widgets.Core.AWidget) backdrop, (Widgets.Core.AWidget) background, (Widgets.Core.AWidget) panelBackground, (Widgets.Core.AWidget) stack);
 		}
 
 		public string Title {
