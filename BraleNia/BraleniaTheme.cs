@@ -14,13 +14,13 @@ public class BraleniaTheme : Theme
         var colorMainToolbar = RgbaColor.FromRgb(0x3e5c6d);
 
         ///Base button style
-        var stylePrimaryButton1 = new Style<ButtonWidget>();
-        stylePrimaryButton1.Add(w => w.FontValue, fonts.Normal);
-        Add(stylePrimaryButton1);
+        var baseButtonStyle = new Style<ButtonWidget>();
+        baseButtonStyle.Add(w => w.FontValue, fonts.Normal);
+        Add(baseButtonStyle);
 
         // Passing null as the base makes Primary1 stand alone, so it does not inherit the default
         // button style added above and must set its own font.
-        var stylePrimaryButton1Next = Add(new Style<ButtonWidget>("Primary1", (Style<ButtonWidget>)null)
+        var primaryButtonStyle1 = Add(new Style<ButtonWidget>("Primary1", (Style<ButtonWidget>)null)
         {
             { w => w.BorderRadiusValue, 6 },
             { w => w.BorderFillColorValue, ImageRepository.ColorRed1 },
@@ -32,7 +32,7 @@ public class BraleniaTheme : Theme
 
         // PrimaryCyan inherits every Primary1 value and replaces only the fill colour, so changes
         // to Primary1 carry over here.
-        Add(new Style<ButtonWidget>("PrimaryCyan", stylePrimaryButton1Next)
+        Add(new Style<ButtonWidget>("PrimaryCyan", primaryButtonStyle1)
         {
             { w => w.BorderFillColorValue, ImageRepository.ColorBlue1 }
         });
