@@ -291,27 +291,27 @@ public class MainStoryboard : MainStoryboardTemplate
         mc.Run(state);
     }
 
-    protected override void ResetPasswordPage(ResetPasswordPageState s)
+    protected override void ResetPasswordPage(ResetPasswordPageState state)
     {
         ResetPasswordPageController rpc = new(_pageActivator, _apiService, _settingsController);
-        rpc.Run(s);
+        rpc.Run(state);
     }
 
-    protected override void FacebookLogin(FacebookLoginState s)
+    protected override void FacebookLogin(FacebookLoginState state)
     {
         FacebookLoginController flc = new(_pageActivator, _dependencies, _apiService);
-        flc.Run(s);
+        flc.Run(state);
     }
 
-    protected override void AmazonLogin(AmazonLoginState s)
+    protected override void AmazonLogin(AmazonLoginState state)
     {
         AmazonLoginController alc = new(_pageActivator, _dependencies, _apiService, _bookshelfControllerManager, _activeUserController);
-        alc.Run(s);
+        alc.Run(state);
     }
 
-    protected override void XLogin(XLoginState s)
+    protected override void XLogin(XLoginState state)
     {
         XLoginController xlc = new(_pageActivator, _dependencies, _apiService, _bookshelfControllerManager, _activeUserController);
-        xlc.Run(s);
+        xlc.Run(state);
     }
 }
