@@ -92,7 +92,7 @@ namespace BraleNia
             }
         }
 
-        public SellResultBookInfoWidget(FontRepository fr,ImageRepository ir)
+        public SellResultBookInfoWidget(FontRepository fontRepository,ImageRepository imageRepository)
         {
             const float buttonsize = 28f;
             const float spacing = 16f;
@@ -146,31 +146,31 @@ namespace BraleNia
                 FillColor = ImageRepository.ColorWhite1, Constraints = { Size = (imagewidth, imageheight),Left = spacing, Top = topstatictop}
             };
 
-            _authors = new BookInfoLineWidget(fr,ir)
+            _authors = new BookInfoLineWidget(fontRepository,imageRepository)
             {
                 Title = "Authors: "
             };
 
-            _isbn10 = new BookInfoLineWidget(fr,ir)
+            _isbn10 = new BookInfoLineWidget(fontRepository,imageRepository)
             {
                 Title = "ISBN 10: ",
                 ShowCopyButton = true,
                 CopyAction = (t) => CopyTextAction?.Invoke(t)
             };
 
-            _isbn13 = new BookInfoLineWidget(fr,ir)
+            _isbn13 = new BookInfoLineWidget(fontRepository,imageRepository)
             {
                 Title = "ISBN 13: ",
                 ShowCopyButton = true,
                 CopyAction = (t) => CopyTextAction?.Invoke(t)
             };
 
-            _rank = new BookInfoLineWidget(fr,ir)
+            _rank = new BookInfoLineWidget(fontRepository,imageRepository)
             {
                 Title = "Rank: "
             };
 
-            _amazon = new BookInfoLineWidget(fr,ir)
+            _amazon = new BookInfoLineWidget(fontRepository,imageRepository)
             {
                 Title = "Amazon low price: "
             };
