@@ -136,7 +136,7 @@ namespace BraleNia
             };
             // Children are stacked in order, so the popups come last to draw above the list and
             // the floating button.
-            var content = new OverflowWidget
+            Content = new OverflowWidget
             {
                 Widgets = new AWidget[]
                 {
@@ -154,7 +154,6 @@ namespace BraleNia
                     _bookshelfLimitReachedPopup,
                 },
             };
-            Content = content;
             CompleteInitialization();
         }
 

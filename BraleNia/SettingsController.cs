@@ -44,8 +44,7 @@ public class SettingsController
 		}
 		set
 		{
-			var str = value.ToString();
-			_storage.SaveString("Bookshelf.SortOrder", str);
+			_storage.SaveString("Bookshelf.SortOrder", value.ToString());
 		}
 	}
 	public SettingsController(IStorage storage)

@@ -63,7 +63,7 @@ namespace BraleNia
             };
             // The progress line has Bottom = -3 and height 3, so it sits over the top edge of the
             // browser instead of taking its own row.
-            var content = new VerticalGridWidget
+            Content = new VerticalGridWidget
             {
                 Widgets = new AWidget[]
                 {
@@ -87,7 +87,6 @@ namespace BraleNia
                     },
                 },
             };
-            Content = content;
             CompleteInitialization();
             // Subscribed after CompleteInitialization, once the browser belongs to the finished
             // page.

@@ -52,8 +52,7 @@ static class WidgetUtils
 		// An empty stack keeps its current height; otherwise it takes the tallest child's height.
 		if (widgets.Count == 0) return stack;
 
-		var newHeight = widgets.Max(it => it.Height);
-		stack.Height = newHeight;
+		stack.Height = widgets.Max(it => it.Height);
 		return stack;
 	}
 }
