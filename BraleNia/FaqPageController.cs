@@ -23,7 +23,7 @@ internal class FaqPageController
         var page = _pageActivator.ActivateFaqPage();
 
         // The version label reads " ver. " followed by the app version, with a leading space.
-        page.Version = ("") + " ver. " + _platformInfo.GetAppVersion();
+        page.Version = " ver. " + _platformInfo.GetAppVersion();
 
         while (page.IsActive)
         {
